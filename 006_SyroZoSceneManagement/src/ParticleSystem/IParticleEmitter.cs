@@ -1,0 +1,10 @@
+namespace SyroZo.SceneManagement.ParticleSystem
+{
+    /// <summary>
+    /// Adds new particles to a pool.
+    /// </summary>
+    public interface IParticleEmitter
+    {
+        void Emit(IParticlePool particlePool);
+    }
+}

@@ -1,0 +1,12 @@
+namespace SyroZo.SceneManagement.ParticleSystem
+{
+    /// <summary>
+    /// Blending modes available to particles.
+    /// </summary>
+    public enum ParticleBlendingType
+    {
+        Normal,
+        Additive,
+        Subtractive
+    }
+}

@@ -1,0 +1,11 @@
+using SyroZo.Utilities.Core;
+
+namespace SyroZo.UI.Forms
+{
+	/// <summary>
+	/// Has no behaviour of its own beyond Control.
+	/// </summary>
+	public class PictureBox : Control
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace SyroZo.UI.Forms
+{
+	/// <summary>
+	/// Has no behaviour of its own beyond Control.
+	/// </summary>
+	public class TextBox : Control
+	{
+	}
+}
