@@ -184,7 +184,7 @@ namespace FreedomQuest.Episode101
             {
                 // Play time keeps counting during any state except the main menu, such as dialogs
                 // or pauses.
-                if (this.gameStateManager.CurrentGameState != GameStates.MainMenu)
+                if (this.gameStateManager.CurrentGameState != GameStates.None)
                 {
                     this.gameplayTime += elapsedTime;
                 }
@@ -193,7 +193,7 @@ namespace FreedomQuest.Episode101
                 {
                     // The secret room award is only granted while in gameplay inside the secret
                     // scene.
-                    if (this.gameStateManager.CurrentGameState == GameStates.Gameplay && string.Compare(this.gameStateManager.CurrentScene.Id, CustomUnlockablesManager.chapter1SecretSceneId, true) == 0)
+                    if (this.gameStateManager.CurrentGameState == GameStates.Playing && string.Compare(this.gameStateManager.CurrentScene.Id, CustomUnlockablesManager.chapter1SecretSceneId, true) == 0)
                     {
                         this.UnlockAward("MithraE1C1_SecretRoom");
                     }

@@ -10,7 +10,7 @@ namespace SyroZo.Physics
         /// <summary>
         /// Inverting a 3x3 matrix.
         /// </summary>
-        public static Matrix Invert33(Matrix matrix)
+        public static Matrix Invert33(this Matrix matrix)
         {
             // These six products are each reused once in the determinant and again in the bottom
             // two rows of the inverse.
@@ -161,7 +161,7 @@ namespace SyroZo.Physics
         /// <summary>
         /// Transposes a 3x3 matrix;
         /// </summary>
-        public static Matrix Transpose33(Matrix matrix)
+        public static Matrix Transpose33(this Matrix matrix)
         {
             // The fourth row and column are reset, so translation is discarded rather than
             // transposed.
@@ -190,7 +190,7 @@ namespace SyroZo.Physics
         /// Each row r of the matrix is replaced by row r x position, the fourth row included. The
         /// fourth column is copied unchanged.
         /// </summary>
-        public static Matrix Cross(Matrix matrix, Vector3 position)
+        public static Matrix Cross(this Matrix matrix, Vector3 position)
         {
             return new Matrix()
             {
@@ -277,7 +277,7 @@ namespace SyroZo.Physics
         /// <summary>
         /// Determines wheter the given transformation has a negative scale.
         /// </summary>
-        public static bool HasNegativeScale(Matrix transformation)
+        public static bool HasNegativeScale(this Matrix transformation)
         {
             // Only the diagonal product is tested. Example: diag(-1,1,1) gives -1, so true. For
             // rotated matrices the diagonal can be negative even without a reflection.

@@ -25,7 +25,7 @@ namespace SyroZo.Physics
         /// <summary>
         /// Same as above, but with the rotation already scaled by time.
         /// </summary>
-        public static Quaternion GetNewOrientation(Quaternion orientation, Vector3 rotationChange)
+        public static Quaternion GetNewOrientation(this Quaternion orientation, Vector3 rotationChange)
         {
             Quaternion temp = new Quaternion(rotationChange, 0);
             Quaternion.Multiply(ref temp, ref orientation, out temp);

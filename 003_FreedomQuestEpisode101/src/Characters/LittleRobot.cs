@@ -3,7 +3,6 @@ using Tools.ContentObjects.GameObjectsPipeline;
 using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Services;
 using SyroZo.ContentObjects.AnimationPipeline;
-using SyroZo.ContentObjects.ModelPipeline;
 using Microsoft.Xna.Framework;
 using FreedomQuest.Common.Entities;
 using SyroZo.SceneManagement;

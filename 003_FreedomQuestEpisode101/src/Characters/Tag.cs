@@ -100,7 +100,7 @@ namespace FreedomQuest.Episode101.Characters
         internal void FireGun()
         {
             // Plays the shoot pose once and then returns to the normal idle animation.
-            AnimationManager.SetPlayOnceBodyAnimation(AnimationManagement.BodyAnimations.ShootAnimationPose, AnimationManagement.BodyAnimations.A_Normal_Idle);
+            AnimationManager.SetPlayOnceBodyAnimation(Common.Characters.AnimationManagement.BodyAnimations.ShootAnimationPose, Common.Characters.AnimationManagement.BodyAnimations.A_Normal_Idle);
         }
 
         public bool IsGunFired
@@ -159,9 +159,9 @@ namespace FreedomQuest.Episode101.Characters
                 canHearPlayer = worldModle.CharacterCanHear(Character, scene.Characters.PlayerCharacter);
             }
 
-            // Stays alert for 5 s after last noticing the player, but only while in the GameWorld
+            // Stays alert for 5 s after last noticing the player, but only while in the Playing
             // state. Outside that state it goes back to its path.
-            if ((gameStateManager.CurrentGameState == Common.Logic.GameStates.GameWorld) &&
+            if ((gameStateManager.CurrentGameState == Common.Logic.GameStates.Playing) &&
                 (canSeePlayer || canHearPlayer || (timeFromLastWarning < 5)))
             {
                 ((FlyingRobot)Character).IsAware = true;

@@ -19,14 +19,13 @@ using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Characters.AnimationManagement;
 using FreedomQuest.Common.Physics;
-using FreedomQuest.Common.SceneManagement;
 using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.CameraDirecting;
 
 namespace FreedomQuest.Episode101.Characters
 {
     /// <summary>
-    /// Small robot companion that can be picked up. While held (NoPhysics) its rigid body leaves
+    /// Small robot companion that can be picked up. While held (Off) its rigid body leaves
     /// the world and the model node drives its transform.
     /// </summary>
     class Vee : Character, IPickableObject
@@ -113,7 +112,7 @@ namespace FreedomQuest.Episode101.Characters
                             gameServices.PhysicsServices.World.RigidBodies.Add(PhysicalCharacter.RigidBody);
                         }
                         break;
-                    case PhysicsModes.NoPhysics:
+                    case PhysicsModes.Off:
                         gameServices.PhysicsServices.World.RigidBodies.Remove(PhysicalCharacter.RigidBody);
                         break;
                     default:
@@ -147,7 +146,7 @@ namespace FreedomQuest.Episode101.Characters
                 {
                     case PhysicsModes.Default:
                         return base.WorldTransformation;
-                    case PhysicsModes.NoPhysics:
+                    case PhysicsModes.Off:
                         return this.GraphicalObject.ModelSceneNode.WorldTransformation;
                     default: throw new ApplicationException("Unexpected physics mode: " + physicsMode);
                 }
@@ -159,7 +158,7 @@ namespace FreedomQuest.Episode101.Characters
                     case PhysicsModes.Default:
                         base.WorldTransformation = value;
                         break;
-                    case PhysicsModes.NoPhysics:
+                    case PhysicsModes.Off:
                         this.GraphicalObject.ModelSceneNode.WorldTransformation = value;
                         break;
                     default: throw new ApplicationException("Unexpected physics mode: " + physicsMode);
@@ -219,7 +218,7 @@ namespace FreedomQuest.Episode101.Characters
             // Reapplies the collision action whenever the enabled state toggles.
             gameServices.PhysicsServices.CollisionManager.ActionManager.SetRigidBodyCollisionAction(PhysicalCharacter.RigidBody, collisionAction);
 
-            if (physicsMode == PhysicsModes.NoPhysics)
+            if (physicsMode == PhysicsModes.Off)
             {
                 // Mode didnt change, but the phyics character must be removed if disabled.
                 gameServices.PhysicsServices.World.RigidBodies.Remove(PhysicalCharacter.RigidBody);
@@ -302,7 +301,7 @@ namespace FreedomQuest.Episode101.Characters
         }
 
         /// <summary>
-        /// Plays a dialog when a pickable object hits Vee in Play state at speed 5 or more, at most
+        /// Plays a dialog when something hits Vee in Playing state at speed 5 or more, at most
         /// once per second.
         /// </summary>
         private class CollisionAction : ICollisionAction
@@ -316,8 +315,8 @@ namespace FreedomQuest.Episode101.Characters
             }
             public void Run(ExtendedContactData contact)
             {
-                if (contact.CollisionType != ContactType.PickableObject) return;
-                if (gameStateManager.CurrentGameState != GameStates.Play) return;
+                if (contact.CollisionType != ContactType.Hit) return;
+                if (gameStateManager.CurrentGameState != GameStates.Playing) return;
 
                 DateTime now = DateTime.Now;
                 // Wall-clock throttle: hits less than 1 s after the last played dialog are

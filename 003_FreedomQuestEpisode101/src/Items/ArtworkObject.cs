@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FreedomQuest.Common.Unlockables;
 using FreedomQuest.Common.Items;
-using GId = FreedomQuest.Common.GameObjectId;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.SaveLoad;
 using Microsoft.Xna.Framework;

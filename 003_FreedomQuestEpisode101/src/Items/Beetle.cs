@@ -4,16 +4,12 @@ using SyroZo.Utilities.Core;
 using FreedomQuest.Common.Entities;
 using Microsoft.Xna.Framework;
 using FreedomQuest.Common.Control;
-using SyroZo.Graphics;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.Utilities;
-using SyroZo.Physics.Dynamics;
 using SyroZo.Physics;
 using Tools.ContentObjects.GameObjectsPipeline;
 using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Services;
-using FreedomQuest.Common.Effects;
-using SyroZo.Utilities.Linear;
 using SyroZo.Utilities.NoiseGeneration;
 using SyroZo.Physics.RayCasting;
 

@@ -29,16 +29,16 @@ namespace FreedomQuest.Episode101.Items
             }
 
             /// <summary>
-            /// Acts only on the first frame of a contact and only during gameplay.
+            /// Acts only on hit contacts and only during gameplay.
             /// </summary>
             public void Run(ExtendedContactData contact)
             {
-                if (contact.CollisionType != ContactType.Started)
+                if (contact.CollisionType != ContactType.Hit)
                 {
                     return;
                 }
                 
-                if (gameStateManager.CurrentGameState != GameStates.GamePlay)
+                if (gameStateManager.CurrentGameState != GameStates.Playing)
                 {
                     return;
                 }

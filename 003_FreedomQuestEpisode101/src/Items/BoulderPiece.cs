@@ -1,13 +1,10 @@
 using Microsoft.Xna.Framework;
 using SyroZo.SceneManagement.RenderableNodes;
 using SyroZo.Utilities.Core;
-using SyroZo.Utilities.Helpers;
-using SyroZo.Physics.Core;
 using Tools.ContentObjects.GameObjectsPipeline;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.Items;
-using SyroZo.ContentObjects.GraphicalObjects;
 
 namespace FreedomQuest.Episode101.Items
 {

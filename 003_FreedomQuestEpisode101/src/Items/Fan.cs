@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using SyroZo.Utilities;
 using SyroZo.Physics;
 using SyroZo.ContentObjects.AnimationPipeline;
-using Physics = SyroZo.Physics.RigidBodies;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Navigation;

@@ -5,7 +5,6 @@ using Tools.GameTypes.GameObjects.Items;
 
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Items;
-using FreedomQuest.Common.Abilities;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.ContentObjects.AnimationPipeline;
 using Microsoft.Xna.Framework.Audio;

@@ -7,7 +7,6 @@ using SyroZo.Utilities.NoiseGeneration;
 
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Items;
-using FreedomQuest.Common.Abilities;
 using SyroZo.Utilities.Core;
 using SyroZo.ContentObjects.AnimationPipeline;
 using SyroZo.ContentObjects;

@@ -1,7 +1,6 @@
 using System;
 using Tools.ContentObjects.GameObjectsPipeline;
 using FreedomQuest.Common.Characters.AnimationManagement;
-using FreedomQuest.Common.Entities.Identification;
 using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.Services;

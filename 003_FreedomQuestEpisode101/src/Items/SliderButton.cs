@@ -1,8 +1,6 @@
 using Microsoft.Xna.Framework;
 using SyroZo.Audio;
 using SyroZo.ContentObjects.AnimationPipeline;
-using SyroZo.ContentObjects.SpriteFontPipeline;
-using SyroZo.ContentObjects.Texture2DPipeline;
 using SyroZo.GraphicalUI;
 using SyroZo.UI;
 using SyroZo.UI.Forms;

@@ -166,22 +166,22 @@ namespace FreedomQuest.Episode101.MiniGames
                 return;
             }
 
-            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Left))
+            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.UnitLeft))
             {
                 this.selectedXIndex--;
             }
 
-            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Right))
+            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.UnitRight))
             {
                 this.selectedXIndex++;
             }
 
-            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Up))
+            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.UnitUp))
             {
                 this.selectedYIndex--;
             }
 
-            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Down))
+            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.UnitDown))
             {
                 this.selectedYIndex++;
             }
@@ -192,7 +192,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             this.SetSelection(true);
 
-            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Action))
+            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Interaction))
             {
                 ICircuitPart item = this.selectableParts[this.selectedXIndex, this.selectedYIndex];
 

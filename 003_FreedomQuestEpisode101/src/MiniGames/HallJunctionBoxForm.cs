@@ -74,14 +74,14 @@ namespace FreedomQuest.Episode101.MiniGames
 
             // Create the junction box
             junctionBox = new HallJunctionBoxControl(gameServices);
-            junctionBox.Anchor = AnchorStyles.Scale | AnchorStyles.Right;
+            junctionBox.Anchor = AnchorStyles.Top;
             junctionBox.ZOrder.RelativeValue = 1;
             Controls.Add(junctionBox);
             // Add number pad guide text
             GraphicalTextBox gtb = new GraphicalTextBox(gameServices.GraphicsServices.SceneManager);
             gtb.Font = gameServices.UIServices.ContentProvider.GetFont("SmallFont");
             gtb.Text = gameServices.UIServices.ContentProvider.GetGuideText("ChangeNumPadChoice");
-            gtb.Anchor = AnchorStyles.Right;
+            gtb.Anchor = AnchorStyles.Bottom;
             gtb.ZOrder.RelativeValue = 1;
             gtb.Location = new Microsoft.Xna.Framework.Vector2(880, 600);
             gtb.TextAreaSize = new SyroZo.Utilities.Core.Size(300, 50);

@@ -144,12 +144,12 @@ namespace FreedomQuest.Episode101.MiniGames
             errorSound.Volume = 1;
 
             normalImage = new GraphicalPictureBox(sceneMan);
-            // Scale anchoring makes the images follow the parent's resolution scaling.
-            normalImage.Anchor = AnchorStyles.Scale;
+            // Top anchoring scales the images uniformly with the parent's resolution.
+            normalImage.Anchor = AnchorStyles.Top;
             normalImage.ZOrder.RelativeValue = 3;
 
             onImage = new GraphicalPictureBox(sceneMan);
-            onImage.Anchor = AnchorStyles.Scale;
+            onImage.Anchor = AnchorStyles.Top;
             onImage.Opacity = 0;
             onImage.ZOrder.RelativeValue = 4;
 
@@ -187,7 +187,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             selectionTextBox = new GraphicalTextBox(sceneMan);
             selectionTextBox.Font = gameServices.UIServices.ContentProvider.GetFont("SmallFont");
-            selectionTextBox.Text = gameServices.UIServices.ContentProvider.GetUsageText("", Common.Configuration.GameInputActions.ActionLight);
+            selectionTextBox.Text = gameServices.UIServices.ContentProvider.GetUsageText("", Common.Configuration.GameInputActions.Interaction);
             // Same z-order as the selection ring, one above the on image.
             selectionTextBox.ZOrder.RelativeValue = 5;
             // The hint covers the top-left quarter of the button image, aligned Near; for example,

@@ -3,8 +3,6 @@ using FreedomQuest.Common.Characters.AnimationManagement;
 using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.Scenes;
 using FreedomQuest.Common.Services;
-using FreedomQuest.Common.Services.Gameplay;
-using FreedomQuest.Common.Services.Gameplay.AssistService;
 using Microsoft.Xna.Framework;
 using SyroZo.GraphicalUI;
 using SyroZo.UI.Forms;

@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.Audio;
 using SyroZo.ContentObjects.AnimationPipeline;
-using SyroZo.ContentObjects.SpriteFontPipeline;
-using SyroZo.ContentObjects.Texture2DPipeline;
 using SyroZo.GraphicalUI;
 using SyroZo.UI;
 using SyroZo.UI.Forms;
@@ -334,7 +332,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             selectionTextBox = new GraphicalTextBox(gameServices.GraphicsServices.SceneManager);
             selectionTextBox.Font = gameServices.UIServices.ContentProvider.GetFont("SmallFont");
-            selectionTextBox.Text = gameServices.UIServices.ContentProvider.GetUsageText("", GameInputActions.Action);
+            selectionTextBox.Text = gameServices.UIServices.ContentProvider.GetUsageText("", GameInputActions.Interaction);
             selectionTextBox.ZOrder.RelativeValue = 5;
             selectionTextBox.TextAreaSize = new Size((int)(background.Image.Value.Size.Width * 0.7f), (int)(background.Image.Value.Size.Height * 0.7f));
             selectionTextBox.Format.LineAlignment = SyroZo.UI.TextAlignment.TopLeft;

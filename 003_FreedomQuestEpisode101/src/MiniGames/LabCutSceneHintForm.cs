@@ -9,7 +9,6 @@ using SyroZo.Utilities.Core;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Logic;
-using FreedomQuest.Common.CharacterControl;
 
 namespace FreedomQuest.Episode101.MiniGames
 {
@@ -69,7 +68,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             hearingRing = new HearingRing(gameServices);
             hearingRing.Location = new Vector2(517, 374);
-            hearingRing.Anchor = AnchorStyles.CenterHorizontally;
+            hearingRing.Anchor = AnchorStyles.Top;
             // The option is read once, at construction.
             hearingRing.IsVisible = gameServices.ConfigurationServices.GameOptions.ShowHearingImpairedHints;
             hearingRing.ZOrder.RelativeValue = 2;

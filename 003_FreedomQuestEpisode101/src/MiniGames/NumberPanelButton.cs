@@ -162,7 +162,7 @@ namespace FreedomQuest.Episode101.MiniGames
             selectionTextBox.Font = contentProvider.GetFont("SmallFont");
             // Shows the input binding for the light action as the hint for pressing the selected
             // key.
-            selectionTextBox.Text = contentProvider.GetUsageText("", Common.Configuration.GameInputActions.ActionLight);
+            selectionTextBox.Text = contentProvider.GetUsageText("", Common.Configuration.GameInputActions.Interaction);
             selectionTextBox.ZOrder.RelativeValue = 2;
             selectionTextBox.Location = new Vector2(0, 0);
             // The hint fills the whole key image, so the normal image must be loaded before this

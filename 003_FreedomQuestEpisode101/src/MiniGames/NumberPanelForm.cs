@@ -203,7 +203,7 @@ namespace FreedomQuest.Episode101.MiniGames
             }
             else
             {
-                if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Left))
+                if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.UnitLeft))
                 {
                     this.selectedButtonIndex.X--;
                     if (this.selectedButtonIndex.X < 0)
@@ -217,7 +217,7 @@ namespace FreedomQuest.Episode101.MiniGames
                         this.selectedButtonIndex.X = 0;
                     }
                 }
-                if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Right))
+                if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.UnitRight))
                 {
                     this.selectedButtonIndex.X++;
                     if (this.selectedButtonIndex.X > 2)
@@ -225,7 +225,7 @@ namespace FreedomQuest.Episode101.MiniGames
                         this.selectedButtonIndex.X = 2;
                     }
                 }
-                if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Up))
+                if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.UnitUp))
                 {
                     this.selectedButtonIndex.Y--;
                     if (this.selectedButtonIndex.Y < 0)
@@ -233,7 +233,7 @@ namespace FreedomQuest.Episode101.MiniGames
                         this.selectedButtonIndex.Y = 0;
                     }
                 }
-                if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Down))
+                if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.UnitDown))
                 {
                     this.selectedButtonIndex.Y++;
                     if (this.selectedButtonIndex.Y > 2)
@@ -250,7 +250,7 @@ namespace FreedomQuest.Episode101.MiniGames
             this.SelectedButton.IsSelected = true;
             // An entry counts only if Press() reports success. A digit is appended only when there
             // are fewer than 4, because at 4 only Accept can be selected.
-            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Accept) &&
+            if (this.gameServices.InputServices.IsKeyPressed(GameActionKey.Interaction) &&
                 this.SelectedButton.Press())
             {
                 if (this.SelectedButton.ButtonType == NumberPanelButtons.ButtonAccept)

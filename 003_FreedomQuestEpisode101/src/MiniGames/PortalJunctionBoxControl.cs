@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.Audio;
 using SyroZo.ContentObjects.AnimationPipeline;
-using SyroZo.ContentObjects.SpriteFontPipeline;
-using SyroZo.ContentObjects.Texture2DPipeline;
 using SyroZo.GraphicalUI;
 using SyroZo.UI;
 using SyroZo.UI.Forms;
@@ -176,19 +174,19 @@ namespace FreedomQuest.Episode101.MiniGames
                 return;
             }
 
-            if (gameServices.InputServices.IsKeyPressed(GameActionKey.MoveLeft))
+            if (gameServices.InputServices.IsKeyPressed(GameActionKey.UnitLeft))
             {
                 selectedXIndex--;
             }
-            if (gameServices.InputServices.IsKeyPressed(GameActionKey.MoveRight))
+            if (gameServices.InputServices.IsKeyPressed(GameActionKey.UnitRight))
             {
                 selectedXIndex++;
             }
-            if (gameServices.InputServices.IsKeyPressed(GameActionKey.MoveUp))
+            if (gameServices.InputServices.IsKeyPressed(GameActionKey.UnitUp))
             {
                 selectedYIndex--;
             }
-            if (gameServices.InputServices.IsKeyPressed(GameActionKey.MoveDown))
+            if (gameServices.InputServices.IsKeyPressed(GameActionKey.UnitDown))
             {
                 selectedYIndex++;
             }
@@ -202,7 +200,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             SetSelection(true);
 
-            if (gameServices.InputServices.IsKeyPressed(GameActionKey.Action))
+            if (gameServices.InputServices.IsKeyPressed(GameActionKey.Interaction))
             {
                 ICircuitPart selectedPart = selectableParts[selectedXIndex, selectedYIndex];
                 if (selectedPart is PortalJunctionButton)

@@ -80,7 +80,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             // Junction box.
             this.junctionBox = new PortalJunctionBoxControl(this.gameServices);
-            this.junctionBox.Anchor = AnchorStyles.Vertical | AnchorStyles.Horizontal;
+            this.junctionBox.Anchor = AnchorStyles.None;
             // Z order 1 keeps the junction box and help text above the background image.
             this.junctionBox.ZOrder.RelativeValue = 1;
             this.Controls.Add(this.junctionBox);

@@ -3,8 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.Audio;
 using SyroZo.ContentObjects.AnimationPipeline;
-using SyroZo.ContentObjects.SpriteFontPipeline;
-using SyroZo.ContentObjects.Texture2DPipeline;
 using SyroZo.GraphicalUI;
 using SyroZo.UI;
 using SyroZo.UI.Forms;
@@ -254,7 +252,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             selectionTextBox = new GraphicalTextBox(gameServices.GraphicsServices.SceneManager);
             selectionTextBox.Font = gameServices.UIServices.ContentProvider.GetFont("SmallFont");
-            selectionTextBox.Text = gameServices.UIServices.ContentProvider.GetUsageText("", GameInputActions.Action);
+            selectionTextBox.Text = gameServices.UIServices.ContentProvider.GetUsageText("", GameInputActions.Interaction);
             selectionTextBox.ZOrder.RelativeValue = 5;
             // The prompt area is half of the button image in each dimension, for example 128 by 96
             // for a 256 by 192 image.

@@ -58,7 +58,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             mapPicture = new GraphicalPictureBox(gameServices.GraphicsServices.SceneManager);
             mapPicture.Image = gameServices.UIServices.ContentProvider.GetImage("Mini-Games/Portal Map/Map");
-            mapPicture.Anchor = AnchorStyles.HorizontalCenter | AnchorStyles.VerticalCenter;
+            mapPicture.Anchor = AnchorStyles.Center;
             // Relative Z-order 1 keeps the map drawn above the form's background image.
             mapPicture.ZOrder.RelativeValue = 1;
             Controls.Add(mapPicture);

@@ -5,7 +5,6 @@ using SyroZo.Utilities.Core;
 
 using Tools.ContentObjects.GameObjectsPipeline;
 
-using FreedomQuest.Common.Core;
 using FreedomQuest.Common.Entities;
 using FreedomQuest.Common.Services;
 

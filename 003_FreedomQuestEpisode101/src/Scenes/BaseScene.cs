@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FreedomQuest.Common.Characters;
-using FreedomQuest.Common.DataAccess;
 using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.Physics;
@@ -16,7 +15,6 @@ using SyroZo.Physics.RayCasting;
 using SyroZo.SceneManagement;
 using SyroZo.SceneManagement.PostEffects;
 using SyroZo.UI;
-using SyroZo.UI.Sprites;
 namespace FreedomQuest.Episode101.Scenes
 {
     /// <summary>

@@ -1,46 +1,27 @@
 using System;
 using System.Collections.Generic;
 using SyroZo.Utilities;
-using SyroZo.Core;
-using SyroZo.Physics.RigidBodies;
-using SyroZo.Assets;
 using SyroZo.SceneManagement;
-using SyroZo.Audio.CueClasses;
 using SyroZo.SceneManagement.RenderableNodes;
-using SyroZo.Assets.ParticleSystems;
 using SyroZo.ContentObjects;
 
 using SyroZo.Utilities.Core;
-using SyroZo.GraphicalUI.Widgets;
-using SyroZo.Utilities.Other;
-using SyroZo.SceneManagement.Codes;
-using SyroZo.GraphicalUI.DefaultWidgetLooks;
-using SyroZo.Utilities.ColorSchemes.EpisodesColorSchemes;
 using FreedomQuest.Common.Services;
 
-using FreedomQuest.Common.Cameras;
 using FreedomQuest.Common.Entities;
 
 using FreedomQuest.Common.Scenes;
-using FreedomQuest.Common.Gameplay;
 using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Story;
 using FreedomQuest.Common.UI;
-using SyroZo.Audio.CueClasses;
 using Microsoft.Xna.Framework;
 using SyroZo.Utilities.NoiseGeneration;
 using Tools.ContentObjects.ParticleObjectsPipeline;
 using FreedomQuest.Episode101.Characters;
 using FreedomQuest.Common.Navigation;
-using Tools.ContentObjects.AIObjectsPipeline;
-using FreedomQuest.Common.Items.Behaviors;
-using SyroZo.AI;
 using Tools.GameTypes.Story.StoryActions;
-using Tools.GameTypes.Story.StoryActions.Dialogs;
 using FreedomQuest.Episode101.MiniGames;
-using SyroZo.UI.Widgets.ButtonWidgets;
-using SyroZo.GraphicalUI.StyleProperties;
 using Tools.ContentObjects.GameObjectsPipeline;
 
 namespace FreedomQuest.Episode101.Scenes
@@ -302,7 +283,7 @@ namespace FreedomQuest.Episode101.Scenes
 
             //Vee
             (Vee as GameEntity).ThisEnabled = true;
-            (Vee as IPickableObject).PhysicsMode = PhysicsModes.Kinematic;
+            (Vee as IPickableObject).PhysicsMode = PhysicsModes.Off;
 
             Matrix veeTransformation = Matrix.Identity;
 
@@ -351,7 +332,7 @@ namespace FreedomQuest.Episode101.Scenes
 
             //Vee
             (Vee as GameEntity).ThisEnabled = true;
-            (Vee as IPickableObject).PhysicsMode = PhysicsModes.Kinematic;
+            (Vee as IPickableObject).PhysicsMode = PhysicsModes.Off;
 
             Matrix veeTransformation = Matrix.Identity;
 
@@ -498,7 +479,7 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
-            if (e.Interaction == Interactions.Examine)
+            if (e.Interaction == Interactions.UseObjectInWorld)
             {
                 Item item = e.InteractableObject as Item;
 

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.SceneManagement.RenderableNodes;
 using Tools.GameTypes.GameObjects;
-using Tools.GameTypes.MathConstructs;
 using Tools.ContentObjects.GameObjectsPipeline;
 using Tools.ContentObjects.ParticleObjectsPipeline;
 using SyroZo.ContentObjects.AnimationPipeline;

@@ -14,7 +14,6 @@ using Tools.ContentObjects.GameScenesPipeline;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.Story;
 using FreedomQuest.Common.Items;
-using FreedomQuest.Common.Visual.Lights;
 using FreedomQuest.Common.UI;
 using FreedomQuest.Episode101.Characters;
 using FreedomQuest.Common.Scenes;
@@ -222,7 +221,7 @@ namespace FreedomQuest.Episode101.Scenes
                 if (pipeTransformation.Translation.Y < -0.5f)
                 {
                     pipe.WorldTransformation = pipeDefaultTransformation;
-                    pipe.PhysicsMode = PhysicsModes.Dynamic;
+                    pipe.PhysicsMode = PhysicsModes.Default;
                 }
             }
 
@@ -455,7 +454,7 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
-            if (e.Interaction == Interactions.OpenInventoryManager && !Variables.IsVariableSet(inventoryHintShownVariableName))
+            if (e.Interaction == Interactions.PickupObjectInWorld && !Variables.IsVariableSet(inventoryHintShownVariableName))
             {
                 Variables.SetVariable(inventoryHintShownVariableName);
 
@@ -488,7 +487,7 @@ namespace FreedomQuest.Episode101.Scenes
             // Vee is added disabled and not playable; enabling her is left to other story steps.
             vee.ThisEnabled = false;
             vee.GameplayProperties.IsPlayable = false;
-            vee.PhysicsMode = PhysicsModes.Dynamic;
+            vee.PhysicsMode = PhysicsModes.Default;
             vee.WorldTransformation = Locators["VeeIntialPosition"].WorldTransformation;
             Characters.Add(vee);
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using SyroZo.UI;
 using FreedomQuest.Common.UI;
-using Tools.ContentObjects.FontsPipeline;
-using FreedomQuest.Common.Settings;
 using FreedomQuest.Common.Entities;
 using FreedomQuest.Common.Services;
 using SyroZo.Utilities;
@@ -14,20 +12,16 @@ using Tools.GameTypes.GameScenes.Nodes;
 using FreedomQuest.Common.Scenes;
 using SyroZo.Utilities.Core;
 using SyroZo.ContentObjects;
-using FreedomQuest.Common.Scenes.Scripting;
 using Microsoft.Xna.Framework.Graphics;
 using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.Characters;
-using SyroZo.SceneManagement.Materials;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.SaveLoad;
-using Tools.GameTypes.GameObjects.Enums;
 using Tools.GameTypes.Story;
 using Tools.GameTypes.Story.StoryActions;
 using FreedomQuest.Episode101.Characters;
 using FreedomQuest.Episode101.Items;
-using FreedomQuest.Common.Scenes.SceneObjectives;
 using SyroZo.Audio;
 using FreedomQuest.Episode101.MiniGames;
 
@@ -175,7 +169,7 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
-            if (e.Interaction == Interactions.DefaultAction)
+            if (e.Interaction == Interactions.UseObjectInWorld)
             {
                 Item interactedItem = e.InteractableObject as Item;
                 if (interactedItem != null && interactedItem.ItemProperties.Id == "ActivatedNumberPanel")

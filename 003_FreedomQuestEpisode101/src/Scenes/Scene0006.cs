@@ -7,20 +7,14 @@ using FreedomQuest.Common.Story;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.Audio;
-using SyroZo.Graphics;
-using FreedomQuest.Common.Story.StoryActions;
 using FreedomQuest.Common.Characters;
-using FreedomQuest.Common.Map.Triggers;
 using FreedomQuest.Common.Characters.AnimationManagement;
 using FreedomQuest.Common.UI;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.Entities;
 using FreedomQuest.Common.AI;
-using FreedomQuest.Common.Messaging;
-using FreedomQuest.Common.Characters.CharacterManagers;
 using FreedomQuest.Common.Unlockables;
 using FreedomQuest.Common.Services;
-using FreedomQuest.Common.Achievements;
 using FreedomQuest.Common.SaveLoad;
 using FreedomQuest.Episode101.Items;
 using FreedomQuest.Episode101.Characters;
@@ -189,7 +183,7 @@ namespace FreedomQuest.Episode101.Scenes
             Item item = e.InteractableObject as Item;
 
             //A key card got used on the portal
-            if (e.Interaction == Interactions.Use && item != null && item.ItemProperties.Id == "PortalKeyCardReader" && 
+            if (e.Interaction == Interactions.UseObjectInHandOnAnother && item != null && item.ItemProperties.Id == "PortalKeyCardReader" && 
                 e.ObjectInHand is Item && (e.ObjectInHand as Item).ItemProperties.Id == "PortalKeyCard")
             {
                 // The keycard opens a number panel only when used directly on the reader.
@@ -198,7 +192,7 @@ namespace FreedomQuest.Episode101.Scenes
             }
 
             //The secret room keypad was manipulated
-            if (e.Interaction == Interactions.Manipulate && item != null && item.ItemProperties.Id == "SecretRoomKeyPad")
+            if (e.Interaction == Interactions.UseObjectInWorld && item != null && item.ItemProperties.Id == "SecretRoomKeyPad")
             {
                 // The keypad works only after the chapter-complete award; otherwise a dialog plays
                 // instead.

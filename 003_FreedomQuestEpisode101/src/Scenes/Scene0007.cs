@@ -3,19 +3,16 @@ using System.Collections.Generic;
 using SyroZo.ContentObjects.AnimationPipeline;
 using FreedomQuest.Common;
 using FreedomQuest.Common.Entities;
-using FreedomQuest.Common.Helpers;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.Scenes;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Story;
-using FreedomQuest.Common.Story.GameWorldStates;
 using FreedomQuest.Common.UI;
 using FreedomQuest.Episode101.MiniGames;
 using FreedomQuest.Episode101.UI;
 using SyroZo.ContentObjects;
 using Microsoft.Xna.Framework;
 using Tools.ContentObjects.GameObjectsPipeline;
-using Tools.GameTypes.NavProps.GameObjectNavProps;
 using Tools.GameTypes.Story.StoryActions;
 using Tools.GameTypes;
 using SyroZo.Utilities;
@@ -352,7 +349,7 @@ namespace FreedomQuest.Episode101.Scenes
         {
             switch (e.Interaction)
             {
-                case Interactions.UseInventoryObject:
+                case Interactions.UseObjectInHandOnAnother:
                     // Using the map disk reveals the map; the map must be visible before the
                     // keypad will open the number panel.
                     if (e.ObjectInHand is FreedomQuest.Common.Items.Item && (e.ObjectInHand as FreedomQuest.Common.Items.Item).ItemProperties.Id == "PortalMapDisk")
@@ -364,7 +361,7 @@ namespace FreedomQuest.Episode101.Scenes
                         ActivateDestinationKeyPad();
                     }
                     break;
-                case Interactions.Use:
+                case Interactions.UseObjectInWorld:
 
                     FreedomQuest.Common.Items.Item item = e.InteractableObject as FreedomQuest.Common.Items.Item;
                     if (item != null)

@@ -5,7 +5,6 @@ using SyroZo.ContentObjects.AnimationPipeline;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.Scenes;
 using Microsoft.Xna.Framework;
-using SyroZo.ContentObjects.ModelObjects;
 using SyroZo.Utilities.Core;
 using FreedomQuest.Common.Items;
 using Microsoft.Xna.Framework.Graphics;

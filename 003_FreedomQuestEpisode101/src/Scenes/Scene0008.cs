@@ -385,7 +385,7 @@ namespace FreedomQuest.Episode101.Scenes
         bool keyPadWarningPlayed = false;
         void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
-            if (e.Interaction == Interactions.Use && e.InteractableObject is Item &&
+            if (e.Interaction == Interactions.UseObjectInWorld && e.InteractableObject is Item &&
                 (e.InteractableObject as Item).ItemProperties.Id == "LabKeyPad")
             {
                 if (this.Variables.IsVariableSet(gassPuzzleStartedVariableName) && !this.Variables.IsVariableSet(gassPuzzleSolvedVariableName))
@@ -399,7 +399,7 @@ namespace FreedomQuest.Episode101.Scenes
                     this.isExiting = true;
                 }
             }
-            if (e.Interaction == Interactions.Use && e.InteractableObject is Item &&
+            if (e.Interaction == Interactions.UseObjectInWorld && e.InteractableObject is Item &&
                 (e.InteractableObject as Item).ItemProperties.Id == "LabFanSwitch")
             {
                 // Each use toggles the fan and shows the fan camera; control comes back through

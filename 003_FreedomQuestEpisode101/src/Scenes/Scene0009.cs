@@ -1,13 +1,8 @@
-using FreedomQuest.Common.Characters.Control;
 using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.Scenes;
-using FreedomQuest.Common.Scenes.Configuration;
 using FreedomQuest.Common.Services;
-using FreedomQuest.Common.Services.Gameplay;
-using FreedomQuest.Common.Services.Gameplay.AssistService;
-using FreedomQuest.Common.Services.Security;
 using FreedomQuest.Episode101.Characters;
 using SyroZo.Physics;
 using SyroZo.SceneManagement;

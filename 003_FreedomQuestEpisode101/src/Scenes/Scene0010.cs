@@ -4,7 +4,6 @@ using FreedomQuest.Common.Scenes;
 using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Entities;
 using FreedomQuest.Common.Items;
-using FreedomQuest.Common.GameManagement;
 
 using SyroZo.Physics;
 using SyroZo.UI.Forms;

@@ -11,7 +11,6 @@ using SyroZo.Utilities;
 using Tools.GameTypes.Story.StoryActions;
 using Tools.ContentObjects.GameScenesPipeline;
 
-using FreedomQuest.Common.Audio;
 using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Characters.AnimationManagement;
 using FreedomQuest.Common.Entities;
@@ -245,7 +244,7 @@ namespace FreedomQuest.Episode101.Scenes
         
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
-            if (e.Interaction == Interactions.Activate && e.InteractableObject is Item)
+            if (e.Interaction == Interactions.UseObjectInWorld && e.InteractableObject is Item)
             {
                 // Item ids are compared upper-cased, so the match ignores case.
                 switch ((e.InteractableObject as Item).ItemProperties.Id.ToUpper())

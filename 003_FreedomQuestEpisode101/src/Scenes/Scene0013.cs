@@ -59,7 +59,7 @@ namespace FreedomQuest.Episode101.Scenes
 
             switch (e.Interaction)
             {
-                case Interactions.Use:
+                case Interactions.UseObjectInWorld:
                     switch (id)
                     {
                         case "DynamiteRack":
@@ -70,7 +70,7 @@ namespace FreedomQuest.Episode101.Scenes
                             break;
                     }
                     break;
-                case Interactions.UseWithObject:
+                case Interactions.UseObjectInHandOnAnother:
                     switch (id)
                     {
                         case "LaserPrisonMachine":
@@ -88,7 +88,7 @@ namespace FreedomQuest.Episode101.Scenes
         private void TalkToDorooch()
         {
             Character dorooch = this.Characters["Dorooch"];
-            InteractionProperties interactionProperties = new InteractionProperties(Interactions.Talk, dorooch);
+            InteractionProperties interactionProperties = new InteractionProperties(Interactions.TalkToCharacterInWorld, dorooch, null, null);
             this.GameStateManager.NavigationManager.ImitateInteraction(interactionProperties);
         }
 
@@ -130,7 +130,7 @@ namespace FreedomQuest.Episode101.Scenes
             Item dynamite = this.GameServices.GameEntityFactory.CreateItem(dynamiteId);
 
             dynamite.ThisEnabled = true;
-            dynamite.PhysicsMode = PhysicsModes.Floating;
+            dynamite.PhysicsMode = PhysicsModes.Off;
             // It spawns at the rack locator and is picked up straight away through a simulated
             // pickup interaction.
             dynamite.WorldTransformation = this.Locators["DynamitePickupPosition"].WorldTransformation;
@@ -138,7 +138,7 @@ namespace FreedomQuest.Episode101.Scenes
 
             // The current hand object is passed along so the pickup logic can handle whatever the
             // player is already holding.
-            InteractionProperties interactionProperties = new InteractionProperties(Interactions.Pickup, dynamite, tag.ObjectInHandManager.Object);
+            InteractionProperties interactionProperties = new InteractionProperties(Interactions.PickupObjectInWorld, dynamite, tag.ObjectInHandManager.Object, null);
             this.GameStateManager.NavigationManager.ImitateInteraction(interactionProperties);
         }
 

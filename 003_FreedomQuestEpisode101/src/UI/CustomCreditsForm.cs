@@ -2,8 +2,6 @@ using SyroZo.UI.Forms;
 using FreedomQuest.Common.UI.MainMenu;
 using FreedomQuest.Common.Services;
 using SyroZo.UI;
-using SyroZo.UI.ControlElements;
-using SyroZo.UI.WindowAppearance;
 using SyroZo.GraphicalUI;
 using Microsoft.Xna.Framework;
 using SyroZo.Utilities.Core;

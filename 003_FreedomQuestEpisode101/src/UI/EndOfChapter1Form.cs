@@ -37,7 +37,7 @@ namespace FreedomQuest.Episode101.UI
 
             // Every new control starts at opacity 0 and is faded in by OnUpdate.
             this.chapter2Image = new GraphicalPictureBox(this.gameServices.GraphicsServices.SceneManager);
-            this.chapter2Image.Anchor = AnchorStyles.Vertical | AnchorStyles.Horizontal;
+            this.chapter2Image.Anchor = AnchorStyles.None;
             this.chapter2Image.Image = this.gameServices.UIServices.ContentProvider.GetImage("Loading/EndOfGame Background");
             this.chapter2Image.ZOrder.RelativeValue = 1;
             this.chapter2Image.Opacity = 0;
@@ -52,8 +52,7 @@ namespace FreedomQuest.Episode101.UI
             this.chapter2Text.Format.ShadowColor = Microsoft.Xna.Framework.Graphics.Color.TransparentBlack;
             this.chapter2Text.Format.LineAlignment = TextAlignment.Near;
             this.chapter2Text.Format.VerticalAlignment = TextAlignment.Near;
-            // This anchor replaces the AnchorStyles.None set a few lines earlier.
-            this.chapter2Text.Anchor = AnchorStyles.Vertical | AnchorStyles.Horizontal;
+            this.chapter2Text.Anchor = AnchorStyles.None;
             this.chapter2Text.Color = new Microsoft.Xna.Framework.Graphics.Color(255, 255, 255, 192);
             this.chapter2Text.Opacity = 0;
             // Z order 3 draws the texts above the chapter 2 image at 1.

@@ -1,7 +1,6 @@
 using FreedomQuest.Common.Services;
 using SyroZo.UI;
 using SyroZo.UI.Forms;
-using SyroZo.UI.Sprites;
 using SyroZo.Utilities.Core;
 using SyroZo.GraphicalUI;
 

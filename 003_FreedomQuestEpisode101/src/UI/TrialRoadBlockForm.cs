@@ -1,6 +1,5 @@
 using System.Globalization;
 using FreedomQuest.Common.Services;
-using FreedomQuest.Common.Settings;
 using FreedomQuest.Common.UI;
 using FreedomQuest.Common.Control;
 using SyroZo.GraphicalUI;
@@ -98,7 +97,7 @@ namespace FreedomQuest.Episode101.UI
         {
             if (ShowBuyNow)
             {
-				if (gameServices.InputServices.IsKeyPressed(GameActionKey.BuyNow))
+				if (gameServices.InputServices.IsKeyPressed(GameActionKey.PrimaryItemAction))
                 {
                     Guide.ShowMarketplace(gameServices.CurrentPlayer.PlayerIndex);
                 }

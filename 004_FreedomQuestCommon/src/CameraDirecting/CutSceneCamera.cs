@@ -2,7 +2,6 @@ using System;
 
 using SyroZo.Utilities.Core;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
-using SyroZo.Utilities.Xna;
 using Microsoft.Xna.Framework;
 using SyroZo.SceneManagement.RenderableNodes;
 

@@ -34,7 +34,7 @@ namespace FreedomQuest.Common.CameraDirecting
         private Vector3 positionOffset = new Vector3(0, 1f, 2f);
         private Vector3 position;
         private Vector3 up = Vector3.Up;
-        private float fieldOfView = MathHelper.PiOver3;
+        private float fieldOfView = MathHelper.Pi / 3;
         private float cameraVisiblitySphereRadius = .2f;
         private float cameraMinSafeDistance = .3f;
         private bool needsToUpdatePositionOffset = true;

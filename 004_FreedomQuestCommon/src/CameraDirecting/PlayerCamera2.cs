@@ -4,7 +4,6 @@ using System.Linq;
 using FreedomQuest.Common.Characters;
 using Microsoft.Xna.Framework;
 using SyroZo.Utilities.Core;
-using collisionMath = SyroZo.Utilities.Math.CollisionFunctions;
 using SyroZo.Physics;
 using SyroZo.Physics.RayCasting;
 using FreedomQuest.Common.Entities;

@@ -5,7 +5,6 @@ using SyroZo.Utilities.Core;
 using SyroZo.SceneManagement;
 
 using Microsoft.Xna.Framework;
-using SyroZo.ContentObjects.ObjectPipeline;
 
 namespace FreedomQuest.Common.CameraDirecting
 {

@@ -9,7 +9,6 @@ using FreedomQuest.Common.Characters.AnimationManagement;
 using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.Scenes;
 using FreedomQuest.Common.Services;
-using SyroZo.ContentObjects.SceneObjects;
 using SyroZo.Physics.PhysicalCharacters;
 using SyroZo.Utilities.Core;
 using Microsoft.Xna.Framework;

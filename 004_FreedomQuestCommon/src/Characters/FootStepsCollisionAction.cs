@@ -2,10 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 
-using SyroZo.SceneManagement.Updating;
-using SyroZo.SceneManagement.Drawing;
 using SyroZo.Physics.PhysicalCharacters;
-using SyroZo.Physics.Collidables;
 
 using FreedomQuest.Common.Characters.AnimationManagement;
 

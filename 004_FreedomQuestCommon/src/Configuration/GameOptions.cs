@@ -331,9 +331,4 @@ namespace FreedomQuest.Common.Configuration
 
         #endregion
     }
-    public enum ControllerTypes
-    {
-        XBOX360Controller,
-        PS3Controller
-    }
 }

@@ -219,10 +219,10 @@ namespace FreedomQuest.Common.Entities
             this.collisionAlgorithm = new CompoundCollisionAlgorithm();
 
             SimpleNarrowPhase collisionDispatcher = new SimpleNarrowPhase();
-            collisionDispatcher.SetCollisionAlgorithm(CollisionShapeId.Sphere, CollisionShapeId.Box, new SphereBoxCollisionAlgorithm(), true);
+            collisionDispatcher.SetCollisionAlgorithm(CollisionShapeId.Sphere, CollisionShapeId.Cubid, new SphereBoxCollisionAlgorithm(), true);
             // Character-versus-box pairs go through the compound algorithm, which splits the
             // character shape into parts, such as a sphere-box test.
-            collisionDispatcher.SetCollisionAlgorithm(CollisionShapeId.Character, CollisionShapeId.Box, this.collisionAlgorithm, true);
+            collisionDispatcher.SetCollisionAlgorithm(CollisionShapeId.Character, CollisionShapeId.Cubid, this.collisionAlgorithm, true);
             this.collisionInfo = new CollisionInfo(collisionDispatcher, contacts);
 
             // The origin of the box collision shape is on the botton of it.

@@ -1,7 +1,6 @@
 namespace FreedomQuest.Common.Items
 {
     using SyroZo.GraphicalUI;
-    using FreedomQuest.Common.Gameplay;
     using FreedomQuest.Common.SaveLoad;
 
     /// <summary>

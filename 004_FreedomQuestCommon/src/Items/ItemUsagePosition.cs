@@ -1,6 +1,5 @@
 using SyroZo.ContentObjects.AnimationPipeline;
 using Microsoft.Xna.Framework;
-using Tools.ContentObjects.ModelPipeline;
 using Tools.ContentObjects.GameObjectsPipeline;
 using Tools.GameTypes.GameObjects.AttachedObjects;
 

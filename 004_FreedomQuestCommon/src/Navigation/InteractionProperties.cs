@@ -1,15 +1,11 @@
 using SyroZo.UI.Localization;
-using SyroZo.GraphicalUI.ApparatusInterfaces;
 using FreedomQuest.Common.UI;
-using SyroZo.Audio.ApparatusInterfaces;
 using SyroZo.Audio;
 using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Control;
 using FreedomQuest.Common.Entities;
 using FreedomQuest.Common.Navigation;
-using FreedomQuest.Common.VisualEffects;
 using SyroZo.Physics;
-using FreedomQuest.Common.Text;
 
 namespace FreedomQuest.Common.Navigation
 {

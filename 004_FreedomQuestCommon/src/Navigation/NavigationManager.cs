@@ -10,8 +10,6 @@ using FreedomQuest.Common.Configuration;
 using FreedomQuest.Common.Entities;
 using Tools.GameTypes.GameObjects.Items;
 using FreedomQuest.Common.Scenes;
-using Tools.GameTypes.GameObjects.Animations;
-using Tools.GameTypes.GameObjects.Lights;
 
 namespace FreedomQuest.Common.Navigation
 {

@@ -30,7 +30,7 @@ namespace FreedomQuest.Common.Physics
             localRay.Transform(Matrix.Invert(owner.WorldTransformation));
             // A mirroring transform flips triangle winding, so the cull side is swapped to keep
             // front faces hit.
-            this.collisionShape.CullMode = owner.WorldTransformation.HasNegativeScale() ? CullMode.ClockwiseTriangles : CullMode.CounterClockwiseTriangles;
+            this.collisionShape.CullMode = owner.WorldTransformation.HasNegativeScale() ? CullMode.CullClockwiseFace : CullMode.CullCounterClockwiseFace;
 
             if (this.collisionShape.Intersects(localRay, out intersectionPosition, out intersectionNormal))
             {

@@ -1,6 +1,5 @@
 using SyroZo.UI;
 using SyroZo.UI.Localization;
-using SyroZo.Utilities.IO;
 
 namespace FreedomQuest.Common.SaveLoad
 {

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using SyroZo.Utilities;
-using SyroZo.Utilities.Extensions;
 using SyroZo.Utilities.Core;
 
 using FreedomQuest.Common.Configuration;

@@ -6,7 +6,6 @@ using FreedomQuest.Common.Scenes;
 using FreedomQuest.Common.Navigation;
 using Tools.ContentObjects.ParticleObjectsPipeline;
 using Tools.ContentObjects.GameScenesPipeline;
-using FreedomQuest.Common.Triggers;
 
 namespace FreedomQuest.Common.Services
 {
@@ -32,12 +31,13 @@ namespace FreedomQuest.Common.Services
 
         /// <summary>
         /// Asset names are a fixed content subfolder plus the id, for example "Items/Definitions/"
-        /// + "sword".
+        /// + "sword". The definitions name their art, which is loaded along with them.
         /// </summary>
         public GameObjectData LoadItemData(string id)
         {
             string assetName = @"Items/Definitions/" + id;
             GameObjectData data = gameServices.DiskServices.GameContent.Load<GameObjectData>(assetName);
+            data.LoadContent(gameServices.DiskServices.GameContent);
             return data;
         }
 
@@ -45,6 +45,7 @@ namespace FreedomQuest.Common.Services
         {
             string assetName = @"Characters/Definitions/" + id;
             GameObjectData data = gameServices.DiskServices.GameContent.Load<GameObjectData>(assetName);
+            data.LoadContent(gameServices.DiskServices.GameContent);
             return data;
         }
 
@@ -52,6 +53,7 @@ namespace FreedomQuest.Common.Services
         {
             string assetName = @"Scenes/ObjectDefinitions/" + id;
             GameObjectData data = gameServices.DiskServices.GameContent.Load<GameObjectData>(assetName);
+            data.LoadContent(gameServices.DiskServices.GameContent);
             return data;
         }
 
@@ -59,6 +61,7 @@ namespace FreedomQuest.Common.Services
         {
             string assetName = @"Scenes/Definitions/" + id;
             GameSceneData data = gameServices.DiskServices.GameContent.Load<GameSceneData>(assetName);
+            data.LoadContent(gameServices.DiskServices.GameContent);
             return data;
         }
 
@@ -69,6 +72,7 @@ namespace FreedomQuest.Common.Services
         {
             string assetName = @"Particles/Definitions/" + name;
             ParticleObjectData data = gameServices.DiskServices.GameContent.Load<ParticleObjectData>(assetName);
+            data.LoadContent(gameServices.DiskServices.GameContent);
             return new ParticleObject(data, gameServices.GraphicsServices.SceneManager, name);
         }
 

@@ -6,21 +6,14 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Input;
 using SyroZo.Utilities.Core;
-using SyroZo.UI.Runtime;
-using SyroZo.UI.Runtime.RenderableNodes;
-using SyroZo.UI.Runtime.XnaCompatibility;
 using SyroZo.UI;
 using SyroZo.UI.Localization;
 using SyroZo.Utilities;
-using SyroZo.UI.GlobalSettings;
 
-using InputState = SyroZo.UI.Runtime.InputState;
 using Microsoft.Xna.Framework.Graphics;
 
 using FreedomQuest.Common.Configuration;
 using FreedomQuest.Common.UI;
-using Tools.GameTypes.GameScenes.GameplayProperties;
-using SyroZo.UI.StyleSheet;
 using SyroZo.Utilities.Configuration;
 using FreedomQuest.Common.Control;
 

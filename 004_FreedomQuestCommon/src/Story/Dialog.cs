@@ -6,7 +6,6 @@ using SyroZo.UI.Forms;
 using SyroZo.GraphicalUI;
 using SyroZo.Utilities.Core;
 using FreedomQuest.Common.Logic;
-using FreedomQuest.Common.Audio;
 using FreedomQuest.Common.Control;
 using SyroZo.Audio;
 using FreedomQuest.Common.Items;

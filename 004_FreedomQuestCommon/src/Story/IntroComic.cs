@@ -12,12 +12,10 @@ using FreedomQuest.Common.UI;
 using FreedomQuest.Common.Services;
 
 using SyroZo.Audio;
-using SyroZo.Audio.AudioPlayers;
 using SyroZo.Utilities.Core;
 using SyroZo.SceneManagement;
 using SyroZo.SceneManagement.RenderableNodes;
 using SyroZo.SceneManagement.RenderManagement;
-using SyroZo.GameTypes;
 using SyroZo.ContentObjects.AnimationPipeline;
 
 using Tools.ContentObjects.GameObjectsPipeline;

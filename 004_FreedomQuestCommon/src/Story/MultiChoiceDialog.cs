@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using FreedomQuest.Common.UI.InGame;
 using Tools.GameTypes.Story.StoryActions;
-using FreedomQuest.Common.StaticVariables;
 
 namespace FreedomQuest.Common.Story
 {

@@ -1,12 +1,7 @@
 using System.Xml.Serialization;
-using SyroZo.Utilities.Extensions;
 
 using Tools.GameTypes.Story.StoryActions;
-using FreedomQuest.Common.Test;
-using FreedomQuest.Common.SceneManagement;
 using FreedomQuest.Common.Entities;
-using FreedomQuest.Common.Actions;
-using FreedomQuest.Common.Story.StoryActions;
 
 namespace FreedomQuest.Common.Story
 {

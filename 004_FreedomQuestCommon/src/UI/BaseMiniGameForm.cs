@@ -138,14 +138,14 @@ namespace FreedomQuest.Common.UI
 
             this.background = new GraphicalPictureBox(this.gameServices.GraphicsServices.SceneManager);
             this.background.ZOrder.RelativeValue = 0;
-            this.background.Anchor = AnchorStyles.TopLeft | AnchorStyles.BottomRight;
+            this.background.Anchor = AnchorStyles.Center;
             this.Controls.Add(this.background);
 
             // Add the 'Back' message.
             this.backTextBox = new GraphicalTextBox(this.gameServices.GraphicsServices.SceneManager);
             this.backTextBox.Font = this.gameServices.UIServices.ContentProvider.GetFont("SmallFont");
             this.backTextBox.Text = this.gameServices.UIServices.ContentProvider.GetGuideText("MiniGameBack");
-            this.backTextBox.Anchor = AnchorStyles.BottomRight;
+            this.backTextBox.Anchor = AnchorStyles.Bottom;
             this.backTextBox.ZOrder.RelativeValue = 2;
             this.backTextBox.Location = new Microsoft.Xna.Framework.Vector2(100, 600);
             this.backTextBox.TextAreaSize = new Size(300, 50);

@@ -4,7 +4,6 @@ namespace FreedomQuest.Common.UI
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using SyroZo.GraphicalUI;
-    using SyroZo.GraphicalUI.GraphicalRenderers;
     using SyroZo.UI;
     using SyroZo.UI.Forms;
     using SyroZo.UI.Localization;

@@ -53,7 +53,7 @@ namespace FreedomQuest.Common.UI
             this.background.Location = new Vector2(-1, -1);
             this.background.Center = new Vector2((float)(this.background.Image.Value.Size.Width / 2), (float)(this.background.Image.Value.Size.Height / 2));
             this.background.Scale = new Vector2(this.OriginalResolution.Width);
-            this.background.Anchor = AnchorStyles.Right;
+            this.background.Anchor = AnchorStyles.None;
             this.Controls.Add(this.background);
 
             this.continueTextBox = new GraphicalTextBox(this.gameServices.GraphicsServices.SceneManager);

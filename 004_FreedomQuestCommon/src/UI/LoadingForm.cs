@@ -127,7 +127,7 @@ namespace FreedomQuest.Common.UI
             Opacity = 0;
             backgroundImage = new GraphicalPictureBox(gameServices.GraphicsServices.SceneManager);
             backgroundImage.Image = gameServices.UIServices.ContentProvider.GetImage("Loading/Background");
-            backgroundImage.Anchor = AnchorStyles.Fill;
+            backgroundImage.Anchor = AnchorStyles.Center;
             backgroundImage.ZOrder.RelativeValue = 0;
             Controls.Add(backgroundImage);
 
@@ -136,7 +136,7 @@ namespace FreedomQuest.Common.UI
             // Planet, clouds and moons rotate and are placed about their image centers.
             planet.Center = new Vector2(planet.Image.Value.Size.Width / 2, planet.Image.Value.Size.Height / 2);
             planet.OverrideSizeToZero = true;
-            planet.Anchor = AnchorStyles.Fill;
+            planet.Anchor = AnchorStyles.Center;
             planet.ZOrder.RelativeValue = 1;
             Controls.Add(planet);
 
@@ -144,7 +144,7 @@ namespace FreedomQuest.Common.UI
             backClouds.Image = gameServices.UIServices.ContentProvider.GetImage("Loading/Clouds");
             backClouds.Center = new Vector2(backClouds.Image.Value.Size.Width / 2, backClouds.Image.Value.Size.Height / 2);
             backClouds.OverrideSizeToZero = true;
-            backClouds.Anchor = AnchorStyles.Fill;
+            backClouds.Anchor = AnchorStyles.Center;
             backClouds.ZOrder.RelativeValue = 2;
             // The back cloud layer is given a fixed angle and is never animated, so it sits offset
             // from the rotating front layer.
@@ -155,7 +155,7 @@ namespace FreedomQuest.Common.UI
             clouds.Image = gameServices.UIServices.ContentProvider.GetImage("Loading/Clouds");
             clouds.Center = new Vector2(clouds.Image.Value.Size.Width / 2, clouds.Image.Value.Size.Height / 2);
             clouds.OverrideSizeToZero = true;
-            clouds.Anchor = AnchorStyles.Fill;
+            clouds.Anchor = AnchorStyles.Center;
             clouds.ZOrder.RelativeValue = 3;
             Controls.Add(clouds);
 
@@ -164,7 +164,7 @@ namespace FreedomQuest.Common.UI
                 var moon = new GraphicalPictureBox(gameServices.GraphicsServices.SceneManager);
                 moon.Image = gameServices.UIServices.ContentProvider.GetImage("Loading/Moon" + i);
                 moon.Center = new Vector2(moon.Image.Value.Size.Width / 2, moon.Image.Value.Size.Height / 2);
-                moon.Anchor = AnchorStyles.TopLeft;
+                moon.Anchor = AnchorStyles.Top;
                 moon.ZOrder.RelativeValue = 5 + i;
                 Controls.Add(moon);
                 moons[i] = moon;
@@ -183,14 +183,14 @@ namespace FreedomQuest.Common.UI
             textBox.TextAreaSize = new Size(200, 50);
             textBox.Format.LineAlignment = TextAlignment.Near;
             textBox.Format.VerticalAlignment = TextAlignment.Near;
-            textBox.Anchor = AnchorStyles.Fill;
+            textBox.Anchor = AnchorStyles.Center;
             textBox.ZOrder.RelativeValue = 10;
             Controls.Add(textBox);
 
             GraphicalPictureBox backHintNameBox = new GraphicalPictureBox(gameServices.GraphicsServices.SceneManager);
             backHintNameBox.Image = gameServices.UIServices.ContentProvider.GetImage("Main Menu/HintBackground");
             backHintNameBox.Location = new Vector2(0, 600);
-            backHintNameBox.Anchor = AnchorStyles.BottomLeft;
+            backHintNameBox.Anchor = AnchorStyles.Bottom;
             backHintNameBox.Opacity = 0.5f;
             backHintNameBox.TintColor = Color.Black;
             backHintNameBox.ZOrder.RelativeValue = 20;
@@ -199,7 +199,7 @@ namespace FreedomQuest.Common.UI
             GraphicalTextBox hintText = new GraphicalTextBox(gameServices.GraphicsServices.SceneManager);
             hintText.Font = gameServices.UIServices.ContentProvider.GetFont("SmallFont");
             hintText.Text = gameServices.UIServices.ContentProvider.GetText("UI_WalkthroughHint");
-            hintText.Anchor = AnchorStyles.BottomLeft;
+            hintText.Anchor = AnchorStyles.Bottom;
             hintText.Location = new Vector2(0, 600);
             hintText.TextAreaSize = new Size(1280, 40);
             hintText.Format.LineAlignment = TextAlignment.Far;
@@ -213,7 +213,7 @@ namespace FreedomQuest.Common.UI
             GraphicalTextBox siteAddress = new GraphicalTextBox(gameServices.GraphicsServices.SceneManager);
             siteAddress.Font = gameServices.UIServices.ContentProvider.GetFont("SmallFont");
             siteAddress.Text = gameServices.UIServices.ContentProvider.GetText("SiteAddress");
-            siteAddress.Anchor = AnchorStyles.BottomLeft;
+            siteAddress.Anchor = AnchorStyles.Bottom;
             siteAddress.Location = new Vector2(0, 600);
             siteAddress.TextAreaSize = new Size(1280, 40);
             siteAddress.Format.LineAlignment = TextAlignment.Far;

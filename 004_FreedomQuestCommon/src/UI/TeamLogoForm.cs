@@ -1,5 +1,4 @@
 using SyroZo.UI.Forms;
-using Tools.ContentObjects.UIPipeline;
 using SyroZo.UI;
 using SyroZo.GraphicalUI;
 using FreedomQuest.Common.Services;
@@ -111,7 +110,7 @@ namespace FreedomQuest.Common.UI
 			Opacity = 0;
 
 			teamLogo = new TeamLogoControl(gameServices);
-			teamLogo.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+			teamLogo.Anchor = AnchorStyles.Bottom;
 			Controls.Add(teamLogo);
 
 			presents = new GraphicalTextBox(gameServices.GraphicsServices.SceneManager);
@@ -123,7 +122,7 @@ namespace FreedomQuest.Common.UI
 			presents.Format.ShadowColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0, 128);
 			presents.Color = Microsoft.Xna.Framework.Graphics.Color.White;
 			presents.Opacity = 0;
-			presents.Anchor = AnchorStyles.Left;
+			presents.Anchor = AnchorStyles.None;
 			Controls.Add(presents);
 		}
 		#endregion

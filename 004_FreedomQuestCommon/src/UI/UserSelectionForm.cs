@@ -1,8 +1,6 @@
 using System;
 using FreedomQuest.Common.Services;
 using SyroZo.UI.Forms;
-using SyroZo.UI.Forms.Input.Strategies;
-using SyroZo.UI.Components.Input.Devices;
 using SyroZo.UI;
 using SyroZo.Utilities.Core;
 using SyroZo.GraphicalUI;

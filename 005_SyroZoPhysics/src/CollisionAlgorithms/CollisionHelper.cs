@@ -85,10 +85,10 @@ namespace SyroZo.Physics.CollisionAlgorithms
             float d2 = Vector3.Dot(ac, ap);
             if (d1 <= 0.0f && d2 <= 0.0f)
             {
-                if ((featureFlags & IndexedTriangle.FeatureFlagsOfVertices.Vertex1) != 0)
+                if ((featureFlags & IndexedTriangle.Vertex0Bit) != 0)
                 {
                     nearestPoint = a;
-                    featureId = IndexedTriangle.FeatureFlagsOfVertices.Vertex1;
+                    featureId = IndexedTriangle.Vertex0Bit;
                     return true;
                 }
                 else
@@ -102,10 +102,10 @@ namespace SyroZo.Physics.CollisionAlgorithms
             float d4 = Vector3.Dot(ac, bp);
             if (d3 >= 0.0f && d4 <= d3)
             {
-                if ((featureFlags & IndexedTriangle.FeatureFlagsOfVertices.Vertex2) != 0)
+                if ((featureFlags & IndexedTriangle.Vertex1Bit) != 0)
                 {
                     nearestPoint = b;
-                    featureId = IndexedTriangle.FeatureFlagsOfVertices.Vertex2;
+                    featureId = IndexedTriangle.Vertex1Bit;
                     return true;
                 }
                 else
@@ -117,11 +117,11 @@ namespace SyroZo.Physics.CollisionAlgorithms
             float vc = d1 * d4 - d3 * d2;
             if (vc <= 0.0f && d1 >= 0.0f && d3 <= 0.0f)
             {
-                if ((featureFlags & IndexedTriangle.FeatureFlagsOfEdges.Edge1) != 0)
+                if ((featureFlags & IndexedTriangle.Edge0Bit) != 0)
                 {
                     float v = d1 / (d1 - d3);
                     nearestPoint = a + v * ab;
-                    featureId = IndexedTriangle.FeatureFlagsOfEdges.Edge1;
+                    featureId = IndexedTriangle.Edge0Bit;
                     return true;
                 }
                 else
@@ -135,10 +135,10 @@ namespace SyroZo.Physics.CollisionAlgorithms
             float d6 = Vector3.Dot(ac, cp);
             if (d6 >= 0.0f && d5 <= d6)
             {
-                if ((featureFlags & IndexedTriangle.FeatureFlagsOfVertices.Vertex3) != 0)
+                if ((featureFlags & IndexedTriangle.Vertex2Bit) != 0)
                 {
                     nearestPoint = c;
-                    featureId = IndexedTriangle.FeatureFlagsOfVertices.Vertex3;
+                    featureId = IndexedTriangle.Vertex2Bit;
                     return true;
                 }
                 else
@@ -150,11 +150,11 @@ namespace SyroZo.Physics.CollisionAlgorithms
             float vb = d5 * d2 - d1 * d6;
             if (vb <= 0.0f && d2 >= 0.0f && d6 <= 0.0f)
             {
-                if ((featureFlags & IndexedTriangle.FeatureFlagsOfEdges.Edge2) != 0)
+                if ((featureFlags & IndexedTriangle.Edge1Bit) != 0)
                 {
                     float w = d2 / (d2 - d6);
                     nearestPoint = a + w * ac;
-                    featureId = IndexedTriangle.FeatureFlagsOfEdges.Edge2;
+                    featureId = IndexedTriangle.Edge1Bit;
                     return true;
                 }
                 else
@@ -166,11 +166,11 @@ namespace SyroZo.Physics.CollisionAlgorithms
             float va = d3 * d6 - d5 * d4;
             if (va <= 0.0f && (d4 - d3) >= 0.0f && (d5 - d6) >= 0.0f)
             {
-                if ((featureFlags & IndexedTriangle.FeatureFlagsOfEdges.Edge3) != 0)
+                if ((featureFlags & IndexedTriangle.Edge2Bit) != 0)
                 {
                     float w = (d4 - d3) / ((d4 - d3) + (d5 - d6));
                     nearestPoint = b + w * (c - b);
-                    featureId = IndexedTriangle.FeatureFlagsOfEdges.Edge3;
+                    featureId = IndexedTriangle.Edge2Bit;
                     return true;
                 }
                 else

@@ -196,22 +196,22 @@ namespace SyroZo.Physics.CollisionShapes
                     triangles[i],
                     triangles[i].VertexIndices[0],
                     triangles[i].VertexIndices[1],
-                    IndexedTriangle.FeatureFlagsOfEdges.Edge1,
-                    IndexedTriangle.FeatureFlagsOfVertices.Vertex1and2));
+                    IndexedTriangle.Edge0Bit,
+                    IndexedTriangle.Vertex0Bit | IndexedTriangle.Vertex1Bit));
 
                 edges.Add(new IndexedTriangleEdge(
                     triangles[i],
                     triangles[i].VertexIndices[0],
                     triangles[i].VertexIndices[2],
-                    IndexedTriangle.FeatureFlagsOfEdges.Edge2,
-                    IndexedTriangle.FeatureFlagsOfVertices.Vertex1and3));
+                    IndexedTriangle.Edge1Bit,
+                    IndexedTriangle.Vertex0Bit | IndexedTriangle.Vertex2Bit));
 
                 edges.Add(new IndexedTriangleEdge(
                     triangles[i],
                     triangles[i].VertexIndices[1],
                     triangles[i].VertexIndices[2],
-                    IndexedTriangle.FeatureFlagsOfEdges.Edge3,
-                    IndexedTriangle.FeatureFlagsOfVertices.Vertex2and3));
+                    IndexedTriangle.Edge2Bit,
+                    IndexedTriangle.Vertex1Bit | IndexedTriangle.Vertex2Bit));
             }
 
             SetFeatureBits(edges);
@@ -277,17 +277,17 @@ namespace SyroZo.Physics.CollisionShapes
                         if (triangle.VertexIndices[0] == edge.Vertex0Index ||
                             triangle.VertexIndices[0] == edge.Vertex1Index)
                         {
-                            triangle.FeatureFlags &= ~IndexedTriangle.FeatureFlagsOfVertices.Vertex1;
+                            triangle.FeatureFlags &= ~IndexedTriangle.Vertex0Bit;
                         }
                         if (triangle.VertexIndices[1] == edge.Vertex0Index ||
                             triangle.VertexIndices[1] == edge.Vertex1Index)
                         {
-                            triangle.FeatureFlags &= ~IndexedTriangle.FeatureFlagsOfVertices.Vertex2;
+                            triangle.FeatureFlags &= ~IndexedTriangle.Vertex1Bit;
                         }
                         if (triangle.VertexIndices[2] == edge.Vertex0Index ||
                             triangle.VertexIndices[2] == edge.Vertex1Index)
                         {
-                            triangle.FeatureFlags &= ~IndexedTriangle.FeatureFlagsOfVertices.Vertex3;
+                            triangle.FeatureFlags &= ~IndexedTriangle.Vertex2Bit;
                         }
                     }
                 }

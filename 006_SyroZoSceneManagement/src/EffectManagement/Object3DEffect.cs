@@ -4,8 +4,6 @@ using SyroZo.SceneManagement.EffectManagement.Parameters;
 using SyroZo.SceneManagement.RenderableNodes;
 using Microsoft.Xna.Framework;
 using SyroZo.Utilities.Core;
-using SyroZo.SceneManagement.Lights;
-using ElementalMaterialProperty = SyroZo.SceneManagement.RenderableNodes.MaterialProperties.ElementalMaterialProperty;
 
 namespace SyroZo.SceneManagement.EffectManagement
 {

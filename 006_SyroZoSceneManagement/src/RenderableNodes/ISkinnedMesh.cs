@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.Utilities;
-using SyroZo.Utilities.ContentPipeline.Meshes;
 using SyroZo.Utilities.Core;
 
 namespace SyroZo.SceneManagement.RenderableNodes

@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.Utilities;
-using SyroZo.Utilities.ContentPipeline.Meshes;
 using SyroZo.Utilities.Core;
-using SyroZo.SceneManagement.RenderableNodes.RenderingHelpers;
 
 namespace SyroZo.SceneManagement.RenderableNodes
 {

@@ -61,7 +61,7 @@ namespace SyroZo.SceneManagement.RenderableNodes
 
             SetSharedParameters(renderingSet);
             // draw the mesh
-            if (renderingSet.CurrentRenderPass == RenderPass.Main)
+            if (renderingSet.CurrentRenderPass == RenderPass.Solid)
             {
                 // should not override material when drawing with a forward pass
                 this.skinnedMesh.Render(renderingSet, this.WorldTransformation, this.matrixPalette, null);

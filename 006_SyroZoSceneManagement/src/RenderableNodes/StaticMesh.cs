@@ -48,7 +48,7 @@ namespace SyroZo.SceneManagement.RenderableNodes
             effect.WorldMatrix.CurrentValue = worldTransformation;
             // Material setup is skipped while building the shadow map, where only geometry
             // matters.
-            if (renderSet.CurrentRenderPass.Value != RenderPass.ShadowMapCreation)
+            if (renderSet.CurrentRenderPass.Value != RenderPass.Shadow)
                 effect.SetMaterialProperties(MaterialProperties.GetOverriden(materialProperties, overrideMaterial));
 
             // Parameter changes must be committed before drawing, or the draw uses stale values.

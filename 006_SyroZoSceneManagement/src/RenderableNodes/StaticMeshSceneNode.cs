@@ -37,7 +37,7 @@ namespace SyroZo.SceneManagement.RenderableNodes
 
             // The shadow pass passes no material override, to match the mesh, which skips
             // materials in that pass.
-            if (renderingSet.CurrentRenderPass == RenderPass.ShadowMapCreation)
+            if (renderingSet.CurrentRenderPass == RenderPass.Shadow)
                 staticMesh.Render(renderingSet, WorldTransformation, null);
             else
                 staticMesh.Render(renderingSet, WorldTransformation, OverrideMaterial);

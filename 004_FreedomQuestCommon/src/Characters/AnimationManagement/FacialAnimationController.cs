@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FreedomQuest.Common.Characters;
 
 using SyroZo.ContentObjects.AnimationPipeline;
-using SyroZo.ContentObjects.CharacterPipeline;
 
 using Microsoft.Xna.Framework;
 

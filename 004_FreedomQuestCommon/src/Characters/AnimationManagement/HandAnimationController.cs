@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SyroZo.ContentObjects.AnimationPipeline;
-using FreedomQuest.Common.Characters.CharacterStates;
 using Microsoft.Xna.Framework;
 
 namespace FreedomQuest.Common.Characters.AnimationManagement
@@ -114,14 +113,14 @@ namespace FreedomQuest.Common.Characters.AnimationManagement
         public void Update(float elapsedTime)
         {
             // Until all three hand poses are set, the hand follows the body animation only.
-            if (animations.ContainsKey((int)HandAnimations.HasABigObjectInHand) == false ||
-                animations.ContainsKey((int)HandAnimations.HasASmallObjectInHand) == false ||
-                animations.ContainsKey((int)HandAnimations.IsTalkingToCharacterInHand) == false)
+            if (animations.ContainsKey((int)HandAnimations.ObjectInHandBig) == false ||
+                animations.ContainsKey((int)HandAnimations.ObjectInHandSmall) == false ||
+                animations.ContainsKey((int)HandAnimations.TalkingToCharacterInHand) == false)
                 return;
 
-            ((animations[(int)HandAnimations.HasABigObjectInHand] as InterpolationController)).Update(elapsedTime);
-            ((animations[(int)HandAnimations.HasASmallObjectInHand] as InterpolationController)).Update(elapsedTime);
-            ((animations[(int)HandAnimations.IsTalkingToCharacterInHand] as InterpolationController)).Update(elapsedTime);
+            ((animations[(int)HandAnimations.ObjectInHandBig] as InterpolationController)).Update(elapsedTime);
+            ((animations[(int)HandAnimations.ObjectInHandSmall] as InterpolationController)).Update(elapsedTime);
+            ((animations[(int)HandAnimations.TalkingToCharacterInHand] as InterpolationController)).Update(elapsedTime);
 
             // Every body animation must be listed; a new one without a case throws here.
             switch (bodyController.CurrentBodyAnimation)
@@ -170,11 +169,11 @@ namespace FreedomQuest.Common.Characters.AnimationManagement
                 case HandStates.Other:
                     return animations[(int)HandAnimations.Other];
                 case HandStates.HasABigObjectInHand:
-                    return animations[(int)HandAnimations.HasABigObjectInHand];
+                    return animations[(int)HandAnimations.ObjectInHandBig];
                 case HandStates.HasASmallObjectInHand:
-                    return animations[(int)HandAnimations.HasASmallObjectInHand];
+                    return animations[(int)HandAnimations.ObjectInHandSmall];
                 case HandStates.IsTalkingToCharacterInHand:
-                    return animations[(int)HandAnimations.IsTalkingToCharacterInHand];
+                    return animations[(int)HandAnimations.TalkingToCharacterInHand];
                 default:
                     throw new ApplicationException("Unexpected hand state: " + currentHandState);
             }
@@ -197,9 +196,9 @@ namespace FreedomQuest.Common.Characters.AnimationManagement
 
         public Matrix GetBoneCurrentTransform(BonePose pose)
         {
-            if (animations.ContainsKey((int)HandAnimations.HasABigObjectInHand) == false ||
-                animations.ContainsKey((int)HandAnimations.HasASmallObjectInHand) == false ||
-                animations.ContainsKey((int)HandAnimations.IsTalkingToCharacterInHand) == false)
+            if (animations.ContainsKey((int)HandAnimations.ObjectInHandBig) == false ||
+                animations.ContainsKey((int)HandAnimations.ObjectInHandSmall) == false ||
+                animations.ContainsKey((int)HandAnimations.TalkingToCharacterInHand) == false)
                 return bodyController.GetBoneCurrentTransform(pose);
 
             if (upperBones.Contains(pose))

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SyroZo.ContentObjects.AnimationPipeline;
-using FreedomQuest.Common.Characters.CharacterStates;
 using SyroZo.Utilities.Core;
 using SyroZo.SceneManagement.RenderableNodes;
 using Microsoft.Xna.Framework;

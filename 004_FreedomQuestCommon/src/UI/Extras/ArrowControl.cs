@@ -3,12 +3,9 @@ using SyroZo.Utilities.Core;
 using Microsoft.Xna.Framework;
 using SyroZo.UI.Forms;
 using SyroZo.GraphicalUI;
-using SyroZo.Graphics;
-using SyroZo.Graphics.Graphics2D;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Control;
 using Microsoft.Xna.Framework.Graphics;
-using SyroZo.Graphics.Effects;
 
 namespace FreedomQuest.Common.UI.Extras
 {

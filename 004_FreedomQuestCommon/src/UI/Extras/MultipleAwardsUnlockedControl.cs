@@ -14,6 +14,7 @@ using SyroZo.UI.Localization;
 using SyroZo.Utilities.Core;
 
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 #endregion
 

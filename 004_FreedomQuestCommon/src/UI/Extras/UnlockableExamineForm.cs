@@ -165,7 +165,7 @@ namespace FreedomQuest.Common.UI.Extras
                 this.gameServices.GraphicsServices.SceneManager);
             background.Image = this.gameServices.UIServices.ContentProvider.GetImage(
                 "Extras/Background");
-            background.Anchor = AnchorStyles.Left | AnchorStyles.Top;
+            background.Anchor = AnchorStyles.Top;
             // The relative Z values 0..4 stack background, image, lock, description and arrows.
             // The lock at 2 draws over the image.
             background.ZOrder.RelativeValue = 0;
@@ -174,7 +174,7 @@ namespace FreedomQuest.Common.UI.Extras
             // Creates the unlockable image
             this.unlockableImage = new GraphicalPictureBox(
                 this.gameServices.GraphicsServices.SceneManager);
-            this.unlockableImage.Anchor = AnchorStyles.Left | AnchorStyles.Top;
+            this.unlockableImage.Anchor = AnchorStyles.Top;
             this.unlockableImage.ZOrder.RelativeValue = 1;
             this.Controls.Add(this.unlockableImage);
 
@@ -183,7 +183,7 @@ namespace FreedomQuest.Common.UI.Extras
                 this.gameServices.GraphicsServices.SceneManager);
             this.lockSign.Image = this.gameServices.UIServices.ContentProvider.GetImage(
                 "Extras/Lock");
-            this.lockSign.Anchor = AnchorStyles.Left | AnchorStyles.Top;
+            this.lockSign.Anchor = AnchorStyles.Top;
             this.lockSign.ZOrder.RelativeValue = 2;
             this.Controls.Add(this.lockSign);
 
@@ -197,7 +197,7 @@ namespace FreedomQuest.Common.UI.Extras
 
             // Creates the arrow control.
             this.arrowControl = new ArrowControl(this.gameServices);
-            this.arrowControl.Anchor = AnchorStyles.Left | AnchorStyles.Top;
+            this.arrowControl.Anchor = AnchorStyles.Top;
             this.arrowControl.ZOrder.RelativeValue = 4;
             this.Controls.Add(this.arrowControl);
         }

@@ -101,7 +101,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.portrait = new GraphicalPictureBox(this.sceneManager);
             this.portrait.Image = new NonLocalizedImage(new SimpleImage(this.sceneManager.RenderServices, this.character.CharacterProperties.PortraitImage));
             this.portrait.Location = new Vector2(33, 33);
-            this.portrait.Anchor = AnchorStyles.Left;
+            this.portrait.Anchor = AnchorStyles.None;
             // This scales the portrait to 84 pixels wide. Example: a 168-pixel-wide image gets a
             // scale of 0.5.
             this.portrait.Scale = new Vector2(84f / this.portrait.Image.Value.Size.Width);

@@ -69,7 +69,7 @@ namespace FreedomQuest.Common.UI.InGame
             //// Hand Stats
             handStats = new HandStatsControl(gameServices.GraphicsServices.SceneManager, gameServices.UIServices.ContentProvider);
             handStats.Location = new Vector2(1040, 70);
-            handStats.Anchor = AnchorStyles.Left;
+            handStats.Anchor = AnchorStyles.None;
             handStats.ZOrder.RelativeValue = 0;
             handStats.Opacity = 0.0f;
             Controls.Add(handStats);
@@ -207,7 +207,7 @@ namespace FreedomQuest.Common.UI.InGame
             {
                 characterControl = new CharacterStatsControl(gameServices.GraphicsServices.SceneManager, gameServices.UIServices.ContentProvider, character);
                 characterControl.Location = currentPostion;
-                characterControl.Anchor = AnchorStyles.Left;
+                characterControl.Anchor = AnchorStyles.None;
                 // Each panel starts transparent and is faded in by UpdateCharacterControls on
                 // later frames.
                 characterControl.Opacity = 0.0f;

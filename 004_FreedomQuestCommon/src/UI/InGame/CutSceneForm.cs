@@ -1,6 +1,5 @@
 using System;
 using SyroZo.UI.Forms;
-using Tools.ContentObjects.UIPipeline;
 using SyroZo.UI;
 using SyroZo.GraphicalUI;
 using FreedomQuest.Common.Services;

@@ -134,7 +134,7 @@ namespace FreedomQuest.Common.UI.InGame
             // Add background image.
             this.backgroundImage = new GraphicalPictureBox(this.gameServices.GraphicsServices.SceneManager);
             this.backgroundImage.Image = this.gameServices.UIServices.ContentProvider.GetImage("In-Game/Death/Background");
-            this.backgroundImage.Anchor = AnchorStyles.Fill;
+            this.backgroundImage.Anchor = AnchorStyles.Center;
             this.backgroundImage.ZOrder.RelativeValue = 0;
             this.Controls.Add(this.backgroundImage);
 

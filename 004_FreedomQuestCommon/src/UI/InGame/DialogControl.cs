@@ -131,7 +131,7 @@ namespace FreedomQuest.Common.UI.InGame
                 skipTextBox.Font = contentProvider.GetFont("SmallFont");
                 skipTextBox.Text = contentProvider.GetGuideText("SkipDialog");
                 this.skipTextBox.ZOrder.RelativeValue = 2;
-                this.skipTextBox.Anchor = AnchorStyles.Right;
+                this.skipTextBox.Anchor = AnchorStyles.None;
                 this.skipTextBox.Location = new Vector2(689.0f, 97.0f);
                 this.skipTextBox.TextAreaSize = new Size(167, 55);
                 skipTextBox.Color = Color.White;
@@ -142,7 +142,7 @@ namespace FreedomQuest.Common.UI.InGame
             }
 
             this.thumbnail = new GraphicalPictureBox(sceneManager);
-            this.thumbnail.Anchor = AnchorStyles.Right;
+            this.thumbnail.Anchor = AnchorStyles.None;
             this.thumbnail.ZOrder.RelativeValue = 2;
             this.thumbnail.Location = new Vector2(27.0f, 28.0f);
             Children.Add(thumbnail);
@@ -150,7 +150,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.dialogTextBox = new GraphicalTextBox(sceneManager);           
             dialogTextBox.Font = contentProvider.GetFont("SmallFont");
             this.dialogTextBox.ZOrder.RelativeValue = 1;
-            this.dialogTextBox.Anchor = AnchorStyles.Right;
+            this.dialogTextBox.Anchor = AnchorStyles.None;
             this.dialogTextBox.Location = new Vector2(143.0f, 48.0f);
             this.dialogTextBox.TextAreaSize = new Size(690, 67);
             dialogTextBox.Color = Color.White;

@@ -206,7 +206,7 @@ namespace FreedomQuest.Common.UI.InGame
             //// Dialog Multi Choice (dynamic positioning)
             multiChoiceControl = new DialogMultiChoiceControl(gameServices.GraphicsServices.SceneManager, gameServices.UIServices.ContentProvider);
             // No Location is set here; the prompt gets no fixed position in this form.
-            multiChoiceControl.Anchor = AnchorStyles.Right;
+            multiChoiceControl.Anchor = AnchorStyles.None;
             multiChoiceControl.ZOrder.RelativeValue = 2;
             Controls.Add(multiChoiceControl);
         }

@@ -219,7 +219,7 @@ namespace FreedomQuest.Common.UI.InGame
             // Add the portrait.
             this.portrait = new GraphicalPictureBox(this.sceneManager);
             this.portrait.Location = new Vector2(27, 132);
-            this.portrait.Anchor = AnchorStyles.Left;
+            this.portrait.Anchor = AnchorStyles.None;
             this.portrait.ZOrder.RelativeValue = 1;
             this.Children.Add(this.portrait);
 
@@ -233,7 +233,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.guideTextBox.Color = Color.White;
             // This centres the 400-pixel-wide guide text horizontally over the background.
             this.guideTextBox.Location = new Vector2((this.background.Image.Value.Size.Width - 400) / 2, 330);
-            this.guideTextBox.Anchor = AnchorStyles.Left;
+            this.guideTextBox.Anchor = AnchorStyles.None;
             this.guideTextBox.TextAreaSize = new Size(400, 50);
             this.guideTextBox.Text = this.contentProvider.GetGuideText("ChangeDialogChoice");
             this.Children.Add(this.guideTextBox);
@@ -247,7 +247,7 @@ namespace FreedomQuest.Common.UI.InGame
                 this.choiceTextBoxes[i].Format.VerticalAlignment = TextAlignment.Near;
                 this.choiceTextBoxes[i].Format.ShadowColor = new Color(0, 0, 0, 0);
                 this.choiceTextBoxes[i].Color = Color.White;
-                this.choiceTextBoxes[i].Anchor = AnchorStyles.Left;
+                this.choiceTextBoxes[i].Anchor = AnchorStyles.None;
                 this.choiceTextBoxes[i].Location = new Vector2(this.textArea.Left + this.margin.X, this.textArea.Top + this.margin.Y + ((this.textArea.Height - (this.margin.Y * 2)) / DialogMultiChoiceControl.MaxNumberOfChoices * i));
                 this.choiceTextBoxes[i].TextAreaSize = new Size((int)(this.textArea.Width - (this.margin.X * 2)), (int)((this.textArea.Height - (this.margin.Y * 2)) / DialogMultiChoiceControl.MaxNumberOfChoices));
                 this.choiceTextBoxes[i].ZOrder.RelativeValue = 2;
@@ -257,7 +257,7 @@ namespace FreedomQuest.Common.UI.InGame
             // Add the selected index text box.
             this.selectedIndexTextBox = new GraphicalTextBox(this.sceneManager);
             this.selectedIndexTextBox.Font = this.contentProvider.GetFont("SmallFont");
-            this.selectedIndexTextBox.Anchor = AnchorStyles.Left;
+            this.selectedIndexTextBox.Anchor = AnchorStyles.None;
             this.selectedIndexTextBox.Format.LineAlignment = TextAlignment.Center;
             this.selectedIndexTextBox.Format.VerticalAlignment = TextAlignment.Near;
             // The indicator shows the usage text for the interaction input, and is placed next to

@@ -149,7 +149,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.lamp = new GraphicalPictureBox(this.sceneManager);
             this.lamp.Image = this.contentProvider.GetImage("In-Game/Hint/Lamp");
             this.lamp.Location = new Vector2(32, 25);
-            this.lamp.Anchor = AnchorStyles.Left;
+            this.lamp.Anchor = AnchorStyles.None;
             this.lamp.ZOrder.RelativeValue = 1;
             this.lamp.Opacity = 0;
             this.Children.Add(this.lamp);
@@ -158,7 +158,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.titleTextBox = new GraphicalTextBox(this.sceneManager);
             this.titleTextBox.Font = this.contentProvider.GetFont("SmallFont");
             this.titleTextBox.ZOrder.RelativeValue = 1;
-            this.titleTextBox.Anchor = AnchorStyles.Left;
+            this.titleTextBox.Anchor = AnchorStyles.None;
             this.titleTextBox.Location = new Vector2(44, 20);
             this.titleTextBox.TextAreaSize = new SyroZo.Utilities.Core.Size(295, 60);
             this.titleTextBox.Color = Color.White;
@@ -174,7 +174,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.textBox = new GraphicalTextBox(this.sceneManager);
             this.textBox.Font = this.contentProvider.GetFont("SmallFont");
             this.textBox.ZOrder.RelativeValue = 1;
-            this.textBox.Anchor = AnchorStyles.Left;
+            this.textBox.Anchor = AnchorStyles.None;
             this.textBox.Location = new Vector2(44, 104);
             this.textBox.TextAreaSize = new SyroZo.Utilities.Core.Size(295, 161);
             this.textBox.Color = Color.White;

@@ -215,7 +215,7 @@ namespace FreedomQuest.Common.UI.InGame
             // The current object is null at this point, so the thumbnail starts as the empty-hand
             // image.
             this.UpdateItemThumbnail();
-            this.thumbnail.Anchor = AnchorStyles.TopLeft;
+            this.thumbnail.Anchor = AnchorStyles.Top;
             this.thumbnail.ZOrder.RelativeValue = 3;
             this.Children.Add(this.thumbnail);
 
@@ -231,7 +231,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.textBox1.ZOrder.RelativeValue = 5;
             // A negative x places the text to the left of the control's own origin.
             this.textBox1.Location = new Vector2(-200, 75);
-            this.textBox1.Anchor = AnchorStyles.TopLeft;
+            this.textBox1.Anchor = AnchorStyles.Top;
             this.textBox1.TextAreaSize = new Size(200, 75);
             this.textBox1.Color = Color.White;
             this.textBox1.Format.VerticalAlignment = TextAlignment.Near;
@@ -245,7 +245,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.textBox2.Font = this.contentProvider.GetFont("SmallFont");
             this.textBox2.ZOrder.RelativeValue = 5;
             this.textBox2.Location = new Vector2(-200, 0); ;
-            this.textBox2.Anchor = AnchorStyles.TopLeft;
+            this.textBox2.Anchor = AnchorStyles.Top;
             this.textBox2.TextAreaSize = new Size(200, 75);
             this.textBox2.Color = Color.White;
             this.textBox2.Format.VerticalAlignment = TextAlignment.Near;

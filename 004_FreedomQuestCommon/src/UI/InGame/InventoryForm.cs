@@ -223,20 +223,20 @@ namespace FreedomQuest.Common.UI.InGame
       // place the background picture
       GraphicalPictureBox pictureBox = new GraphicalPictureBox(gameServices.GraphicsServices.SceneManager);
       pictureBox.Image = gameServices.UIServices.ContentProvider.GetImage("In-Game/Inventory/Background");
-      pictureBox.Anchor = AnchorStyles.Left | AnchorStyles.Top;
+      pictureBox.Anchor = AnchorStyles.Top;
       pictureBox.ZOrder.RelativeValue = 0;
       Controls.Add(pictureBox);
 
       // create the hand stats control, place it and add it
       handStats = new HandStatsControl(gameServices.GraphicsServices.SceneManager, gameServices.UIServices.ContentProvider);
       handStats.Location = new Vector2(1040, 70);
-      handStats.Anchor = AnchorStyles.Left;
+      handStats.Anchor = AnchorStyles.None;
       handStats.ZOrder.RelativeValue = 1;
       Controls.Add(handStats);
 
       // create the objects control, place it and add it
       objectsControl = new InventoryObjectsControl(gameServices.GraphicsServices.SceneManager, gameServices.UIServices.ContentProvider);
-      objectsControl.Anchor = AnchorStyles.Left | AnchorStyles.Top;
+      objectsControl.Anchor = AnchorStyles.Top;
       objectsControl.ZOrder.RelativeValue = 1;
       Controls.Add(objectsControl);
 

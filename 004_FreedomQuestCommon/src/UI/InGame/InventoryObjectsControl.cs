@@ -260,7 +260,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.noObjectsTextBox.TextAreaSize = new Size(250, 200);
             // Centres the 250 by 200 text area inside the background image.
             this.noObjectsTextBox.Location = new Vector2((this.background.Image.Value.Size.Width - 250) / 2, (this.background.Image.Value.Size.Height - 200) / 2);
-            this.noObjectsTextBox.Anchor = AnchorStyles.Middle;
+            this.noObjectsTextBox.Anchor = AnchorStyles.None;
             this.noObjectsTextBox.ZOrder.RelativeValue = 1;
             this.noObjectsTextBox.IsVisible = true;
             this.noObjectsTextBox.Format.LineAlignment = TextAlignment.Near;
@@ -274,7 +274,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.selectTextBox = new GraphicalTextBox(this.sceneManager);
             this.selectTextBox.Font = this.contentProvider.GetFont("SmallFont");
             this.selectTextBox.Text = this.contentProvider.GetGuideText("InventorySelect");
-            this.selectTextBox.Anchor = AnchorStyles.Middle;
+            this.selectTextBox.Anchor = AnchorStyles.None;
             this.selectTextBox.ZOrder.RelativeValue = 2;
             // Size comes from the background image, so the background must be created before the
             // hint boxes are placed.
@@ -290,7 +290,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.backTextBox = new GraphicalTextBox(this.sceneManager);
             this.backTextBox.Font = this.contentProvider.GetFont("SmallFont");
             this.backTextBox.Text = this.contentProvider.GetGuideText("InventoryBack");
-            this.backTextBox.Anchor = AnchorStyles.Middle;
+            this.backTextBox.Anchor = AnchorStyles.None;
             this.backTextBox.ZOrder.RelativeValue = 2;
             this.backTextBox.Location = new Vector2(this.Size.Width / 2 + 140, this.Size.Height - 72);
             this.backTextBox.TextAreaSize = new Size(200, 50);
@@ -304,7 +304,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.examineTextBox = new GraphicalTextBox(this.sceneManager);
             this.examineTextBox.Font = this.contentProvider.GetFont("SmallFont");
             this.examineTextBox.Text = this.contentProvider.GetGuideText("InventoryExamine");
-            this.examineTextBox.Anchor = AnchorStyles.Middle;
+            this.examineTextBox.Anchor = AnchorStyles.None;
             this.examineTextBox.ZOrder.RelativeValue = 2;
             this.examineTextBox.Location = new Vector2(this.Size.Width / 2 - 140 - 200, 22);
             this.examineTextBox.TextAreaSize = new Size(200, 50);

@@ -3,7 +3,6 @@ using SyroZo.UI.Forms;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.Entities;
 using FreedomQuest.Common.Control;
-using SyroZo.UI.Controls;
 using Microsoft.Xna.Framework.Graphics;
 using SyroZo.SceneManagement;
 using FreedomQuest.Common.Characters;
@@ -12,7 +11,6 @@ using Microsoft.Xna.Framework;
 using SyroZo.GraphicalUI;
 using SyroZo.UI.Localization;
 using SyroZo.UI;
-using SyroZo.ContentObjects.UIPipeline.Fonts;
 using SyroZo.Utilities.Core;
 using SyroZo.SceneManagement.RenderableNodes;
 
@@ -278,7 +276,7 @@ namespace FreedomQuest.Common.UI.InGame
 
 			GraphicalPictureBox backgroundImage = new GraphicalPictureBox(gameServices.GraphicsServices.SceneManager);
 			backgroundImage.Image = gameServices.UIServices.ContentProvider.GetImage("In-Game/Inventory/ExamineBackground");
-			backgroundImage.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+			backgroundImage.Anchor = AnchorStyles.Bottom;
 			backgroundImage.ZOrder.RelativeValue = 0;
 			backgroundImage.IsBackgroundUI = true;
 			Controls.Add(backgroundImage);

@@ -4,9 +4,7 @@ using FreedomQuest.Common.Services;
 using SyroZo.GraphicalUI;
 using Microsoft.Xna.Framework.Graphics;
 using FreedomQuest.Common.Scenes;
-using FreedomQuest.Common.Utilities;
 using SyroZo.UI;
-using FreedomQuest.Common.Extensions;
 
 namespace FreedomQuest.Common.UI.InGame
 {
@@ -97,7 +95,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.saveHintControl.ZOrder.RelativeValue = 1;
             // The hint sits 128 units from the right edge and 72 from the bottom of the layout.
             this.saveHintControl.Location = new Vector2(1280 - this.saveHintControl.Size.Width - 128, 720 - this.saveHintControl.Size.Height - 72);
-            this.saveHintControl.Anchor = AnchorStyles.Right;
+            this.saveHintControl.Anchor = AnchorStyles.None;
             this.Controls.Add(this.saveHintControl);
         }
         #endregion

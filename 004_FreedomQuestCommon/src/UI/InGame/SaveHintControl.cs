@@ -199,7 +199,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.disk = new GraphicalPictureBox(this.sceneManager);
             this.disk.Image = this.contentProvider.GetImage("In-Game/Save/Disk");
             this.disk.Location = new Vector2(0.0f, 0.0f);
-            this.disk.Anchor = AnchorStyles.Left;
+            this.disk.Anchor = AnchorStyles.None;
             this.disk.ZOrder.RelativeValue = 1;
             this.Children.Add(this.disk);
 
@@ -208,7 +208,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.titleTextBox.Font = this.contentProvider.GetFont("BigFont");
             this.titleTextBox.Text = this.contentProvider.GetText("UI_Save_Title");
             this.titleTextBox.ZOrder.RelativeValue = 1;
-            this.titleTextBox.Anchor = AnchorStyles.Left;
+            this.titleTextBox.Anchor = AnchorStyles.None;
             this.titleTextBox.Location = new Vector2(145.0f, 50.0f);
             // The width is the background minus 155, leaving the area left of x = 145 for the disk
             // plus a 10-pixel right margin.
@@ -226,7 +226,7 @@ namespace FreedomQuest.Common.UI.InGame
             this.textBox.Font = this.contentProvider.GetFont("SmallFont");
             this.textBox.Text = this.contentProvider.GetText("UI_Save_Text");
             this.textBox.ZOrder.RelativeValue = 1;
-            this.textBox.Anchor = AnchorStyles.Left;
+            this.textBox.Anchor = AnchorStyles.None;
             this.textBox.Location = new Vector2(36.0f, 138.0f);
             this.textBox.TextAreaSize = new Size(316, 78);
             this.textBox.Color = Color.White;

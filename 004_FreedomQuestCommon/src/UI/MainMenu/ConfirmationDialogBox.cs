@@ -5,7 +5,6 @@ using FreedomQuest.Common.Services;
 using SyroZo.Utilities.Core;
 using SyroZo.SceneManagement;
 using SyroZo.SceneManagement.RenderableNodes;
-using Tools.SceneRendering.ContentObjects;
 using Tools.ContentObjects;
 using SyroZo.SceneManagement.RenderManagement;
 using FreedomQuest.Common.UI.Localization;
@@ -237,7 +236,7 @@ namespace FreedomQuest.Common.UI.MainMenu
         /// <summary>
         /// No is selected at first, so pressing confirm straight away answers No.
         /// </summary>
-        DialogResults currentResult = UI.DialogResults.No;
+        DialogResults currentResult = DialogResults.No;
         #endregion
     }
 }

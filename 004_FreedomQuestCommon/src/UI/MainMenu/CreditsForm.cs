@@ -177,7 +177,7 @@ namespace FreedomQuest.Common.UI.MainMenu
             var creditsOverlay = new GraphicalPictureBox(
                 this.GameServices.GraphicsServices.SceneManager);
             creditsOverlay.Image = this.GameServices.UIServices.ContentProvider.GetImage("Main Menu/CreditsForeground");
-            creditsOverlay.Anchor = AnchorStyles.TopLeft | AnchorStyles.BottomRight;
+            creditsOverlay.Anchor = AnchorStyles.Center;
             creditsOverlay.ZOrder.RelativeValue = 2;
             this.Controls.Add(creditsOverlay);
         }

@@ -1,5 +1,4 @@
 using SyroZo.UI;
-using SyroZo.UI.Controls;
 
 namespace FreedomQuest.Common.UI.MainMenu
 {

@@ -4,7 +4,6 @@ using SyroZo.SceneManagement;
 using SyroZo.SceneManagement.RenderManagement;
 using SyroZo.UI;
 using SyroZo.UI.Forms;
-using SyroZo.UI.Services;
 using Microsoft.Xna.Framework;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.UI.Localization;

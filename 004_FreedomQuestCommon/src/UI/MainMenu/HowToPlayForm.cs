@@ -116,7 +116,7 @@ namespace FreedomQuest.Common.UI.MainMenu
             continueText.ZOrder.RelativeValue = 1;
             continueText.Location = new Vector2(100f, 600f);
             continueText.TextAreaSize = new SyroZo.Utilities.Core.Size(300, 50);
-            continueText.Format.LineAlignment = SyroZo.UI.TextAlignment.Bottom;
+            continueText.Format.LineAlignment = SyroZo.UI.TextAlignment.Far;
             continueText.Format.VerticalAlignment = SyroZo.UI.TextAlignment.Center;
             continueText.Format.ShadowColor = new Color(0, 0, 0, 128);
             continueText.Color = Color.White;
@@ -141,7 +141,7 @@ namespace FreedomQuest.Common.UI.MainMenu
             title.ZOrder.RelativeValue = 1;
             title.Location = new Vector2(100f, currentTextVPosition);
             title.TextAreaSize = new SyroZo.Utilities.Core.Size(1080, 50);
-            title.Format.LineAlignment = SyroZo.UI.TextAlignment.Bottom;
+            title.Format.LineAlignment = SyroZo.UI.TextAlignment.Far;
             title.Format.VerticalAlignment = SyroZo.UI.TextAlignment.Center;
             title.Format.ShadowColor = new Color(0, 0, 0, 128);
             title.Color = Color.White;
@@ -155,7 +155,7 @@ namespace FreedomQuest.Common.UI.MainMenu
             body.ZOrder.RelativeValue = 1;
             body.Location = new Vector2(100f, currentTextVPosition + 50f);
             body.TextAreaSize = new SyroZo.Utilities.Core.Size(1080, 30);
-            body.Format.LineAlignment = SyroZo.UI.TextAlignment.Bottom;
+            body.Format.LineAlignment = SyroZo.UI.TextAlignment.Far;
             body.Format.VerticalAlignment = SyroZo.UI.TextAlignment.Center;
             body.Format.ShadowColor = new Color(0, 0, 0, 128);
             body.Color = Color.White;

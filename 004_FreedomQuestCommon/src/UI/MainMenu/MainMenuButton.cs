@@ -6,7 +6,6 @@ using SyroZo.GraphicalUI;
 using SyroZo.UI;
 using FreedomQuest.Common.Services;
 using SyroZo.Utilities.Core;
-using FreedomQuest.Common.Utilities;
 
 namespace FreedomQuest.Common.UI.MainMenu
 {

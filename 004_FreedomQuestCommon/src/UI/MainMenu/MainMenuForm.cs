@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SyroZo.Utilities.Core;
 using SyroZo.UI.Forms;
 using SyroZo.GraphicalUI;
-using SyroZo.Graphics.Graphics2D;
 using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.SaveLoad;
@@ -12,7 +11,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using FreedomQuest.Common.Configuration;
 using FreedomQuest.Common.Control;
-using SyroZo.Graphics.Effects;
 
 namespace FreedomQuest.Common.UI.MainMenu
 {
@@ -184,7 +182,7 @@ namespace FreedomQuest.Common.UI.MainMenu
 				{
 					if (confirmationDialogBox is NewGameConfirmationDialogBox)
 					{
-						if (confirmationDialogBox.DialogResult == DialogResults.Ok)
+						if (confirmationDialogBox.DialogResult == DialogResults.Yes)
 						{
 							if (chapterSelectionForm == null)
 							{
@@ -200,7 +198,7 @@ namespace FreedomQuest.Common.UI.MainMenu
 					}
 					else if (confirmationDialogBox is ExitGameConfirmationDialogBox)
 					{
-						if (confirmationDialogBox.DialogResult == DialogResults.Ok)
+						if (confirmationDialogBox.DialogResult == DialogResults.Yes)
 						{
 							RaiseQuitGame();
 						}
@@ -553,7 +551,7 @@ namespace FreedomQuest.Common.UI.MainMenu
 			hintTextBox.ZOrder.RelativeValue = 1;
 			hintTextBox.Location = new Vector2(830, 600);
 			hintTextBox.TextAreaSize = new Size(350, 50);
-			hintTextBox.Format.LineAlignment = SyroZo.UI.TextAlignment.Right;
+			hintTextBox.Format.LineAlignment = SyroZo.UI.TextAlignment.Far;
 			hintTextBox.Format.VerticalAlignment = SyroZo.UI.TextAlignment.Far;
 			hintTextBox.Format.ShadowColor = new Color(0, 0, 0, 128);
 			hintTextBox.Color = Color.White;
@@ -605,7 +603,7 @@ namespace FreedomQuest.Common.UI.MainMenu
 			selectedButtonGuideTextBox.Color = Color.White;
 			selectedButtonGuideTextBox.Font = gameServices.UIServices.ContentProvider.GetFont("SmallFont");
 			selectedButtonGuideTextBox.Text = gameServices.UIServices.ContentProvider.GetUsageText(string.Empty, GameInputActions.Interaction);
-			selectedButtonGuideTextBox.Format.LineAlignment = SyroZo.UI.TextAlignment.Right;
+			selectedButtonGuideTextBox.Format.LineAlignment = SyroZo.UI.TextAlignment.Far;
 			selectedButtonGuideTextBox.Format.VerticalAlignment = SyroZo.UI.TextAlignment.Far;
 			selectedButtonGuideTextBox.Format.ShadowColor = new Color(0, 0, 0, 0);
 			selectedButtonGuideTextBox.TextAreaSize = new Size(200, 50);

@@ -4,7 +4,6 @@ using SyroZo.Utilities;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SyroZo.ContentObjects.ModelPipeline;
 #endregion
 
 namespace SyroZo.SceneManagement.ParticleSystem.Effectors

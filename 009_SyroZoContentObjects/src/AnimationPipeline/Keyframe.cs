@@ -1,0 +1,30 @@
+using System;
+using Microsoft.Xna.Framework;
+
+namespace SyroZo.ContentObjects.AnimationPipeline
+{
+	/// <summary>
+	/// The transform of one bone, relative to its parent, at one moment of an animation.
+	/// </summary>
+	public class Keyframe
+	{
+		/// <summary>
+		/// Creates a keyframe.
+		/// </summary>
+		public Keyframe(TimeSpan time, Matrix transform)
+		{
+			this.Time = time;
+			this.Transform = transform;
+		}
+
+		/// <summary>
+		/// The time of the keyframe from the start of the animation.
+		/// </summary>
+		public TimeSpan Time { get; private set; }
+
+		/// <summary>
+		/// The bone transform relative to the parent bone.
+		/// </summary>
+		public Matrix Transform { get; private set; }
+	}
+}

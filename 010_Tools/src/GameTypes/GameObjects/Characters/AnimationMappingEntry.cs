@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace Tools.GameTypes.GameObjects.Characters
+{
+    /// <summary>
+    /// The clips of a model that play one animation role.
+    /// </summary>
+    public class AnimationMappingEntry
+    {
+        /// <summary>
+        /// Gets or sets the animation role.
+        /// </summary>
+        public CharacterAnimations Animation { get; set; }
+
+        /// <summary>
+        /// Gets the names of the model's clips for the role.
+        /// </summary>
+        public List<string> AnimationNames { get; set; } = new List<string>();
+    }
+}

@@ -1,0 +1,15 @@
+using Microsoft.Xna.Framework;
+
+namespace Tools.GameTypes.GameScenes.Nodes
+{
+    /// <summary>
+    /// A node placed in a scene file.
+    /// </summary>
+    public abstract class BaseNode
+    {
+        /// <summary>
+        /// Gets or sets the world placement of the node.
+        /// </summary>
+        public Matrix Transformation { get; set; } = Matrix.Identity;
+    }
+}

@@ -1,0 +1,40 @@
+using Microsoft.Xna.Framework;
+
+namespace Tools.GameTypes.GameScenes.Nodes
+{
+    /// <summary>
+    /// A named camera view of a scene.
+    /// </summary>
+    public class CameraBookmarkNode
+    {
+        /// <summary>
+        /// Gets or sets the entity id of the bookmark.
+        /// </summary>
+        public int? Id { get; set; }
+
+        /// <summary>
+        /// Gets or sets the name the scene code looks the bookmark up by.
+        /// </summary>
+        public string Name { get; set; }
+
+        /// <summary>
+        /// Gets or sets the camera position.
+        /// </summary>
+        public Vector3 Position { get; set; }
+
+        /// <summary>
+        /// Gets or sets the point the camera looks at.
+        /// </summary>
+        public Vector3 Target { get; set; }
+
+        /// <summary>
+        /// Gets or sets the camera up vector.
+        /// </summary>
+        public Vector3 UpVector { get; set; } = Vector3.Up;
+
+        /// <summary>
+        /// Gets or sets the field of view, in radians.
+        /// </summary>
+        public float FieldOfView { get; set; } = MathHelper.PiOver4;
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace Tools.GameTypes.Story.StoryEvents
+{
+    /// <summary>
+    /// A game situation that starts story actions.
+    /// </summary>
+    public abstract class StoryEventProperties
+    {
+        /// <summary>
+        /// Gets the ids of the story actions the event can start.
+        /// </summary>
+        public List<string> MappedActionIds { get; set; } = new List<string>();
+    }
+}

@@ -1,0 +1,87 @@
+// Stand-in for XNA 3.1: Cue, one playing of a sound. No sound is heard; the play state is kept.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.Xna.Framework.Audio
+{
+    /// <summary>
+    /// A sound's play state: prepared, then playing (and paused) until stopped. With no sound data
+    /// its length is unknown, so a played cue ends by itself after <see cref="NominalLength"/> engine
+    /// updates of playing (unpaused); Stop(AsAuthored) stops at the next engine update.
+    /// </summary>
+    public sealed class Cue : IDisposable
+    {
+        /// <summary>Engine updates a cue plays before it ends by itself: three seconds at 60 updates a second.</summary>
+        internal const int NominalLength = 180;
+
+        private readonly AudioEngine engine;
+        private readonly Dictionary<string, float> variables = new Dictionary<string, float>();
+        private int playedUpdates;
+
+        internal Cue(AudioEngine engine, string name)
+        {
+            this.engine = engine;
+            Name = name;
+            IsPrepared = true;
+        }
+
+        public string Name { get; private set; }
+        public bool IsPrepared { get; private set; }
+        public bool IsPlaying { get; private set; }
+        public bool IsPaused { get; private set; }
+        public bool IsStopping { get; private set; }
+        public bool IsStopped { get; private set; }
+        public bool IsDisposed { get; private set; }
+
+        public void Play()
+        {
+            if (!IsPrepared)
+                return;
+            IsPrepared = false;
+            IsPlaying = true;
+            engine.Add(this);
+        }
+
+        public void Pause() { IsPaused = IsPlaying; }
+        public void Resume() { IsPaused = false; }
+
+        public void Stop(AudioStopOptions options)
+        {
+            if (IsStopped)
+                return;
+            if (options == AudioStopOptions.Immediate || !IsPlaying)
+                End();
+            else
+                IsStopping = true;
+        }
+
+        public void Apply3D(AudioListener listener, AudioEmitter emitter) { }
+
+        public void SetVariable(string name, float value) { variables[name] = value; }
+
+        public float GetVariable(string name)
+        {
+            float value;
+            return variables.TryGetValue(name, out value) ? value : 0f;
+        }
+
+        public void Dispose()
+        {
+            End();
+            IsDisposed = true;
+        }
+
+        /// <summary>One engine update: a stopping cue stops; a playing one ends after its nominal length.</summary>
+        internal void Advance()
+        {
+            if (IsStopping || (IsPlaying && !IsPaused && ++playedUpdates >= NominalLength))
+                End();
+        }
+
+        private void End()
+        {
+            IsPrepared = IsPlaying = IsPaused = IsStopping = false;
+            IsStopped = true;
+        }
+    }
+}

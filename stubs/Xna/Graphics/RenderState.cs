@@ -1,0 +1,36 @@
+// Stand-in for XNA 3.1: RenderState, the device's fixed-function states (and their small enums).
+namespace Microsoft.Xna.Framework.Graphics
+{
+    /// <summary>Render states: values are kept and have no other effect.</summary>
+    public sealed class RenderState
+    {
+        internal RenderState() { }
+
+        public bool AlphaBlendEnable { get; set; }
+        public bool AlphaTestEnable { get; set; }
+        public CompareFunction AlphaFunction { get; set; } = CompareFunction.Always;
+        public int ReferenceAlpha { get; set; }
+        public Blend SourceBlend { get; set; } = Blend.One;
+        public Blend DestinationBlend { get; set; } = Blend.Zero;
+        public BlendFunction AlphaBlendOperation { get; set; } = BlendFunction.Add;
+        public CullMode CullMode { get; set; } = CullMode.CullCounterClockwiseFace;
+        public bool DepthBufferEnable { get; set; } = true;
+        public bool DepthBufferWriteEnable { get; set; } = true;
+        public bool PointSpriteEnable { get; set; }
+        public float PointSizeMin { get; set; }
+        public float PointSizeMax { get; set; } = 64f;
+        public bool ScissorTestEnable { get; set; }
+    }
+
+    /// <summary>Blend factor.</summary>
+    public enum Blend { Zero, One, SourceAlpha, InverseSourceAlpha }
+
+    /// <summary>How source and destination are combined.</summary>
+    public enum BlendFunction { Add, ReverseSubtract }
+
+    /// <summary>Comparison used by tests.</summary>
+    public enum CompareFunction { Always, Greater }
+
+    /// <summary>Which faces are culled.</summary>
+    public enum CullMode { None, CullClockwiseFace, CullCounterClockwiseFace }
+}

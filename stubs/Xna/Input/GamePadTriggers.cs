@@ -1,0 +1,15 @@
+// Stand-in for XNA 3.1: GamePadTriggers, trigger pulls in 0..1.
+namespace Microsoft.Xna.Framework.Input
+{
+    public struct GamePadTriggers
+    {
+        public GamePadTriggers(float leftTrigger, float rightTrigger)
+        {
+            this.Left = leftTrigger;
+            this.Right = rightTrigger;
+        }
+
+        public float Left { get; private set; }
+        public float Right { get; private set; }
+    }
+}
