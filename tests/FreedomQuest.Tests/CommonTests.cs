@@ -28,9 +28,9 @@ namespace FreedomQuest.Tests
             File.WriteAllText(path, text);
         }
 
-        // The game's services with a signed-in player and a storage device; saves go to a fresh
-        // folder named by the title. The content is the least they start with: the symbol font,
-        // the small font of the menus and the neutral texts, here the given ids as their own texts.
+        // The game's services with a signed-in player and a storage device whose save folder starts
+        // empty. The content is the least they start with: the symbol font, the small font of the
+        // menus and the neutral texts, here the given ids as their own texts.
         private static GameServices StartGame(params string[] textIds)
         {
             WriteContent("UI/Fonts/Symbols/SymbolFont.xml", "<SymbolFontData />");
@@ -41,10 +41,13 @@ namespace FreedomQuest.Tests
             WriteContent("String Tables/neutral.xml", "<StringTable>" + entries + "</StringTable>");
             Game game = new Game();
             GameServices services = new GameServices(game, new GraphicsDeviceManager(game));
-            services.DiskServices.GameTitle = "FreedomQuest.Tests." + Guid.NewGuid();
+            services.DiskServices.GameTitle = "FreedomQuest.Tests";
             Guide.ShowSignIn(1, false);
             services.CurrentPlayer = Gamer.SignedInGamers[PlayerIndex.One];
             services.DiskServices.GetStorageDeviceIfNeeded = true;
+            if (services.DiskServices.StorageDevice != null)
+                foreach (string file in Directory.GetFiles(SavePath(services, ".")))
+                    File.Delete(file);
             return services;
         }
 

@@ -53,7 +53,7 @@ namespace FreedomQuest.Episode101.Characters
 
         public bool IsShooting
         {
-            get { return Character.AnimationManager.BodyAnimation == Common.Characters.AnimationManagement.BodyAnimations.Action; }
+            get { return Character.AnimationManager.BodyAnimation == Common.Characters.AnimationManagement.BodyAnimations.Throw; }
         }
     
 

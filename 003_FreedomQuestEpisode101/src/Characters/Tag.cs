@@ -100,7 +100,7 @@ namespace FreedomQuest.Episode101.Characters
         internal void FireGun()
         {
             // Plays the shoot pose once and then returns to the normal idle animation.
-            AnimationManager.SetPlayOnceBodyAnimation(Common.Characters.AnimationManagement.BodyAnimations.ShootAnimationPose, Common.Characters.AnimationManagement.BodyAnimations.A_Normal_Idle);
+            AnimationManager.SetPlayOnceBodyAnimation(Common.Characters.AnimationManagement.BodyAnimations.Throw, Common.Characters.AnimationManagement.BodyAnimations.Stand);
         }
 
         public bool IsGunFired

@@ -176,7 +176,7 @@ namespace FreedomQuest.Episode101.Characters
                 base.OnUpdate(elapsedTime);
 
                 if (AnimationManager.BodyAnimation == BodyAnimations.Walk || 
-                    AnimationManager.BodyAnimation == BodyAnimations.Crawl)
+                    AnimationManager.BodyAnimation == BodyAnimations.WalkStealth)
                 {
                     audioEmitter.Position = WorldTransformation.Translation;
                     // Volume is raised to 2 while walking, overriding the 1 set at construction.

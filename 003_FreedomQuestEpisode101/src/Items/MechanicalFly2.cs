@@ -105,7 +105,9 @@ namespace FreedomQuest.Episode101.Items
             if (HoleCap != null && HoleCapLocation != null)
             {
                 Vector3 hole = HoleCapLocation.WorldTransformation.Translation;
-                if (Vector2.Distance(new Vector2(hole.X, hole.Z), new Vector2(groundPosition.X, groundPosition.Z)) < repairDistance)
+                Vector3 toHole = hole - groundPosition;
+                toHole.Y = 0;
+                if (toHole.Length() < repairDistance)
                 {
                     groundPosition = hole;
                     WorldTransformation = Matrix.CreateTranslation(hole);

@@ -89,8 +89,8 @@ namespace FreedomQuest.Episode101.Items
         private void Push(float elapsedTime)
         {
             // Counts as pushing only while Tag is blocked by this box's own rigid body in the
-            // picking-up idle pose. Tag must be set before IsPushable is turned on.
-            bool isBeingPushed = Tag.PhysicalCharacter.IsObstructed && Tag.AnimationManager.BodyAnimation == BodyAnimations.IdlePickingUp &&
+            // push pose. Tag must be set before IsPushable is turned on.
+            bool isBeingPushed = Tag.PhysicalCharacter.IsObstructed && Tag.AnimationManager.BodyAnimation == BodyAnimations.Push &&
                 Tag.PhysicalCharacter.ObstructionRigidBody == this.RigidBody;
             if (isBeingPushed)
             {

@@ -85,7 +85,7 @@ namespace FreedomQuest.Episode101.MiniGames
             gtb.ZOrder.RelativeValue = 1;
             gtb.Location = new Microsoft.Xna.Framework.Vector2(880, 600);
             gtb.TextAreaSize = new SyroZo.Utilities.Core.Size(300, 50);
-            gtb.Format.LineAlignment = TextAlignment.Middle;
+            gtb.Format.LineAlignment = TextAlignment.Center;
             gtb.Format.VerticalAlignment = TextAlignment.Near;
             gtb.Format.ShadowColor = new Microsoft.Xna.Framework.Graphics.Color(0, 0, 0, 128);
             gtb.Color = Microsoft.Xna.Framework.Graphics.Color.White;

@@ -335,8 +335,8 @@ namespace FreedomQuest.Episode101.MiniGames
             selectionTextBox.Text = gameServices.UIServices.ContentProvider.GetUsageText("", GameInputActions.Interaction);
             selectionTextBox.ZOrder.RelativeValue = 5;
             selectionTextBox.TextAreaSize = new Size((int)(background.Image.Value.Size.Width * 0.7f), (int)(background.Image.Value.Size.Height * 0.7f));
-            selectionTextBox.Format.LineAlignment = SyroZo.UI.TextAlignment.TopLeft;
-            selectionTextBox.Format.VerticalAlignment = SyroZo.UI.TextAlignment.TopLeft;
+            selectionTextBox.Format.LineAlignment = SyroZo.UI.TextAlignment.Near;
+            selectionTextBox.Format.VerticalAlignment = SyroZo.UI.TextAlignment.Near;
             selectionTextBox.Format.ShadowColor = Color.TransparentBlack;
             selectionTextBox.IsVisible = false;
             parent.Children.Add(selectionTextBox);

@@ -30,6 +30,12 @@ namespace FreedomQuest.Episode101.MiniGames
 
         private string pressCueName;
 
+        /// <summary>
+        /// Size of a key image in the 1280x720 layout; the panel spaces its grid with it.
+        /// </summary>
+        public const int NormalWidth = 120;
+        public const int NormalHeight = 120;
+
 
         public NumberPanelButton(GameServices gameServices, NumberPanelButtons buttonType)
         {
@@ -160,7 +166,7 @@ namespace FreedomQuest.Episode101.MiniGames
 
             selectionTextBox = new GraphicalTextBox(sceneManager);
             selectionTextBox.Font = contentProvider.GetFont("SmallFont");
-            // Shows the input binding for the light action as the hint for pressing the selected
+            // Shows the input binding for the interaction as the hint for pressing the selected
             // key.
             selectionTextBox.Text = contentProvider.GetUsageText("", Common.Configuration.GameInputActions.Interaction);
             selectionTextBox.ZOrder.RelativeValue = 2;
@@ -169,7 +175,7 @@ namespace FreedomQuest.Episode101.MiniGames
             // line runs.
             selectionTextBox.TextAreaSize = normalBackground.Image.Value.Size;
             selectionTextBox.Format.LineAlignment = TextAlignment.Center;
-            selectionTextBox.Format.VerticalAlignment = TextAlignment.Middle;
+            selectionTextBox.Format.VerticalAlignment = TextAlignment.Center;
             selectionTextBox.Format.ShadowColor = Color.TransparentBlack;
             selectionTextBox.IsVisible = false;
             this.Children.Add(selectionTextBox);

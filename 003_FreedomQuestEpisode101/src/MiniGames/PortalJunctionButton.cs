@@ -257,8 +257,8 @@ namespace FreedomQuest.Episode101.MiniGames
             // The prompt area is half of the button image in each dimension, for example 128 by 96
             // for a 256 by 192 image.
             selectionTextBox.TextAreaSize = new Size((int)(normalImage.Image.Value.Size.Width * 0.5f), (int)(normalImage.Image.Value.Size.Height * 0.5f));
-            selectionTextBox.Format.LineAlignment = TextAlignment.TopLeft;
-            selectionTextBox.Format.VerticalAlignment = TextAlignment.TopLeft;
+            selectionTextBox.Format.LineAlignment = TextAlignment.Near;
+            selectionTextBox.Format.VerticalAlignment = TextAlignment.Near;
             selectionTextBox.Format.ShadowColor = Color.TransparentBlack;
             selectionTextBox.IsVisible = false;
             parent.Children.Add(selectionTextBox);

@@ -41,7 +41,7 @@ namespace FreedomQuest.Episode101.Scenes
             // exist in the scene.
             camera = new Scene0000Camera(Locators["CameraPosition"].WorldTransformation, GameServices.InputServices);
             GameStateManager.CameraDirector.CustomCamera = camera;
-            GameStateManager.CameraDirector.GameCamera.Mode = Common.CameraDirecting.CameraEffect.Focus;
+            GameStateManager.CameraDirector.GameCamera.Mode = Common.CameraDirecting.CameraEffect.Hazy;
             GameStateManager.CameraDirector.GameCamera.ModeMultiplier = 0.5f;
 
             GameServices.GraphicsServices.SceneManager.RenderServices.PostEffectRenderer.UseFrameFeedback = true;
@@ -93,7 +93,7 @@ namespace FreedomQuest.Episode101.Scenes
             // Undoes every camera, post-effect and UI change made on entering, so later scenes
             // start from defaults.
             GameStateManager.CameraDirector.CustomCamera = null;
-            GameStateManager.CameraDirector.GameCamera.Mode = Common.CameraDirecting.CameraEffect.NoZoom;
+            GameStateManager.CameraDirector.GameCamera.Mode = Common.CameraDirecting.CameraEffect.Normal;
             GameStateManager.CameraDirector.GameCamera.ModeMultiplier = 0.0f;
 
             GameServices.GraphicsServices.SceneManager.RenderServices.PostEffectRenderer.UseFrameFeedback = false;

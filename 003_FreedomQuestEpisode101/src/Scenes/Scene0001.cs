@@ -132,7 +132,7 @@ namespace FreedomQuest.Episode101.Scenes
 
             UpdateBloom(elapsedTime);
 
-            if (GameStateManager.StoryManager.CurrentState == StoryStates.Interactive)
+            if (GameStateManager.StoryManager.CurrentState == StoryStates.Standby)
             {
                 Characters["Tag"].AnimationManager.FacialExpression = FacialExpressions.Angry;
             }
@@ -194,7 +194,7 @@ namespace FreedomQuest.Episode101.Scenes
             }
 
             if (!Variables.IsVariableSet(veeRescuedVariableName) && 
-                GameStateManager.StoryManager.CurrentState == StoryStates.Interactive &&
+                GameStateManager.StoryManager.CurrentState == StoryStates.Standby &&
                 Variables.IsVariableSet(tagStartedTheRescuePuzzle))
             {
                 puzzleTime += elapsedTime;
@@ -221,7 +221,7 @@ namespace FreedomQuest.Episode101.Scenes
                 if (pipeTransformation.Translation.Y < -0.5f)
                 {
                     pipe.WorldTransformation = pipeDefaultTransformation;
-                    pipe.PhysicsMode = PhysicsModes.Default;
+                    ((IPickableObject)pipe).PhysicsMode = PhysicsModes.Default;
                 }
             }
 
@@ -487,7 +487,7 @@ namespace FreedomQuest.Episode101.Scenes
             // Vee is added disabled and not playable; enabling her is left to other story steps.
             vee.ThisEnabled = false;
             vee.GameplayProperties.IsPlayable = false;
-            vee.PhysicsMode = PhysicsModes.Default;
+            ((IPickableObject)vee).PhysicsMode = PhysicsModes.Default;
             vee.WorldTransformation = Locators["VeeIntialPosition"].WorldTransformation;
             Characters.Add(vee);
 

@@ -162,10 +162,10 @@ namespace FreedomQuest.Episode101.Scenes
 
             if (this.keyPadWarningPlayed && !this.Variables.IsVariableSet(gassPuzzleSolvedVariableName))
             {
-                if (this.GameStateManager.StoryManager.CurrentState == StoryStates.Standard)
+                if (this.GameStateManager.StoryManager.CurrentState == StoryStates.Standby)
                 {
-                    this.Characters["Tag"].AnimationManager.FacialExpression = Common.Characters.AnimationManagement.FacialExpressions.Alarmed;
-                    this.Vee.AnimationManager.FacialExpression = Common.Characters.AnimationManagement.FacialExpressions.Alarmed;
+                    this.Characters["Tag"].AnimationManager.FacialExpression = Common.Characters.AnimationManagement.FacialExpressions.Scared;
+                    this.Vee.AnimationManager.FacialExpression = Common.Characters.AnimationManagement.FacialExpressions.Scared;
                 }
             }
 
@@ -319,7 +319,7 @@ namespace FreedomQuest.Episode101.Scenes
             {
                 return;
             }
-            if (this.GameStateManager.StoryManager.CurrentState != StoryStates.Standard)
+            if (this.GameStateManager.StoryManager.CurrentState != StoryStates.Standby)
             {
                 return;
             }

@@ -130,7 +130,7 @@ namespace FreedomQuest.Episode101.Scenes
             Item dynamite = this.GameServices.GameEntityFactory.CreateItem(dynamiteId);
 
             dynamite.ThisEnabled = true;
-            dynamite.PhysicsMode = PhysicsModes.Off;
+            ((IPickableObject)dynamite).PhysicsMode = PhysicsModes.Off;
             // It spawns at the rack locator and is picked up straight away through a simulated
             // pickup interaction.
             dynamite.WorldTransformation = this.Locators["DynamitePickupPosition"].WorldTransformation;

@@ -53,6 +53,8 @@ namespace Tools.ContentObjects.GameObjectsPipeline
         /// <summary>
         /// Gets the locators, lights, particle systems and sounds on the bones of the model.
         /// </summary>
+        [XmlArrayItem(typeof(AttachedObject)), XmlArrayItem(typeof(AttachedLocator)), XmlArrayItem(typeof(AttachedLight)),
+         XmlArrayItem(typeof(AttachedParticleData)), XmlArrayItem(typeof(AttachedSound))]
         public List<AttachedObject> AttachedObjects { get; set; } = new List<AttachedObject>();
 
         /// <summary>

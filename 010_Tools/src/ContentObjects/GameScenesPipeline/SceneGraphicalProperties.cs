@@ -1,3 +1,5 @@
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Tools.ContentObjects.GameScenesPipeline
@@ -15,7 +17,18 @@ namespace Tools.ContentObjects.GameScenesPipeline
         /// <summary>
         /// Gets or sets the fog color.
         /// </summary>
+        [XmlIgnore]
         public Color FogColor { get; set; }
+
+        /// <summary>
+        /// Gets or sets the fog color as red, green and blue from 0 to 1, as a file gives it.
+        /// </summary>
+        [XmlElement("FogColor")]
+        public Vector3 FogColorValue
+        {
+            get { return FogColor.ToVector3(); }
+            set { FogColor = new Color(value); }
+        }
 
         /// <summary>
         /// Gets or sets the distance where the fog starts.
@@ -30,6 +43,18 @@ namespace Tools.ContentObjects.GameScenesPipeline
         /// <summary>
         /// Gets or sets the ambient light color.
         /// </summary>
+        [XmlIgnore]
         public Color AmbientLight { get; set; }
+
+        /// <summary>
+        /// Gets or sets the ambient light color as red, green and blue from 0 to 1, as a file
+        /// gives it.
+        /// </summary>
+        [XmlElement("AmbientLight")]
+        public Vector3 AmbientLightValue
+        {
+            get { return AmbientLight.ToVector3(); }
+            set { AmbientLight = new Color(value); }
+        }
     }
 }

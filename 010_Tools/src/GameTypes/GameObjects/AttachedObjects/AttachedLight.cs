@@ -1,3 +1,5 @@
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Tools.GameTypes.GameObjects.AttachedObjects
@@ -10,7 +12,18 @@ namespace Tools.GameTypes.GameObjects.AttachedObjects
         /// <summary>
         /// Gets or sets the light color.
         /// </summary>
+        [XmlIgnore]
         public Color Color { get; set; } = Color.White;
+
+        /// <summary>
+        /// Gets or sets the light color as red, green and blue from 0 to 1, as a file gives it.
+        /// </summary>
+        [XmlElement("Color")]
+        public Vector3 ColorValue
+        {
+            get { return Color.ToVector3(); }
+            set { Color = new Color(value); }
+        }
 
         /// <summary>
         /// Gets or sets the light range in world units.

@@ -1,4 +1,3 @@
-using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 
 namespace Tools.GameTypes.GameObjects.AttachedObjects
@@ -7,7 +6,6 @@ namespace Tools.GameTypes.GameObjects.AttachedObjects
     /// Something placed on a bone of a game object's model: a locator, a light, a particle system
     /// or a sound.
     /// </summary>
-    [XmlInclude(typeof(AttachedLocator)), XmlInclude(typeof(AttachedLight)), XmlInclude(typeof(AttachedParticleData)), XmlInclude(typeof(AttachedSound))]
     public class AttachedObject
     {
         /// <summary>
