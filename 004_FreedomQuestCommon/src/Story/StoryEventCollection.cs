@@ -208,7 +208,7 @@ namespace FreedomQuest.Common.Story
                 }
 
                 // Proximity
-                else if (storyEvent is CharacterTalkEventProperties)
+                else if (storyEvent is ObjectProximityEventProperties)
                 {
                     ObjectProximityEventProperties proximityEvent = storyEvent as ObjectProximityEventProperties;
                     allProximityEvents[proximityEvent.ObjectId] = proximityEvent;
@@ -229,7 +229,7 @@ namespace FreedomQuest.Common.Story
                     all.Add(usageEvent);
                 }
 
-                // Function and proximity (not handled)
+                // Function (not handled)
                 else if (storyEvent is ObjectFunctionEventProperties || storyEvent is ObjectProximityEventProperties)
                 {
                     // Ignore
