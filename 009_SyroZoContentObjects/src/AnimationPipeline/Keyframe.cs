@@ -9,6 +9,13 @@ namespace SyroZo.ContentObjects.AnimationPipeline
 	public class Keyframe
 	{
 		/// <summary>
+		/// Creates an empty keyframe, for XML reading.
+		/// </summary>
+		public Keyframe()
+		{
+		}
+
+		/// <summary>
 		/// Creates a keyframe.
 		/// </summary>
 		public Keyframe(TimeSpan time, Matrix transform)
@@ -20,11 +27,11 @@ namespace SyroZo.ContentObjects.AnimationPipeline
 		/// <summary>
 		/// The time of the keyframe from the start of the animation.
 		/// </summary>
-		public TimeSpan Time { get; private set; }
+		public TimeSpan Time { get; set; }
 
 		/// <summary>
 		/// The bone transform relative to the parent bone.
 		/// </summary>
-		public Matrix Transform { get; private set; }
+		public Matrix Transform { get; set; }
 	}
 }

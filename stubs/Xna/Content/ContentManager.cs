@@ -1,4 +1,4 @@
-// Stand-in for XNA 3.1: ContentManager; art types load as blank placeholders, other assets from XML files.
+// Stand-in for XNA 3.1: ContentManager; art types load as blank placeholders (models from an XML file if any), other assets from XML files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,7 +29,8 @@ namespace Microsoft.Xna.Framework.Content
         public string RootDirectory { get; set; }
 
         /// <summary>
-        /// An XNA art type (texture, effect, model, font...) gives a blank placeholder; any other
+        /// A Model with a file "&lt;root&gt;/&lt;asset&gt;.xml" is read from it (Model.FromFile); any
+        /// other XNA art type (texture, effect, model, font...) gives a blank placeholder; any other
         /// type is read from "&lt;root&gt;/&lt;asset&gt;.xml" with XmlSerializer. A missing file
         /// throws ContentLoadException.
         /// </summary>
@@ -40,11 +41,11 @@ namespace Microsoft.Xna.Framework.Content
             if (this.loadedAssets.TryGetValue(key, out asset))
                 return (T)asset;
 
-            asset = BlankArt.Create(typeof(T), this.FindDevice());
+            string root = Path.Combine(AppContext.BaseDirectory, this.RootDirectory ?? string.Empty);
+            string file = Path.Combine(root, key.Replace('/', Path.DirectorySeparatorChar) + ".xml");
+            asset = typeof(T) == typeof(Model) && File.Exists(file) ? Model.FromFile(file) : BlankArt.Create(typeof(T), this.FindDevice());
             if (asset == null)
             {
-                string root = Path.Combine(AppContext.BaseDirectory, this.RootDirectory ?? string.Empty);
-                string file = Path.Combine(root, key.Replace('/', Path.DirectorySeparatorChar) + ".xml");
                 if (!File.Exists(file))
                     throw new ContentLoadException("Error loading \"" + assetName + "\". File not found: " + file);
                 using (FileStream stream = File.OpenRead(file))
