@@ -655,9 +655,8 @@ namespace FreedomQuest.Common.Logic
                 return;
             }
 
-            // Abort is used because the thread loops forever and may be blocked in WaitOne. A new
-            // thread is created afterwards to replace it.
-            this.loaderThread.Abort();
+            // The thread loops forever and may be blocked in WaitOne, so it is only let go here: it
+            // ends the next time it wakes. A new thread is created afterwards to replace it.
             this.loaderThread = null;
         }
 
@@ -675,6 +674,13 @@ namespace FreedomQuest.Common.Logic
             {
                 // Wait until a new game session has begun.
                 this.aNewSceneNeedsLoadingEvent.WaitOne();                
+
+                // A loader that was let go hands the wake-up on to the thread that replaced it.
+                if (Thread.CurrentThread != this.loaderThread)
+                {
+                    this.aNewSceneNeedsLoadingEvent.Set();
+                    return;
+                }
 
                 // Take a note of the time when it is loading this time.
                 DateTime loadStarted = DateTime.Now;

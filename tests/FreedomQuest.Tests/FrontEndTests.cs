@@ -1,0 +1,309 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using FreedomQuest.Common.Configuration;
+using FreedomQuest.Common.Logic;
+using FreedomQuest.Common.SaveLoad;
+using FreedomQuest.Common.Services;
+using FreedomQuest.Common.UI;
+using FreedomQuest.Common.UI.Extras;
+using FreedomQuest.Common.UI.MainMenu;
+using FreedomQuest.Episode101;
+using FreedomQuest.Episode101.UI;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using SyroZo.GraphicalUI;
+using SyroZo.UI.Forms;
+using Xunit;
+
+namespace FreedomQuest.Tests
+{
+    // The program as it joins itself: MyGame on the stand-in, driven frame by frame with pad presses.
+    public class FrontEndTests
+    {
+        private readonly MyGame game = new MyGame();
+        private readonly GameServices services;
+        private readonly string saveFolder;
+
+        // Starts the program on its own content (other test files write over some of it), with no
+        // gamer signed in and an empty save folder, and runs its first frame.
+        public FrontEndTests()
+        {
+            string content = Path.Combine(AppContext.BaseDirectory, "Content");
+            if (Directory.Exists(content))
+                Directory.Delete(content, true);
+            foreach (string file in Directory.GetFiles(SourceContent(), "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(content, Path.GetRelativePath(SourceContent(), file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            for (PlayerIndex pad = PlayerIndex.One; pad <= PlayerIndex.Four; pad++)
+                Guide.SimulateSignOut(pad);
+            Hold(0);
+            game.Tick();
+            services = ((GameManager)typeof(MyGame).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game)).GameServices;
+            saveFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), services.DiskServices.GameTitle);
+            if (Directory.Exists(saveFolder))
+                Directory.Delete(saveFolder, true);
+            Directory.CreateDirectory(saveFolder);
+        }
+
+        private static string SourceContent([CallerFilePath] string thisFile = "")
+        {
+            return Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "003_FreedomQuestEpisode101", "Content");
+        }
+
+        private static void Hold(Buttons buttons)
+        {
+            Func<Buttons, ButtonState> state = b => (buttons & b) != 0 ? ButtonState.Pressed : ButtonState.Released;
+            GamePad.SetState(PlayerIndex.One, new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(buttons),
+                new GamePadDPad(state(Buttons.DPadUp), state(Buttons.DPadDown), state(Buttons.DPadLeft), state(Buttons.DPadRight))));
+        }
+
+        private void Run(float seconds)
+        {
+            for (float time = 0; time < seconds; time += 1 / 60f)
+                game.Tick();
+        }
+
+        // One press: the game reads a key as pressed on the frame it is let go.
+        private void Press(Buttons button, int times = 1)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                Hold(button);
+                game.Tick();
+                Hold(0);
+                game.Tick();
+            }
+        }
+
+        private T Shown<T>() where T : Form
+        {
+            return services.UIServices.Screen.Forms.OfType<T>().FirstOrDefault(form => form.IsVisible);
+        }
+
+        // Start on pad one signs in and picks the storage device; after the autosave notice, A goes on.
+        private void SignIn()
+        {
+            Run(1);
+            Hold(Buttons.Start);
+            Run(0.1f);
+            Hold(0);
+            Run(2.5f);
+            Press(Buttons.A);
+        }
+
+        // From the start to the main menu, faded in far enough to take input.
+        private MainMenuForm ReachMenu()
+        {
+            SignIn();
+            Run(1);
+            return Shown<MainMenuForm>();
+        }
+
+        private string SaveFile(string name)
+        {
+            return Path.Combine(saveFolder, name);
+        }
+
+        private static bool ShowsText(Form form, string text)
+        {
+            return form.Controls.OfType<GraphicalTextBox>().Any(box => box.Text != null && box.Text.Value == text);
+        }
+
+        [Fact]
+        public void TheProgramShowsTheTeamLogoAndIntroThenTheMainMenu()
+        {
+            Run(1);
+            Assert.NotNull(Shown<TeamLogoForm>());
+            Assert.NotNull(Shown<UserSelectionForm>());
+            Assert.Null(Shown<MainMenuForm>());
+
+            MainMenuForm menu = ReachMenu();
+
+            Assert.NotNull(menu);
+            Assert.True(menu.Enabled);
+            Assert.Null(Shown<TeamLogoForm>());
+        }
+
+        [Fact]
+        public void PressingStartSignsInAndReadsTheOptionsAndUnlockablesOfTheStorageDevice()
+        {
+            File.WriteAllText(SaveFile("config.txt"), "[AudioOptions]\r\nMasterVolume=37\r\n");
+            SaveDataNode unlockables = new SaveDataNode("Unlockables");
+            SaveDataNode artwork = unlockables.AddChildNode("Artworks").AddChildNode("Artwork0003");
+            artwork.Attributes["IsUnlocked"] = "True";
+            artwork.Attributes["IsNewlyUnlocked"] = "False";
+            unlockables.AddChildNode("Awards");
+            unlockables.AddChildNode("CustomData");
+            using (FileStream file = File.Create(SaveFile("Unlockables.dat")))
+                unlockables.Save(file);
+
+            ReachMenu();
+
+            Assert.Equal(PlayerIndex.One, services.CurrentPlayer.PlayerIndex);
+            Assert.NotNull(services.DiskServices.StorageDevice);
+            Assert.Equal(0.37f, services.ConfigurationServices.GameOptions.AudioOptions.MasterVolume, 3);
+            Assert.True(services.UnlockablesManager.GetArtworkById("Artwork0003").IsUnlocked);
+            Assert.False(services.UnlockablesManager.GetArtworkById("Artwork0004").IsUnlocked);
+        }
+
+        [Fact]
+        public void SigningOutAtTheMenuAsksForStartAgainAndReturnsToTheMenu()
+        {
+            MainMenuForm menu = ReachMenu();
+
+            Guide.SimulateSignOut(PlayerIndex.One);
+            Run(0.5f);
+            Assert.False(menu.Enabled);
+            Assert.Null(services.CurrentPlayer);
+
+            Assert.Same(menu, ReachMenu());
+            Assert.True(menu.Enabled);
+            Assert.Equal(PlayerIndex.One, services.CurrentPlayer.PlayerIndex);
+        }
+
+        [Fact]
+        public void ContinueIsOfferedFirstWhenTheStorageDeviceHoldsLatestSaveSav()
+        {
+            new SaveFile { CurrentSceneId = "Scene0003", GameWorldState = new SaveDataNode("World") }.SaveToFile(SaveFile("LatestSave.sav"));
+
+            MainMenuForm menu = ReachMenu();
+
+            Assert.Equal("Scene0003", services.SaveAndLoadServices.LatestSave.CurrentSceneId);
+            Assert.True(menu.Controls.OfType<MainMenuButton>().First().IsVisible);
+            Assert.True(menu.Controls.OfType<MainMenuButton>().First().IsSelected);
+        }
+
+        [Fact]
+        public void NewGameAsksToConfirmThenOffersChapterOneFromTheFirstScene()
+        {
+            new SaveFile { CurrentSceneId = "Scene0003", GameWorldState = new SaveDataNode("World") }.SaveToFile(SaveFile("LatestSave.sav"));
+            ReachMenu();
+
+            Press(Buttons.DPadDown);
+            Press(Buttons.A);
+            Run(0.5f);
+            Assert.NotNull(Shown<NewGameConfirmationDialogBox>());
+            Press(Buttons.DPadLeft);
+            Press(Buttons.A);
+            Run(1);
+
+            ChapterSelectionForm chapters = Shown<ChapterSelectionForm>();
+            Assert.NotNull(chapters);
+            Press(Buttons.DPadRight);
+            Assert.Equal("Scene0000", chapters.SelectedChapter.SaveFile.CurrentSceneId);
+        }
+
+        [Fact]
+        public void OptionsBackSavesTheChangedOptionsToConfigTxt()
+        {
+            ReachMenu();
+            Assert.False(GameOptions.Load(SaveFile("config.txt")).ShowHearingImpairedHints);
+            Press(Buttons.DPadDown);
+            Press(Buttons.A);
+            Run(1);
+            Assert.NotNull(Shown<OptionsForm>());
+
+            // The first row (hearing-impaired hints: the content has no language images) goes on.
+            Press(Buttons.DPadRight);
+            Press(Buttons.B);
+            Run(1);
+
+            Assert.Null(Shown<OptionsForm>());
+            Assert.True(GameOptions.Load(SaveFile("config.txt")).ShowHearingImpairedHints);
+        }
+
+        [Fact]
+        public void HowToPlayShowsTheGuideAndBackCloses()
+        {
+            ReachMenu();
+            Press(Buttons.DPadDown, 2);
+            Press(Buttons.A);
+            Run(1);
+            Assert.NotNull(Shown<HowToPlayForm>());
+
+            Press(Buttons.B);
+            Run(1.5f);
+            Assert.Null(Shown<HowToPlayForm>());
+        }
+
+        [Fact]
+        public void CreditsShowAndBackCloses()
+        {
+            ReachMenu();
+            Press(Buttons.DPadDown, 3);
+            Press(Buttons.A);
+            Run(1.5f);
+            Assert.NotNull(Shown<CustomCreditsForm>());
+
+            Press(Buttons.B);
+            Run(1.5f);
+            Assert.Null(Shown<CustomCreditsForm>());
+        }
+
+        [Fact]
+        public void ExtrasBrowseTheArtworksAndBackSavesUnlockablesDat()
+        {
+            ReachMenu();
+            Press(Buttons.DPadDown, 4);
+            Press(Buttons.A);
+            Run(1.5f);
+            Assert.NotNull(Shown<ExtrasForm>());
+
+            // The artworks are the rows under the awards; A examines one, right shows the next.
+            Press(Buttons.DPadDown);
+            Press(Buttons.A);
+            Run(1.5f);
+            UnlockableExamineForm examine = Shown<UnlockableExamineForm>();
+            Assert.Same(services.UnlockablesManager.Artworks[0], examine.Unlockable);
+            Press(Buttons.DPadRight);
+            Assert.Same(services.UnlockablesManager.Artworks[1], examine.Unlockable);
+            Press(Buttons.B);
+            Run(1.5f);
+            Assert.False(File.Exists(SaveFile("Unlockables.dat")));
+
+            Press(Buttons.B);
+            Run(1.5f);
+            Assert.Null(Shown<ExtrasForm>());
+            Assert.True(File.Exists(SaveFile("Unlockables.dat")));
+        }
+
+        [Fact]
+        public void ExitEndsGameRun()
+        {
+            ReachMenu();
+            Press(Buttons.DPadDown, 5);
+            Hold(Buttons.A);
+            game.Tick();
+            Hold(0);
+
+            Assert.True(Task.Run(() => game.Run()).Wait(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public void TheMenuHintsToBuyWhileTheGameIsATrial()
+        {
+            MainMenuForm menu = ReachMenu();
+            string buyNow = services.UIServices.ContentProvider.GetGuideText("BuyNow").Value;
+            Assert.True(ShowsText(menu, buyNow));
+
+            try
+            {
+                Guide.SimulateTrialMode = false;
+                Run(0.1f);
+                Assert.False(ShowsText(menu, buyNow));
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+        }
+    }
+}
