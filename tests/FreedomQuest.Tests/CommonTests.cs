@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using FreedomQuest.Common.Configuration;
 using FreedomQuest.Common.Items;
@@ -9,10 +8,10 @@ using FreedomQuest.Common.SaveLoad;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Common.UI.MainMenu;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using SyroZo.Utilities.Configuration;
 using Tools.GameTypes.GameObjects.Items;
+using Tools.GameTypes.Story;
 using Tools.GameTypes.Story.StoryActions;
 using Xunit;
 
@@ -20,62 +19,6 @@ namespace FreedomQuest.Tests
 {
     public class CommonTests
     {
-        // Writes a content file under the program's Content folder, where the game reads it.
-        private static void WriteContent(string assetFile, string text)
-        {
-            string path = Path.Combine(AppContext.BaseDirectory, "Content", assetFile);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, text);
-        }
-
-        // The game's services with a signed-in player and a storage device whose save folder starts
-        // empty. The content is the least they start with: the symbol font, the small font of the
-        // menus and the neutral texts, here the given ids as their own texts.
-        private static GameServices StartGame(params string[] textIds)
-        {
-            WriteContent("UI/Fonts/Symbols/SymbolFont.xml", "<SymbolFontData />");
-            WriteContent("UI/Fonts/SmallFont.xml", "<Font />");
-            string entries = "";
-            foreach (string id in textIds)
-                entries += "<Entry Key=\"" + id + "\">" + id + "</Entry>";
-            WriteContent("String Tables/neutral.xml", "<StringTable>" + entries + "</StringTable>");
-            Game game = new Game();
-            GameServices services = new GameServices(game, new GraphicsDeviceManager(game));
-            services.DiskServices.GameTitle = "FreedomQuest.Tests";
-            Guide.ShowSignIn(1, false);
-            services.CurrentPlayer = Gamer.SignedInGamers[PlayerIndex.One];
-            services.DiskServices.GetStorageDeviceIfNeeded = true;
-            if (services.DiskServices.StorageDevice != null)
-                foreach (string file in Directory.GetFiles(SavePath(services, ".")))
-                    File.Delete(file);
-            return services;
-        }
-
-        private static string SavePath(GameServices services, string fileName)
-        {
-            services.DiskServices.OpenContainer();
-            string path = Path.Combine(services.DiskServices.SaveDirectoryPath, fileName);
-            services.DiskServices.CloseContainer();
-            return path;
-        }
-
-        // One press of the pad: the game reads a key as pressed on the frame it is let go.
-        private static void Press(GameServices services, GamePadState pressed)
-        {
-            GamePad.SetState(PlayerIndex.One, pressed);
-            services.InputServices.GetState();
-            services.UIServices.Screen.Update(0.01f);
-            GamePad.SetState(PlayerIndex.One, new GamePadState());
-            services.InputServices.GetState();
-            services.UIServices.Screen.Update(0.01f);
-        }
-
-        private static GamePadState DPad(ButtonState down, ButtonState right)
-        {
-            return new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(),
-                new GamePadDPad(ButtonState.Released, down, ButtonState.Released, right));
-        }
-
         private class TestUnlockablesManager : UnlockablesManager
         {
             public TestUnlockablesManager(GameServices services) : base(services) { }
@@ -146,26 +89,23 @@ namespace FreedomQuest.Tests
         [Fact]
         public void AnUnlockedAwardIsSavedToUnlockablesDat()
         {
-            WriteContent("UI/Extras/Awards/TestAward.png", "");
-            GameServices services = StartGame();
+            GameServices services = TestGame.Start();
             TestUnlockablesManager unlockables = new TestUnlockablesManager(services);
             unlockables.Update(0f);
 
-            Assert.True(unlockables.Unlock("TestAward"));
-            Assert.False(unlockables.Unlock("TestAward"));
+            Assert.True(unlockables.Unlock("MithraE1C1_SecretRoom"));
+            Assert.False(unlockables.Unlock("MithraE1C1_SecretRoom"));
             TestUnlockablesManager nextSession = new TestUnlockablesManager(services);
             nextSession.Update(0f);
 
-            Assert.True(File.Exists(SavePath(services, "Unlockables.dat")));
-            Assert.True(nextSession.GetAwardById("TestAward").IsUnlocked);
+            Assert.True(File.Exists(TestGame.SaveFile(services, "Unlockables.dat")));
+            Assert.True(nextSession.GetAwardById("MithraE1C1_SecretRoom").IsUnlocked);
         }
 
         [Fact]
         public void TheStoryStateKeepsTheUsagesLeftOfADialog()
         {
-            WriteContent("Story.xml", "<StoryFile><Actions><DialogProperties><Id>Hello</Id><TextId>HelloText</TextId>" +
-                "<NumberOfUsageTimes>2</NumberOfUsageTimes></DialogProperties></Actions></StoryFile>");
-            Tools.GameTypes.Story.StoryFile story = StartGame().GameEntityFactory.LoadStory();
+            StoryFile story = new StoryFile { Actions = { new DialogProperties { Id = "Hello", TextId = "HelloText", NumberOfUsageTimes = 2 } } };
             StoryState state = new StoryState();
             state.RenewFromStoryFile(story);
             ((DialogProperties)state.StoryActions["Hello"]).NumberOfUsageTimes--;
@@ -181,13 +121,8 @@ namespace FreedomQuest.Tests
         [Fact]
         public void AnItemUsedAloneTakesItsFirstUsageWithoutATarget()
         {
-            WriteContent("Items/Definitions/Apple.xml", "<GameObjectData><ItemProperties><Id>Apple</Id><InteractionProperties><ItemUsages>" +
-                "<ItemUsageProperties><AnotherItemId>Knife</AnotherItemId><CustomUsageNameId>Cut</CustomUsageNameId></ItemUsageProperties>" +
-                "<ItemUsageProperties><CustomUsageNameId>Eat</CustomUsageNameId></ItemUsageProperties>" +
-                "<ItemUsageProperties><AnotherItemId /><CustomUsageNameId>Juggle</CustomUsageNameId></ItemUsageProperties>" +
-                "</ItemUsages></InteractionProperties></ItemProperties>" +
-                "<PhysicalAttributes><CollisionType>NoCollision</CollisionType></PhysicalAttributes></GameObjectData>");
-            Item apple = StartGame().GameEntityFactory.CreateItem("Apple");
+            Item apple = TestGame.Start().GameEntityFactory.CreateItem(TestGame.ItemData("Apple", new ItemUsageProperties { AnotherItemId = "Knife", CustomUsageNameId = "Cut" },
+                new ItemUsageProperties { CustomUsageNameId = "Eat" }, new ItemUsageProperties { AnotherItemId = "", CustomUsageNameId = "Juggle" }));
             MethodInfo getItemSelfUsage = typeof(NavigationManager).GetMethod("GetItemSelfUsage", BindingFlags.NonPublic | BindingFlags.Static);
 
             ItemUsageProperties usage = (ItemUsageProperties)getItemSelfUsage.Invoke(null, new object[] { apple });
@@ -198,11 +133,7 @@ namespace FreedomQuest.Tests
         [Fact]
         public void TheOptionsFormSavesAChangedVolumeWhenClosedWithBack()
         {
-            // The texts the form shows: its labels and choices, and the Back guide.
-            string[] texts = { "HearingImpairedHints", "Brightness", "Shadows", "PostEffects", "MasterVolume", "MusicVolume",
-                "EffectVolume", "SpeechVolume", "Vibration", "InvertCameraXAxis", "InvertCameraYAxis", "On", "Off",
-                "ShadowsDisabled", "ShadowsOn512", "ShadowsOn1024", "ShadowsOn2048" };
-            GameServices services = StartGame(texts.Select(name => "UI_Options_" + name).Append("Guides_AllControllers_InventoryBack").ToArray());
+            GameServices services = TestGame.Start();
             services.ConfigurationServices.Update(0f);
             OptionsForm optionsForm = new OptionsForm(services);
             services.UIServices.Screen.Forms.Add(optionsForm);
@@ -211,12 +142,12 @@ namespace FreedomQuest.Tests
 
             // Without language images the master volume is the fifth setting.
             for (int i = 0; i < 4; i++)
-                Press(services, DPad(ButtonState.Pressed, ButtonState.Released));
-            Press(services, DPad(ButtonState.Released, ButtonState.Pressed));
-            Press(services, new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.B), new GamePadDPad()));
+                TestGame.Press(services, Buttons.DPadDown);
+            TestGame.Press(services, Buttons.DPadRight);
+            TestGame.Press(services, Buttons.B);
 
             Assert.False(optionsForm.Enabled);
-            Assert.Equal(0.6f, GameOptions.Load(SavePath(services, "config.txt")).AudioOptions.MasterVolume, 2);
+            Assert.Equal(0.6f, GameOptions.Load(TestGame.SaveFile(services, "config.txt")).AudioOptions.MasterVolume, 2);
         }
     }
 }

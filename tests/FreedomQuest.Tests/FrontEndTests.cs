@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using FreedomQuest.Common.Configuration;
 using FreedomQuest.Common.Logic;
@@ -27,42 +26,17 @@ namespace FreedomQuest.Tests
     {
         private readonly MyGame game = new MyGame();
         private readonly GameServices services;
-        private readonly string saveFolder;
 
-        // Starts the program on its own content (other test files write over some of it), with no
-        // gamer signed in and an empty save folder, and runs its first frame.
+        // Starts the program on its shipped content, with no gamer signed in and an empty save
+        // folder, and runs its first frame.
         public FrontEndTests()
         {
-            string content = Path.Combine(AppContext.BaseDirectory, "Content");
-            if (Directory.Exists(content))
-                Directory.Delete(content, true);
-            foreach (string file in Directory.GetFiles(SourceContent(), "*", SearchOption.AllDirectories))
-            {
-                string target = Path.Combine(content, Path.GetRelativePath(SourceContent(), file));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
             for (PlayerIndex pad = PlayerIndex.One; pad <= PlayerIndex.Four; pad++)
                 Guide.SimulateSignOut(pad);
-            Hold(0);
+            TestGame.Hold(0);
             game.Tick();
             services = ((GameManager)typeof(MyGame).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game)).GameServices;
-            saveFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), services.DiskServices.GameTitle);
-            if (Directory.Exists(saveFolder))
-                Directory.Delete(saveFolder, true);
-            Directory.CreateDirectory(saveFolder);
-        }
-
-        private static string SourceContent([CallerFilePath] string thisFile = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", "003_FreedomQuestEpisode101", "Content");
-        }
-
-        private static void Hold(Buttons buttons)
-        {
-            Func<Buttons, ButtonState> state = b => (buttons & b) != 0 ? ButtonState.Pressed : ButtonState.Released;
-            GamePad.SetState(PlayerIndex.One, new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(buttons),
-                new GamePadDPad(state(Buttons.DPadUp), state(Buttons.DPadDown), state(Buttons.DPadLeft), state(Buttons.DPadRight))));
+            TestGame.ClearSaves(services);
         }
 
         private void Run(float seconds)
@@ -71,16 +45,10 @@ namespace FreedomQuest.Tests
                 game.Tick();
         }
 
-        // One press: the game reads a key as pressed on the frame it is let go.
         private void Press(Buttons button, int times = 1)
         {
             for (int i = 0; i < times; i++)
-            {
-                Hold(button);
-                game.Tick();
-                Hold(0);
-                game.Tick();
-            }
+                TestGame.Press(button, game.Tick);
         }
 
         private T Shown<T>() where T : Form
@@ -92,9 +60,9 @@ namespace FreedomQuest.Tests
         private void SignIn()
         {
             Run(1);
-            Hold(Buttons.Start);
+            TestGame.Hold(Buttons.Start);
             Run(0.1f);
-            Hold(0);
+            TestGame.Hold(0);
             Run(2.5f);
             Press(Buttons.A);
         }
@@ -109,7 +77,7 @@ namespace FreedomQuest.Tests
 
         private string SaveFile(string name)
         {
-            return Path.Combine(saveFolder, name);
+            return TestGame.SaveFile(services, name);
         }
 
         private static bool ShowsText(Form form, string text)
@@ -280,9 +248,9 @@ namespace FreedomQuest.Tests
         {
             ReachMenu();
             Press(Buttons.DPadDown, 5);
-            Hold(Buttons.A);
+            TestGame.Hold(Buttons.A);
             game.Tick();
-            Hold(0);
+            TestGame.Hold(0);
 
             Assert.True(Task.Run(() => game.Run()).Wait(TimeSpan.FromSeconds(10)));
         }
