@@ -19,7 +19,7 @@ namespace SyroZo.Utilities
 		}
 
 		/// <summary>
-		/// True if the box spans no length on any axis, for example a box whose Min and Max are
+		/// True if the box spans no length along all three axes, for example a box whose Min and Max are
 		/// the same point, or an inverted one.
 		/// </summary>
 		public static bool IsEmpty(ref BoundingBox box)

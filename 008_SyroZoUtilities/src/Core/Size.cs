@@ -28,7 +28,6 @@ namespace SyroZo.Utilities.Core
     public int Width
     {
       get { return width; }
-      set { width = value; }
     }
 
     /// <summary>

@@ -53,6 +53,7 @@ namespace SyroZo.Utilities.NoiseGeneration
 				permutation[256 + i] = permutation[i];
 		}
 
+		/// <see cref="INoiseGenerator.GetSample"/>
 		public Vector3 GetSample(Vector3 position)
 		{
 			return new Vector3(

@@ -47,20 +47,12 @@ namespace SyroZo.ContentObjects.AnimatedSpritePipeline
 		public double TransparentTimeBeforePlayback { get; set; }
 
 		/// <summary>
-		/// The art of the frames; blank art covering them until one is set.
+		/// The art of the frames: plain data carries none, so blank art covering them.
 		/// </summary>
 		[XmlIgnore]
 		public Texture2D Texture
 		{
-			get
-			{
-				if (texture == null)
-				{
-					texture = BlankTexture.Covering(Glyphs);
-				}
-				return texture;
-			}
-			set { texture = value; }
+			get { return texture ?? (texture = BlankTexture.Covering(Glyphs)); }
 		}
 	}
 }

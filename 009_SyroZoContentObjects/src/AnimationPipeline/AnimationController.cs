@@ -33,11 +33,6 @@ namespace SyroZo.ContentObjects.AnimationPipeline
 		public event EventHandler AnimationEnded;
 
 		/// <summary>
-		/// Never raised: a clip's tracks do not change.
-		/// </summary>
-		public event EventHandler AnimationTracksChanged;
-
-		/// <summary>
 		/// The clip played.
 		/// </summary>
 		public AnimationInfo AnimationSource

@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 
 namespace SyroZo.ContentObjects.AnimationPipeline
@@ -23,11 +22,6 @@ namespace SyroZo.ContentObjects.AnimationPipeline
 			this.animationController = animationController;
 			this.blendDuration = blendDuration;
 		}
-
-		/// <summary>
-		/// Never raised.
-		/// </summary>
-		public event EventHandler AnimationTracksChanged;
 
 		/// <summary>
 		/// Advances the blend and the animation.

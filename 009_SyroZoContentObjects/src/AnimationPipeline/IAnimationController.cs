@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 
 namespace SyroZo.ContentObjects.AnimationPipeline
@@ -8,11 +7,6 @@ namespace SyroZo.ContentObjects.AnimationPipeline
 	/// </summary>
 	public interface IAnimationController
 	{
-		/// <summary>
-		/// Raised when the set of bones the controller animates changes.
-		/// </summary>
-		event EventHandler AnimationTracksChanged;
-
 		/// <summary>
 		/// Whether the controller animates this bone.
 		/// </summary>

@@ -13,11 +13,6 @@ namespace SyroZo.ContentObjects.AnimationPipeline
 		List<IAnimationController> controllers = new List<IAnimationController>();
 
 		/// <summary>
-		/// Never raised.
-		/// </summary>
-		public event EventHandler AnimationTracksChanged;
-
-		/// <summary>
 		/// The weight of each controller; controllers may be added here at weight zero.
 		/// </summary>
 		public IDictionary<IAnimationController, float> ControllerWeightDictionary

@@ -1,19 +1,11 @@
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace SyroZo.ContentObjects.AnimationPipeline
 {
 	/// <summary>
-	/// The skinning entries of one mesh.
+	/// The skinning entries of one mesh; read from the model's data.
 	/// </summary>
-	public class SkinInfoCollection : ReadOnlyCollection<SkinInfo>
+	public class SkinInfoCollection : Collection<SkinInfo>
 	{
-		/// <summary>
-		/// Wraps the entries of a mesh.
-		/// </summary>
-		public SkinInfoCollection(IList<SkinInfo> skinInfo)
-			: base(skinInfo)
-		{
-		}
 	}
 }

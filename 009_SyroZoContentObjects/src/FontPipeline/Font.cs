@@ -41,20 +41,12 @@ namespace SyroZo.ContentObjects.FontPipeline
 		public List<Glyph> Glyphs { get; set; }
 
 		/// <summary>
-		/// The art of the glyphs; blank art covering them until one is set.
+		/// The art of the glyphs: plain data carries none, so blank art covering them.
 		/// </summary>
 		[XmlIgnore]
 		public Texture2D Texture
 		{
-			get
-			{
-				if (texture == null)
-				{
-					texture = BlankTexture.Covering(Glyphs.ConvertAll(glyph => glyph.Bounds));
-				}
-				return texture;
-			}
-			set { texture = value; }
+			get { return texture ?? (texture = BlankTexture.Covering(Glyphs.ConvertAll(glyph => glyph.Bounds))); }
 		}
 
 		/// <summary>

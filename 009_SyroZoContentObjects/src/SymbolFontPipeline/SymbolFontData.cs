@@ -26,20 +26,12 @@ namespace SyroZo.ContentObjects.SymbolFontPipeline
 		public List<Glyph> Symbols { get; set; }
 
 		/// <summary>
-		/// The art of the symbols; blank art covering them until one is set.
+		/// The art of the symbols: plain data carries none, so blank art covering them.
 		/// </summary>
 		[XmlIgnore]
 		public Texture2D Texture
 		{
-			get
-			{
-				if (texture == null)
-				{
-					texture = BlankTexture.Covering(Symbols.ConvertAll(symbol => symbol.Bounds));
-				}
-				return texture;
-			}
-			set { texture = value; }
+			get { return texture ?? (texture = BlankTexture.Covering(Symbols.ConvertAll(symbol => symbol.Bounds))); }
 		}
 
 		/// <summary>

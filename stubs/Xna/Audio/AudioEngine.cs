@@ -14,8 +14,6 @@ namespace Microsoft.Xna.Framework.Audio
         /// <summary>The settings file is not read.</summary>
         public AudioEngine(string settingsFile) { }
 
-        public bool IsDisposed { get; private set; }
-
         /// <summary>Moves every playing cue one step on and drops the cues that have stopped.</summary>
         public void Update()
         {
@@ -26,7 +24,7 @@ namespace Microsoft.Xna.Framework.Audio
 
         public AudioCategory GetCategory(string name) { return new AudioCategory(this, name); }
 
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
 
         internal void Add(Cue cue)
         {

@@ -1,13 +1,12 @@
 // Stand-in for XNA 3.1: Cue, one playing of a sound. No sound is heard; the play state is kept.
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework.Audio
 {
     /// <summary>
-    /// A sound's play state: prepared, then playing (and paused) until stopped. With no sound data
-    /// its length is unknown, so a played cue ends by itself after <see cref="NominalLength"/> engine
-    /// updates of playing (unpaused); Stop(AsAuthored) stops at the next engine update.
+    /// A sound's play state: prepared, then playing until stopped (never paused: nothing pauses a cue).
+    /// With no sound data its length is unknown, so a played cue ends by itself after
+    /// <see cref="NominalLength"/> engine updates of playing; Stop(AsAuthored) stops at the next engine update.
     /// </summary>
     public sealed class Cue : IDisposable
     {
@@ -15,20 +14,17 @@ namespace Microsoft.Xna.Framework.Audio
         internal const int NominalLength = 180;
 
         private readonly AudioEngine engine;
-        private readonly Dictionary<string, float> variables = new Dictionary<string, float>();
         private int playedUpdates;
 
-        internal Cue(AudioEngine engine, string name)
+        internal Cue(AudioEngine engine)
         {
             this.engine = engine;
-            Name = name;
             IsPrepared = true;
         }
 
-        public string Name { get; private set; }
         public bool IsPrepared { get; private set; }
         public bool IsPlaying { get; private set; }
-        public bool IsPaused { get; private set; }
+        public bool IsPaused { get { return false; } }
         public bool IsStopping { get; private set; }
         public bool IsStopped { get; private set; }
         public bool IsDisposed { get; private set; }
@@ -42,8 +38,7 @@ namespace Microsoft.Xna.Framework.Audio
             engine.Add(this);
         }
 
-        public void Pause() { IsPaused = IsPlaying; }
-        public void Resume() { IsPaused = false; }
+        public void Resume() { }
 
         public void Stop(AudioStopOptions options)
         {
@@ -57,13 +52,8 @@ namespace Microsoft.Xna.Framework.Audio
 
         public void Apply3D(AudioListener listener, AudioEmitter emitter) { }
 
-        public void SetVariable(string name, float value) { variables[name] = value; }
-
-        public float GetVariable(string name)
-        {
-            float value;
-            return variables.TryGetValue(name, out value) ? value : 0f;
-        }
+        /// <summary>Not kept: no sound is shaped by it.</summary>
+        public void SetVariable(string name, float value) { }
 
         public void Dispose()
         {
@@ -74,13 +64,13 @@ namespace Microsoft.Xna.Framework.Audio
         /// <summary>One engine update: a stopping cue stops; a playing one ends after its nominal length.</summary>
         internal void Advance()
         {
-            if (IsStopping || (IsPlaying && !IsPaused && ++playedUpdates >= NominalLength))
+            if (IsStopping || (IsPlaying && ++playedUpdates >= NominalLength))
                 End();
         }
 
         private void End()
         {
-            IsPrepared = IsPlaying = IsPaused = IsStopping = false;
+            IsPrepared = IsPlaying = IsStopping = false;
             IsStopped = true;
         }
     }

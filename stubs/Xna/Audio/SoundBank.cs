@@ -10,10 +10,8 @@ namespace Microsoft.Xna.Framework.Audio
 
         public SoundBank(AudioEngine audioEngine, string filename) { this.audioEngine = audioEngine; }
 
-        public bool IsDisposed { get; private set; }
+        public Cue GetCue(string name) { return new Cue(audioEngine); }
 
-        public Cue GetCue(string name) { return new Cue(audioEngine, name); }
-
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 }

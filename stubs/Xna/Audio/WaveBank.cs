@@ -9,8 +9,6 @@ namespace Microsoft.Xna.Framework.Audio
         public WaveBank(AudioEngine audioEngine, string nonStreamingWaveBankFilename) { }
         public WaveBank(AudioEngine audioEngine, string streamingWaveBankFilename, int offset, short packetsize) { }
 
-        public bool IsDisposed { get; private set; }
-
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 }

@@ -11,7 +11,7 @@ namespace Microsoft.Xna.Framework.Content
     /// Loads assets by name (relative to RootDirectory, which is relative to the program's folder
     /// unless rooted) and caches them per name until Unload.
     /// </summary>
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         readonly IServiceProvider serviceProvider;
         readonly Dictionary<string, object> loadedAssets = new Dictionary<string, object>();
@@ -30,7 +30,7 @@ namespace Microsoft.Xna.Framework.Content
 
         /// <summary>
         /// A Model with a file "&lt;root&gt;/&lt;asset&gt;.xml" is read from it (Model.FromFile); any
-        /// other XNA art type (texture, effect, model, font...) gives a blank placeholder; any other
+        /// other XNA art type (texture, effect, model) gives a blank placeholder; any other
         /// type is read from "&lt;root&gt;/&lt;asset&gt;.xml" with XmlSerializer. A missing file
         /// throws ContentLoadException.
         /// </summary>
@@ -65,11 +65,6 @@ namespace Microsoft.Xna.Framework.Content
                     disposable.Dispose();
             }
             this.loadedAssets.Clear();
-        }
-
-        public void Dispose()
-        {
-            this.Unload();
         }
 
         GraphicsDevice FindDevice()

@@ -5,15 +5,12 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         static readonly SignedInGamerCollection signedInGamers = new SignedInGamerCollection();
 
-        internal Gamer(string gamertag)
+        internal Gamer()
         {
-            this.Gamertag = gamertag;
         }
 
         /// <summary>The gamers signed in on this machine (none until Guide.ShowSignIn).</summary>
         public static SignedInGamerCollection SignedInGamers { get { return signedInGamers; } }
-
-        public string Gamertag { get; private set; }
 
         /// <summary>True once the gamer has signed out.</summary>
         public bool IsDisposed { get; internal set; }

@@ -3,9 +3,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
     public enum MessageBoxIcon
     {
-        None,
-        Alert,
-        Error,
-        Warning
+        Error
     }
 }

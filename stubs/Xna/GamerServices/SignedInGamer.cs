@@ -5,7 +5,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
     public sealed class SignedInGamer : Gamer
     {
-        internal SignedInGamer(PlayerIndex playerIndex) : base("Player " + ((int)playerIndex + 1))
+        internal SignedInGamer(PlayerIndex playerIndex)
         {
             this.PlayerIndex = playerIndex;
             this.Privileges = new GamerPrivileges();

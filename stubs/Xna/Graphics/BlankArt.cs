@@ -3,12 +3,12 @@ using System;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    /// <summary>Stand-in only: blank instances of the art types (textures, effects, models, fonts).</summary>
+    /// <summary>Stand-in only: blank instances of the art types (textures, effects, models).</summary>
     internal static class BlankArt
     {
         /// <summary>
-        /// A 1x1 white Texture2D, an Effect whose parameters and techniques appear on first access,
-        /// a Model with one root bone and no meshes, or a SpriteFont with a line spacing of 20;
+        /// A 1x1 Texture2D, an Effect whose parameters and techniques appear on first access,
+        /// or a Model with one root bone and no meshes;
         /// null when <paramref name="type"/> is not one of these. With no device, a new one is used.
         /// </summary>
         internal static object Create(Type type, GraphicsDevice device)
@@ -16,17 +16,11 @@ namespace Microsoft.Xna.Framework.Graphics
             if (device == null)
                 device = new GraphicsDevice();
             if (type == typeof(Texture2D) || type == typeof(Texture))
-            {
-                Texture2D texture = new Texture2D(device, 1, 1);
-                texture.SetData(new[] { Color.White });
-                return texture;
-            }
+                return new Texture2D(device, 1, 1);
             if (type == typeof(Effect))
                 return new Effect(device, true);
             if (type == typeof(Model))
                 return new Model(new[] { new ModelBone("Root", null, Matrix.Identity) }, new ModelMesh[0]);
-            if (type == typeof(SpriteFont))
-                return new SpriteFont(20);
             return null;
         }
     }

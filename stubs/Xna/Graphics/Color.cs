@@ -4,7 +4,7 @@ using System;
 namespace Microsoft.Xna.Framework.Graphics
 {
     /// <summary>A color of four bytes packed into one 32-bit value (A in the high byte, then R, G, B).</summary>
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         private uint packedValue;
 
@@ -43,10 +43,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public static bool operator ==(Color a, Color b) { return a.packedValue == b.packedValue; }
         public static bool operator !=(Color a, Color b) { return a.packedValue != b.packedValue; }
-        public bool Equals(Color other) { return packedValue == other.packedValue; }
-        public override bool Equals(object obj) { return obj is Color && Equals((Color)obj); }
+        public override bool Equals(object obj) { return obj is Color && this == (Color)obj; }
         public override int GetHashCode() { return packedValue.GetHashCode(); }
-        public override string ToString() { return "{R:" + R + " G:" + G + " B:" + B + " A:" + A + "}"; }
 
         private static byte ToByte(float value) { return (byte)MathF.Round(Math.Clamp(value, 0f, 1f) * 255f); }
         private static byte Lerp(byte a, byte b, float amount) { return (byte)Math.Clamp(MathF.Round(a + (b - a) * amount), 0f, 255f); }

@@ -1,11 +1,10 @@
 // Stand-in for XNA 3.1: EffectParameterCollection, the parameters of an effect.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    /// <summary>Parameters by name (null when missing, unless the collection creates missing ones) or index.</summary>
-    public sealed class EffectParameterCollection : IEnumerable<EffectParameter>
+    /// <summary>Parameters by name (null when missing, unless the collection creates missing ones).</summary>
+    public sealed class EffectParameterCollection
     {
         private readonly List<EffectParameter> parameters = new List<EffectParameter>();
         private readonly bool createMissing;
@@ -13,7 +12,6 @@ namespace Microsoft.Xna.Framework.Graphics
         internal EffectParameterCollection(bool createMissing) { this.createMissing = createMissing; }
 
         public int Count { get { return parameters.Count; } }
-        public EffectParameter this[int index] { get { return parameters[index]; } }
 
         public EffectParameter this[string name]
         {
@@ -31,8 +29,5 @@ namespace Microsoft.Xna.Framework.Graphics
             parameters.Add(parameter);
             return parameter;
         }
-
-        public IEnumerator<EffectParameter> GetEnumerator() { return parameters.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 }

@@ -4,9 +4,7 @@ namespace Microsoft.Xna.Framework.Graphics
     /// <summary>A render pass.</summary>
     public sealed class EffectPass
     {
-        internal EffectPass(string name) { Name = name; }
-
-        public string Name { get; private set; }
+        internal EffectPass() { }
 
         public void Begin() { }
         public void End() { }

@@ -7,7 +7,7 @@ namespace Microsoft.Xna.Framework.Graphics
         internal EffectTechnique(string name)
         {
             Name = name;
-            Passes = new EffectPassCollection(new EffectPass("P0"));
+            Passes = new EffectPassCollection(new EffectPass());
         }
 
         public string Name { get; private set; }

@@ -11,8 +11,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         internal EffectTechniqueCollection(bool createMissing) { this.createMissing = createMissing; }
 
-        public int Count { get { return techniques.Count; } }
-
         public EffectTechnique this[string name]
         {
             get

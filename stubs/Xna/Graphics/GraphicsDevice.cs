@@ -4,7 +4,7 @@ using System;
 namespace Microsoft.Xna.Framework.Graphics
 {
     /// <summary>A renderer with no window: it keeps its states and resources and draws nothing.</summary>
-    public class GraphicsDevice : IDisposable
+    public class GraphicsDevice
     {
         private GammaRamp gammaRamp = new GammaRamp();
         private RenderTarget2D renderTarget;
@@ -27,7 +27,8 @@ namespace Microsoft.Xna.Framework.Graphics
         public VertexDeclaration VertexDeclaration { get; set; }
         public DepthStencilBuffer DepthStencilBuffer { get; set; }
         public GraphicsDeviceStatus GraphicsDeviceStatus { get { return GraphicsDeviceStatus.Normal; } }
-        public bool IsDisposed { get; private set; }
+        /// <summary>Always false: nothing disposes the device.</summary>
+        public bool IsDisposed { get { return false; } }
 
         /// <summary>The whole of render target 0, or of the back buffer when none is set.</summary>
         public Viewport Viewport
@@ -40,6 +41,7 @@ namespace Microsoft.Xna.Framework.Graphics
             }
         }
 
+        /// <summary>Never raised: the stand-in device is not lost or reset.</summary>
         public event EventHandler DeviceLost;
         public event EventHandler DeviceReset;
 
@@ -61,17 +63,6 @@ namespace Microsoft.Xna.Framework.Graphics
         /// <summary>A copy of the current gamma ramp.</summary>
         public GammaRamp GetGammaRamp() { return gammaRamp.Clone(); }
         public void SetGammaRamp(bool calibrate, GammaRamp ramp) { gammaRamp = ramp.Clone(); }
-
-        public void Dispose() { IsDisposed = true; }
-
-        /// <summary>Stand-in only: raises DeviceLost then DeviceReset, e.g. after the back buffer size changed.</summary>
-        internal void Reset()
-        {
-            if (DeviceLost != null)
-                DeviceLost(this, EventArgs.Empty);
-            if (DeviceReset != null)
-                DeviceReset(this, EventArgs.Empty);
-        }
     }
 
     /// <summary>What GraphicsDevice.Clear clears.</summary>

@@ -1,7 +1,7 @@
 // Stand-in for XNA 3.1: IndexBuffer, index data that is kept and can be read back (and its small enums).
 namespace Microsoft.Xna.Framework.Graphics
 {
-    /// <summary>Raw index bytes of 16- or 32-bit indices; SetData stores them and GetData reads them back.</summary>
+    /// <summary>Raw index bytes; SetData stores them (the meshes' triangles) and GetData reads them back.</summary>
     public class IndexBuffer : GraphicsResource
     {
         private readonly byte[] bytes;
@@ -23,5 +23,5 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum IndexElementSize { SixteenBits, ThirtyTwoBits }
 
     /// <summary>How a buffer is used.</summary>
-    public enum BufferUsage { None, WriteOnly }
+    public enum BufferUsage { None }
 }

@@ -6,10 +6,9 @@ namespace Microsoft.Xna.Framework.Graphics
     /// <summary>A mesh: its vertex and index buffers, parts, the parts' effects and its parent bone.</summary>
     public sealed class ModelMesh
     {
-        /// <summary>Stand-in only: lets a test or BlankArt build a mesh. Effects are the parts' effects.</summary>
+        /// <summary>Stand-in only: lets a test build a mesh (the name is not kept). Effects are the parts' effects.</summary>
         public ModelMesh(string name, ModelBone parentBone, VertexBuffer vertexBuffer, IndexBuffer indexBuffer, IList<ModelMeshPart> meshParts)
         {
-            Name = name;
             ParentBone = parentBone;
             VertexBuffer = vertexBuffer;
             IndexBuffer = indexBuffer;
@@ -21,12 +20,10 @@ namespace Microsoft.Xna.Framework.Graphics
             Effects = new ModelEffectCollection(effects);
         }
 
-        public string Name { get; private set; }
         public ModelBone ParentBone { get; private set; }
         public VertexBuffer VertexBuffer { get; private set; }
         public IndexBuffer IndexBuffer { get; private set; }
         public ModelMeshPartCollection MeshParts { get; private set; }
         public ModelEffectCollection Effects { get; private set; }
-        public object Tag { get; set; }
     }
 }

@@ -18,5 +18,5 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum MultiSampleType { None }
 
     /// <summary>Format of a depth buffer.</summary>
-    public enum DepthFormat { Unknown, Depth24Stencil8 }
+    public enum DepthFormat { Depth24Stencil8 }
 }

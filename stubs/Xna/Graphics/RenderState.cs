@@ -8,28 +8,28 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public bool AlphaBlendEnable { get; set; }
         public bool AlphaTestEnable { get; set; }
-        public CompareFunction AlphaFunction { get; set; } = CompareFunction.Always;
+        public CompareFunction AlphaFunction { get; set; }
         public int ReferenceAlpha { get; set; }
-        public Blend SourceBlend { get; set; } = Blend.One;
-        public Blend DestinationBlend { get; set; } = Blend.Zero;
-        public BlendFunction AlphaBlendOperation { get; set; } = BlendFunction.Add;
-        public CullMode CullMode { get; set; } = CullMode.CullCounterClockwiseFace;
-        public bool DepthBufferEnable { get; set; } = true;
-        public bool DepthBufferWriteEnable { get; set; } = true;
+        public Blend SourceBlend { get; set; }
+        public Blend DestinationBlend { get; set; }
+        public BlendFunction AlphaBlendOperation { get; set; }
+        public CullMode CullMode { get; set; }
+        public bool DepthBufferEnable { get; set; }
+        public bool DepthBufferWriteEnable { get; set; }
         public bool PointSpriteEnable { get; set; }
         public float PointSizeMin { get; set; }
-        public float PointSizeMax { get; set; } = 64f;
+        public float PointSizeMax { get; set; }
         public bool ScissorTestEnable { get; set; }
     }
 
     /// <summary>Blend factor.</summary>
-    public enum Blend { Zero, One, SourceAlpha, InverseSourceAlpha }
+    public enum Blend { One, SourceAlpha, InverseSourceAlpha }
 
     /// <summary>How source and destination are combined.</summary>
     public enum BlendFunction { Add, ReverseSubtract }
 
     /// <summary>Comparison used by tests.</summary>
-    public enum CompareFunction { Always, Greater }
+    public enum CompareFunction { Greater }
 
     /// <summary>Which faces are culled.</summary>
     public enum CullMode { None, CullClockwiseFace, CullCounterClockwiseFace }

@@ -1,7 +1,7 @@
 // Stand-in for XNA 3.1: SpriteBatch, 2D drawing (draw calls do nothing), and its small enums.
 namespace Microsoft.Xna.Framework.Graphics
 {
-    /// <summary>Draws sprites and text; nothing is drawn in the stand-in.</summary>
+    /// <summary>Draws sprites; nothing is drawn in the stand-in.</summary>
     public class SpriteBatch : GraphicsResource
     {
         public SpriteBatch(GraphicsDevice graphicsDevice) : base(graphicsDevice) { }
@@ -11,9 +11,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color) { }
         public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation,
             Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth) { }
-        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color) { }
-        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation,
-            Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth) { }
         public void End() { }
     }
 
@@ -21,7 +18,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum SpriteBlendMode { None, AlphaBlend }
 
     /// <summary>When and in what order sprites are drawn.</summary>
-    public enum SpriteSortMode { Deferred, Immediate }
+    public enum SpriteSortMode { Immediate }
 
     /// <summary>Whether device states are saved around a sprite batch.</summary>
     public enum SaveStateMode { None }

@@ -7,8 +7,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public Vector3 Position;
         public Color Color;
 
-        public VertexPositionColor(Vector3 position, Color color) { Position = position; Color = color; }
-
         public static readonly VertexElement[] VertexElements =
         {
             new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),

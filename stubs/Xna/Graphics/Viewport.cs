@@ -12,8 +12,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public int Height { get; set; }
         public float MinDepth { get; set; }
         public float MaxDepth { get; set; }
-        public float AspectRatio { get { return Height == 0 ? 0f : (float)Width / Height; } }
-        public Rectangle Bounds { get { return new Rectangle(X, Y, Width, Height); } }
 
         /// <summary>World point to screen: x right, y down in pixels, z the depth in MinDepth..MaxDepth.</summary>
         public Vector3 Project(Vector3 source, Matrix projection, Matrix view, Matrix world)

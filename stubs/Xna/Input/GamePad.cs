@@ -22,11 +22,5 @@ namespace Microsoft.Xna.Framework.Input
         {
             states[(int)playerIndex] = state;
         }
-
-        /// <summary>No motors here: does nothing and reports success.</summary>
-        public static bool SetVibration(PlayerIndex playerIndex, float leftMotor, float rightMotor)
-        {
-            return true;
-        }
     }
 }

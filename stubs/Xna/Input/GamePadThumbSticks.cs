@@ -3,13 +3,8 @@ namespace Microsoft.Xna.Framework.Input
 {
     public struct GamePadThumbSticks
     {
-        public GamePadThumbSticks(Vector2 leftThumbstick, Vector2 rightThumbstick)
-        {
-            this.Left = leftThumbstick;
-            this.Right = rightThumbstick;
-        }
-
-        public Vector2 Left { get; private set; }
-        public Vector2 Right { get; private set; }
+        /// <summary>Centred: nothing moves the sticks in the stand-in.</summary>
+        public Vector2 Left { get; }
+        public Vector2 Right { get; }
     }
 }

@@ -3,13 +3,8 @@ namespace Microsoft.Xna.Framework.Input
 {
     public struct GamePadTriggers
     {
-        public GamePadTriggers(float leftTrigger, float rightTrigger)
-        {
-            this.Left = leftTrigger;
-            this.Right = rightTrigger;
-        }
-
-        public float Left { get; private set; }
-        public float Right { get; private set; }
+        /// <summary>Released: nothing pulls the triggers in the stand-in.</summary>
+        public float Left { get; }
+        public float Right { get; }
     }
 }

@@ -24,27 +24,12 @@ namespace Microsoft.Xna.Framework
             }
         }
 
-        public event EventHandler VisibleChanged;
-
-        /// <summary>Calls LoadContent.</summary>
-        public override void Initialize()
-        {
-            base.Initialize();
-            this.LoadContent();
-        }
-
-        protected virtual void LoadContent()
-        {
-        }
-
         public virtual void Draw(GameTime gameTime)
         {
         }
 
         protected virtual void OnVisibleChanged(object sender, EventArgs args)
         {
-            if (this.VisibleChanged != null)
-                this.VisibleChanged(sender, args);
         }
     }
 }

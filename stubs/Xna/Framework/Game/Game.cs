@@ -11,7 +11,7 @@ namespace Microsoft.Xna.Framework
         static readonly TimeSpan fixedStep = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
 
         readonly Stopwatch clock = new Stopwatch();
-        TimeSpan totalGameTime, lastRealTime;
+        TimeSpan lastRealTime;
         bool started, componentsInitialized, exiting, suppressDraw;
 
         public Game()
@@ -47,9 +47,7 @@ namespace Microsoft.Xna.Framework
             TimeSpan realTime = this.clock.Elapsed;
             TimeSpan elapsedReal = realTime - this.lastRealTime;
             this.lastRealTime = realTime;
-            TimeSpan elapsed = this.IsFixedTimeStep ? fixedStep : elapsedReal;
-            this.totalGameTime += elapsed;
-            GameTime gameTime = new GameTime(realTime, elapsedReal, this.totalGameTime, elapsed);
+            GameTime gameTime = new GameTime(this.IsFixedTimeStep ? fixedStep : elapsedReal);
             this.Update(gameTime);
             if (this.suppressDraw)
                 this.suppressDraw = false;
@@ -69,17 +67,12 @@ namespace Microsoft.Xna.Framework
             this.suppressDraw = true;
         }
 
-        /// <summary>Initializes the components present, then calls LoadContent.</summary>
+        /// <summary>Initializes the components present.</summary>
         protected virtual void Initialize()
         {
             foreach (IGameComponent component in new List<IGameComponent>(this.Components))
                 component.Initialize();
             this.componentsInitialized = true;
-            this.LoadContent();
-        }
-
-        protected virtual void LoadContent()
-        {
         }
 
         /// <summary>Updates the enabled components.</summary>

@@ -27,8 +27,6 @@ namespace Microsoft.Xna.Framework
             }
         }
 
-        public event EventHandler EnabledChanged;
-
         public virtual void Initialize()
         {
         }
@@ -39,8 +37,6 @@ namespace Microsoft.Xna.Framework
 
         protected virtual void OnEnabledChanged(object sender, EventArgs args)
         {
-            if (this.EnabledChanged != null)
-                this.EnabledChanged(sender, args);
         }
     }
 }

@@ -5,21 +5,11 @@ namespace Microsoft.Xna.Framework
 {
     public class GameTime
     {
-        public GameTime()
+        internal GameTime(TimeSpan elapsedGameTime)
         {
-        }
-
-        public GameTime(TimeSpan totalRealTime, TimeSpan elapsedRealTime, TimeSpan totalGameTime, TimeSpan elapsedGameTime)
-        {
-            this.TotalRealTime = totalRealTime;
-            this.ElapsedRealTime = elapsedRealTime;
-            this.TotalGameTime = totalGameTime;
             this.ElapsedGameTime = elapsedGameTime;
         }
 
-        public TimeSpan TotalRealTime { get; private set; }
-        public TimeSpan ElapsedRealTime { get; private set; }
-        public TimeSpan TotalGameTime { get; private set; }
         /// <summary>Game time advanced by this frame.</summary>
         public TimeSpan ElapsedGameTime { get; private set; }
     }

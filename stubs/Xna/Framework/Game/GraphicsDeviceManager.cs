@@ -1,11 +1,10 @@
 // Stand-in for XNA 3.1: GraphicsDeviceManager; makes a stand-in GraphicsDevice, opens no window.
-using System;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework
 {
     /// <summary>Registers itself as the game's IGraphicsDeviceService; the device is made when the game starts or first asked for.</summary>
-    public class GraphicsDeviceManager : IGraphicsDeviceService, IDisposable
+    public class GraphicsDeviceManager : IGraphicsDeviceService
     {
         GraphicsDevice device;
 
@@ -13,8 +12,6 @@ namespace Microsoft.Xna.Framework
         {
             game.Services.AddService(typeof(IGraphicsDeviceService), this);
         }
-
-        public event EventHandler<PreparingDeviceSettingsEventArgs> PreparingDeviceSettings;
 
         public GraphicsDevice GraphicsDevice
         {
@@ -37,14 +34,8 @@ namespace Microsoft.Xna.Framework
             this.CreateDevice();
         }
 
-        /// <summary>Raises PreparingDeviceSettings.</summary>
+        /// <summary>Called before the device is made; the settings chosen are not used.</summary>
         protected virtual void OnPreparingDeviceSettings(object sender, PreparingDeviceSettingsEventArgs args)
-        {
-            if (this.PreparingDeviceSettings != null)
-                this.PreparingDeviceSettings(sender, args);
-        }
-
-        public void Dispose()
         {
         }
 

@@ -27,6 +27,5 @@ namespace Microsoft.Xna.Framework
 
         public override bool Equals(object obj) { return obj is Vector2 && this == (Vector2)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + "}"; }
     }
 }

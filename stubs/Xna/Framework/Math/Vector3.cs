@@ -80,7 +80,6 @@ namespace Microsoft.Xna.Framework
 
         public override bool Equals(object obj) { return obj is Vector3 && this == (Vector3)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y, Z); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + "}"; }
 
         internal System.Numerics.Vector3 ToNumerics() { return new System.Numerics.Vector3(X, Y, Z); }
         internal static Vector3 From(System.Numerics.Vector3 v) { return new Vector3(v.X, v.Y, v.Z); }

@@ -19,10 +19,5 @@ namespace Tools.GameTypes.Story.StoryActions
         /// Gets or sets the name of the animation that holds the pose the cut scene ends in.
         /// </summary>
         public string CutSceneFinalStateAnimationId { get; set; }
-
-        /// <summary>
-        /// Gets or sets the id of the action that follows; empty for none.
-        /// </summary>
-        public string NextStoryActionId { get; set; }
     }
 }

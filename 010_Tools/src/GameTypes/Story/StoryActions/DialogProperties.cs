@@ -24,11 +24,6 @@ namespace Tools.GameTypes.Story.StoryActions
         public string SpeakingObjectId { get; set; }
 
         /// <summary>
-        /// Gets or sets the id of the action that follows; empty for none.
-        /// </summary>
-        public string NextStoryActionId { get; set; }
-
-        /// <summary>
         /// Gets or sets whether the dialog stops play until the player dismisses it.
         /// </summary>
         public bool IsObstructive { get; set; }

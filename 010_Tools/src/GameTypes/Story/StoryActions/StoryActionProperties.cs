@@ -11,6 +11,11 @@ namespace Tools.GameTypes.Story.StoryActions
         public string Id { get; set; }
 
         /// <summary>
+        /// Gets or sets the id of the action that follows; empty for none.
+        /// </summary>
+        public string NextStoryActionId { get; set; }
+
+        /// <summary>
         /// Returns a copy whose values can change without touching this action; the lists of the
         /// action are shared.
         /// </summary>
