@@ -46,24 +46,21 @@ namespace Microsoft.Xna.Framework
 
         public ContainmentType Contains(BoundingSphere sphere)
         {
-            ContainmentType result = ContainmentType.Contains;
-            foreach (Plane plane in planes)
-            {
-                PlaneIntersectionType side = plane.Intersects(sphere);
-                if (side == PlaneIntersectionType.Back)
-                    return ContainmentType.Disjoint;
-                if (side == PlaneIntersectionType.Intersecting)
-                    result = ContainmentType.Intersects;
-            }
-            return result;
+            return Contains(plane => plane.Intersects(sphere));
         }
 
         public ContainmentType Contains(BoundingBox box)
         {
+            return Contains(plane => plane.Intersects(box));
+        }
+
+        // Outside one plane is outside the frustum; crossing any plane is a partial overlap.
+        private ContainmentType Contains(System.Func<Plane, PlaneIntersectionType> sideOf)
+        {
             ContainmentType result = ContainmentType.Contains;
             foreach (Plane plane in planes)
             {
-                PlaneIntersectionType side = plane.Intersects(box);
+                PlaneIntersectionType side = sideOf(plane);
                 if (side == PlaneIntersectionType.Back)
                     return ContainmentType.Disjoint;
                 if (side == PlaneIntersectionType.Intersecting)
