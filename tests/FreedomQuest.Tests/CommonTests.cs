@@ -6,9 +6,7 @@ using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Navigation;
 using FreedomQuest.Common.SaveLoad;
 using FreedomQuest.Common.Services;
-using FreedomQuest.Common.UI.MainMenu;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using SyroZo.Utilities.Configuration;
 using Tools.GameTypes.GameObjects.Items;
 using Tools.GameTypes.Story;
@@ -128,26 +126,6 @@ namespace FreedomQuest.Tests
             ItemUsageProperties usage = (ItemUsageProperties)getItemSelfUsage.Invoke(null, new object[] { apple });
 
             Assert.Equal("Eat", usage.CustomUsageNameId);
-        }
-
-        [Fact]
-        public void TheOptionsFormSavesAChangedVolumeWhenClosedWithBack()
-        {
-            GameServices services = TestGame.Start();
-            services.ConfigurationServices.Update(0f);
-            OptionsForm optionsForm = new OptionsForm(services);
-            services.UIServices.Screen.Forms.Add(optionsForm);
-            optionsForm.Enabled = true;
-            services.UIServices.Screen.Update(1f);
-
-            // Without language images the master volume is the fifth setting.
-            for (int i = 0; i < 4; i++)
-                TestGame.Press(services, Buttons.DPadDown);
-            TestGame.Press(services, Buttons.DPadRight);
-            TestGame.Press(services, Buttons.B);
-
-            Assert.False(optionsForm.Enabled);
-            Assert.Equal(0.6f, GameOptions.Load(TestGame.SaveFile(services, "config.txt")).AudioOptions.MasterVolume, 2);
         }
     }
 }

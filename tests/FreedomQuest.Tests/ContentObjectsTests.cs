@@ -20,13 +20,25 @@ namespace FreedomQuest.Tests
         private static BonePose ArmWithClip(out AnimationInfo clip)
         {
             Model model = new Model(new[] { new ModelBone("Arm", null, Matrix.Identity) }, new ModelMesh[0]);
-            Dictionary<string, IList<Keyframe>> tracks = new Dictionary<string, IList<Keyframe>>();
-            tracks["Arm"] = new[]
+            // Filled through the setters, as the XML reader fills it.
+            AnimationInfo move = new AnimationInfo
             {
-                new Keyframe(TimeSpan.Zero, Matrix.Identity),
-                new Keyframe(TimeSpan.FromSeconds(1), Matrix.CreateTranslation(10, 0, 0)),
+                Name = "Move",
+                Duration = TimeSpan.FromSeconds(1),
+                TrackList = new[]
+                {
+                    new AnimationTrack
+                    {
+                        Bone = "Arm",
+                        Keyframes = new[]
+                        {
+                            new Keyframe { Time = TimeSpan.Zero, Transform = Matrix.Identity },
+                            new Keyframe { Time = TimeSpan.FromSeconds(1), Transform = Matrix.CreateTranslation(10, 0, 0) },
+                        },
+                    },
+                },
             };
-            model.Tag = new Dictionary<string, object> { { "Animations", new[] { new AnimationInfo("Move", TimeSpan.FromSeconds(1), tracks) } } };
+            model.Tag = new Dictionary<string, object> { { "Animations", new[] { move } } };
             clip = AnimationInfoCollection.FromModel(model)["Move"];
             return BonePoseCollection.FromModelBoneCollection(model.Bones)["Arm"];
         }

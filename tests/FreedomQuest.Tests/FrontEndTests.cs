@@ -21,65 +21,9 @@ using Xunit;
 
 namespace FreedomQuest.Tests
 {
-    // The program as it joins itself: MyGame on the stand-in, driven frame by frame with pad presses.
-    public class FrontEndTests
+    // The program's front end, from its start.
+    public class FrontEndTests : ProgramTest
     {
-        private readonly MyGame game = new MyGame();
-        private readonly GameServices services;
-
-        // Starts the program on its shipped content, with no gamer signed in and an empty save
-        // folder, and runs its first frame.
-        public FrontEndTests()
-        {
-            for (PlayerIndex pad = PlayerIndex.One; pad <= PlayerIndex.Four; pad++)
-                Guide.SimulateSignOut(pad);
-            TestGame.Hold(0);
-            game.Tick();
-            services = ((GameManager)typeof(MyGame).GetField("gameManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game)).GameServices;
-            TestGame.ClearSaves(services);
-        }
-
-        private void Run(float seconds)
-        {
-            for (float time = 0; time < seconds; time += 1 / 60f)
-                game.Tick();
-        }
-
-        private void Press(Buttons button, int times = 1)
-        {
-            for (int i = 0; i < times; i++)
-                TestGame.Press(button, game.Tick);
-        }
-
-        private T Shown<T>() where T : Form
-        {
-            return services.UIServices.Screen.Forms.OfType<T>().FirstOrDefault(form => form.IsVisible);
-        }
-
-        // Start on pad one signs in and picks the storage device; after the autosave notice, A goes on.
-        private void SignIn()
-        {
-            Run(1);
-            TestGame.Hold(Buttons.Start);
-            Run(0.1f);
-            TestGame.Hold(0);
-            Run(2.5f);
-            Press(Buttons.A);
-        }
-
-        // From the start to the main menu, faded in far enough to take input.
-        private MainMenuForm ReachMenu()
-        {
-            SignIn();
-            Run(1);
-            return Shown<MainMenuForm>();
-        }
-
-        private string SaveFile(string name)
-        {
-            return TestGame.SaveFile(services, name);
-        }
-
         private static bool ShowsText(Form form, string text)
         {
             return form.Controls.OfType<GraphicalTextBox>().Any(box => box.Text != null && box.Text.Value == text);

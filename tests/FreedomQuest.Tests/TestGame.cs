@@ -55,10 +55,10 @@ namespace FreedomQuest.Tests
             Directory.CreateDirectory(folder);
         }
 
-        public static void Hold(Buttons buttons)
+        public static void Hold(Buttons buttons, Vector2 leftStick = default, Vector2 rightStick = default, float leftTrigger = 0, float rightTrigger = 0)
         {
             Func<Buttons, ButtonState> state = b => (buttons & b) != 0 ? ButtonState.Pressed : ButtonState.Released;
-            GamePad.SetState(PlayerIndex.One, new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(buttons),
+            GamePad.SetState(PlayerIndex.One, new GamePadState(new GamePadThumbSticks(leftStick, rightStick), new GamePadTriggers(leftTrigger, rightTrigger), new GamePadButtons(buttons),
                 new GamePadDPad(state(Buttons.DPadUp), state(Buttons.DPadDown), state(Buttons.DPadLeft), state(Buttons.DPadRight))));
         }
 

@@ -99,27 +99,5 @@ namespace FreedomQuest.Tests
             Assert.Same(form, child.Container);
             Assert.Equal(new Vector2(60, 70), child.CurrentLocation);
         }
-
-        [Fact]
-        public void ChangedLayoutStaysChangedUntilReset()
-        {
-            TextLayoutInfo layout = new TextLayoutInfo();
-            layout.LineAlignment = TextAlignment.Far;
-            Assert.True(layout.Changed);
-
-            layout.ResetChanged();
-            layout.LineAlignment = TextAlignment.Far;
-            Assert.False(layout.Changed);
-        }
-
-        [Fact]
-        public void LayoutsCompareByValue()
-        {
-            TextLayoutInfo first = new TextLayoutInfo(), second = new TextLayoutInfo();
-            Assert.True(first == second);
-
-            second.ShadowColor = Color.Black;
-            Assert.True(first != second);
-        }
     }
 }

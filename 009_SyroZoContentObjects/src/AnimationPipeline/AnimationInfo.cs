@@ -19,16 +19,6 @@ namespace SyroZo.ContentObjects.AnimationPipeline
 		}
 
 		/// <summary>
-		/// Creates a clip; each keyframe list must be in time order.
-		/// </summary>
-		public AnimationInfo(string name, TimeSpan duration, IDictionary<string, IList<Keyframe>> tracks)
-		{
-			this.Name = name;
-			this.Duration = duration;
-			this.Tracks = tracks;
-		}
-
-		/// <summary>
 		/// The name of the clip.
 		/// </summary>
 		public string Name { get; set; }

@@ -9,22 +9,6 @@ namespace SyroZo.ContentObjects.AnimationPipeline
 	public class Keyframe
 	{
 		/// <summary>
-		/// Creates an empty keyframe, for XML reading.
-		/// </summary>
-		public Keyframe()
-		{
-		}
-
-		/// <summary>
-		/// Creates a keyframe.
-		/// </summary>
-		public Keyframe(TimeSpan time, Matrix transform)
-		{
-			this.Time = time;
-			this.Transform = transform;
-		}
-
-		/// <summary>
 		/// The time of the keyframe from the start of the animation.
 		/// </summary>
 		public TimeSpan Time { get; set; }

@@ -1,7 +1,10 @@
-// Stand-in for XNA 3.1: AudioCategory, a named group of sounds whose volume and pause state the engine keeps.
+// Stand-in for XNA 3.1: AudioCategory, a named group of cues that is paused, resumed or stopped together.
 namespace Microsoft.Xna.Framework.Audio
 {
-    /// <summary>A category of the engine: its volume and pause state are stored there (cues are not grouped).</summary>
+    /// <summary>
+    /// A category of the engine: its volume is stored there; Pause, Resume and Stop act on its playing cues
+    /// (which cues are in it: see <see cref="AudioEngine.CuesOf"/>).
+    /// </summary>
     public struct AudioCategory
     {
         private readonly AudioEngine engine;
@@ -15,9 +18,23 @@ namespace Microsoft.Xna.Framework.Audio
         public string Name { get; private set; }
 
         public void SetVolume(float volume) { engine.CategoryVolumes[Name] = volume; }
-        public void Pause() { engine.PausedCategories.Add(Name); }
-        public void Resume() { engine.PausedCategories.Remove(Name); }
-        /// <summary>Does nothing: cues are not grouped by category in the stand-in.</summary>
-        public void Stop(AudioStopOptions options) { }
+
+        public void Pause()
+        {
+            foreach (Cue cue in engine.CuesOf(Name))
+                cue.Pause();
+        }
+
+        public void Resume()
+        {
+            foreach (Cue cue in engine.CuesOf(Name))
+                cue.Resume();
+        }
+
+        public void Stop(AudioStopOptions options)
+        {
+            foreach (Cue cue in engine.CuesOf(Name))
+                cue.Stop(options);
+        }
     }
 }

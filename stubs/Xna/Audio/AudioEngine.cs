@@ -9,7 +9,6 @@ namespace Microsoft.Xna.Framework.Audio
     {
         private readonly List<Cue> playingCues = new List<Cue>();
         internal readonly Dictionary<string, float> CategoryVolumes = new Dictionary<string, float>();
-        internal readonly HashSet<string> PausedCategories = new HashSet<string>();
 
         /// <summary>The settings file is not read.</summary>
         public AudioEngine(string settingsFile) { }
@@ -23,6 +22,16 @@ namespace Microsoft.Xna.Framework.Audio
         }
 
         public AudioCategory GetCategory(string name) { return new AudioCategory(this, name); }
+
+        /// <summary>
+        /// The playing or paused cues of a category. The sound bank that says which category a cue is in is not
+        /// read, so a cue is in the category its name begins with: "Music - Menu" in "Music", "Effects - Fan" in
+        /// "Effect", "UI - Menu 1" in "UI"; a cue whose name begins with no category's name is in none.
+        /// </summary>
+        internal List<Cue> CuesOf(string category)
+        {
+            return playingCues.FindAll(cue => cue.Name.StartsWith(category, StringComparison.Ordinal));
+        }
 
         public void Dispose() { }
 

@@ -4,7 +4,8 @@ using System;
 namespace Microsoft.Xna.Framework.Audio
 {
     /// <summary>
-    /// A sound's play state: prepared, then playing until stopped (never paused: nothing pauses a cue).
+    /// A sound's play state: prepared, then playing until stopped; its category's Pause pauses it, and Resume
+    /// (its own or the category's) takes it up again.
     /// With no sound data its length is unknown, so a played cue ends by itself after
     /// <see cref="NominalLength"/> engine updates of playing; Stop(AsAuthored) stops at the next engine update.
     /// </summary>
@@ -16,15 +17,19 @@ namespace Microsoft.Xna.Framework.Audio
         private readonly AudioEngine engine;
         private int playedUpdates;
 
-        internal Cue(AudioEngine engine)
+        internal Cue(AudioEngine engine, string name)
         {
             this.engine = engine;
+            Name = name;
             IsPrepared = true;
         }
 
+        /// <summary>The cue name the sound bank was asked for; the engine finds the cue's category by it.</summary>
+        internal string Name { get; private set; }
+
         public bool IsPrepared { get; private set; }
         public bool IsPlaying { get; private set; }
-        public bool IsPaused { get { return false; } }
+        public bool IsPaused { get; private set; }
         public bool IsStopping { get; private set; }
         public bool IsStopped { get; private set; }
         public bool IsDisposed { get; private set; }
@@ -38,7 +43,22 @@ namespace Microsoft.Xna.Framework.Audio
             engine.Add(this);
         }
 
-        public void Resume() { }
+        public void Resume()
+        {
+            if (!IsPaused)
+                return;
+            IsPaused = false;
+            IsPlaying = true;
+        }
+
+        /// <summary>Called by the cue's category: a paused cue does not play on, and Stop ends it at once.</summary>
+        internal void Pause()
+        {
+            if (!IsPlaying)
+                return;
+            IsPlaying = false;
+            IsPaused = true;
+        }
 
         public void Stop(AudioStopOptions options)
         {
@@ -70,7 +90,7 @@ namespace Microsoft.Xna.Framework.Audio
 
         private void End()
         {
-            IsPrepared = IsPlaying = IsStopping = false;
+            IsPrepared = IsPlaying = IsPaused = IsStopping = false;
             IsStopped = true;
         }
     }

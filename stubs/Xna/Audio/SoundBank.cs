@@ -10,7 +10,7 @@ namespace Microsoft.Xna.Framework.Audio
 
         public SoundBank(AudioEngine audioEngine, string filename) { this.audioEngine = audioEngine; }
 
-        public Cue GetCue(string name) { return new Cue(audioEngine); }
+        public Cue GetCue(string name) { return new Cue(audioEngine, name); }
 
         public void Dispose() { }
     }

@@ -3,7 +3,13 @@ namespace Microsoft.Xna.Framework.Input
 {
     public struct GamePadThumbSticks
     {
-        /// <summary>Centred: nothing moves the sticks in the stand-in.</summary>
+        /// <summary>The sticks at the given positions; default(GamePadThumbSticks) is centred.</summary>
+        public GamePadThumbSticks(Vector2 leftThumbstick, Vector2 rightThumbstick)
+        {
+            this.Left = leftThumbstick;
+            this.Right = rightThumbstick;
+        }
+
         public Vector2 Left { get; }
         public Vector2 Right { get; }
     }

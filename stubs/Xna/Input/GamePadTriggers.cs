@@ -3,7 +3,13 @@ namespace Microsoft.Xna.Framework.Input
 {
     public struct GamePadTriggers
     {
-        /// <summary>Released: nothing pulls the triggers in the stand-in.</summary>
+        /// <summary>The triggers pulled this far; default(GamePadTriggers) is released.</summary>
+        public GamePadTriggers(float leftTrigger, float rightTrigger)
+        {
+            this.Left = leftTrigger;
+            this.Right = rightTrigger;
+        }
+
         public float Left { get; }
         public float Right { get; }
     }

@@ -9,6 +9,10 @@ namespace Tools.ContentObjects.GameObjectsPipeline
     /// </summary>
     public class CharacterPropertiesData
     {
+        private AnimationMapping animationMapping = new AnimationMapping();
+        private CharacterGameplayProperties gameplayProperties = new CharacterGameplayProperties();
+        private CharacterPhysicalProperties physicalProperties = new CharacterPhysicalProperties();
+
         /// <summary>
         /// Gets or sets the id of the character.
         /// </summary>
@@ -28,16 +32,28 @@ namespace Tools.ContentObjects.GameObjectsPipeline
         /// <summary>
         /// Gets or sets the clips of the model for each animation role.
         /// </summary>
-        public AnimationMapping AnimationMapping { get; set; } = new AnimationMapping();
+        public AnimationMapping AnimationMapping
+        {
+            get { return this.animationMapping; }
+            set { this.animationMapping = value; }
+        }
 
         /// <summary>
         /// Gets or sets the gameplay values the character starts with.
         /// </summary>
-        public CharacterGameplayProperties GameplayProperties { get; set; } = new CharacterGameplayProperties();
+        public CharacterGameplayProperties GameplayProperties
+        {
+            get { return this.gameplayProperties; }
+            set { this.gameplayProperties = value; }
+        }
 
         /// <summary>
         /// Gets or sets the body and movement values.
         /// </summary>
-        public CharacterPhysicalProperties PhysicalProperties { get; set; } = new CharacterPhysicalProperties();
+        public CharacterPhysicalProperties PhysicalProperties
+        {
+            get { return this.physicalProperties; }
+            set { this.physicalProperties = value; }
+        }
     }
 }

@@ -7,9 +7,15 @@ namespace Tools.ContentObjects.GameObjectsPipeline
     /// </summary>
     public class DummyMeshProperties
     {
+        private Vector3 extents = new Vector3(1f);
+
         /// <summary>
         /// Gets or sets the size of the box, centered on the object's origin.
         /// </summary>
-        public Vector3 Extents { get; set; } = new Vector3(1f);
+        public Vector3 Extents
+        {
+            get { return this.extents; }
+            set { this.extents = value; }
+        }
     }
 }

@@ -14,6 +14,12 @@ namespace Tools.ContentObjects.GameObjectsPipeline
     /// </summary>
     public class GameObjectData
     {
+        private DummyMeshProperties dummyMeshProperties = new DummyMeshProperties();
+        private PhysicalAttributes physicalAttributes = new PhysicalAttributes();
+        private List<AttachedObject> attachedObjects = new List<AttachedObject>();
+        private List<ObjectAction> actions = new List<ObjectAction>();
+        private List<FunctionData> functions = new List<FunctionData>();
+
         /// <summary>
         /// Gets or sets the asset name of the model; empty for an object shown as a box.
         /// </summary>
@@ -43,29 +49,49 @@ namespace Tools.ContentObjects.GameObjectsPipeline
         /// <summary>
         /// Gets or sets the box of an object without a model.
         /// </summary>
-        public DummyMeshProperties DummyMeshProperties { get; set; } = new DummyMeshProperties();
+        public DummyMeshProperties DummyMeshProperties
+        {
+            get { return this.dummyMeshProperties; }
+            set { this.dummyMeshProperties = value; }
+        }
 
         /// <summary>
         /// Gets or sets the physical body.
         /// </summary>
-        public PhysicalAttributes PhysicalAttributes { get; set; } = new PhysicalAttributes();
+        public PhysicalAttributes PhysicalAttributes
+        {
+            get { return this.physicalAttributes; }
+            set { this.physicalAttributes = value; }
+        }
 
         /// <summary>
         /// Gets the locators, lights, particle systems and sounds on the bones of the model.
         /// </summary>
         [XmlArrayItem(typeof(AttachedObject)), XmlArrayItem(typeof(AttachedLocator)), XmlArrayItem(typeof(AttachedLight)),
          XmlArrayItem(typeof(AttachedParticleData)), XmlArrayItem(typeof(AttachedSound))]
-        public List<AttachedObject> AttachedObjects { get; set; } = new List<AttachedObject>();
+        public List<AttachedObject> AttachedObjects
+        {
+            get { return this.attachedObjects; }
+            set { this.attachedObjects = value; }
+        }
 
         /// <summary>
         /// Gets the actions that drive lights, particles and sounds from the functions.
         /// </summary>
-        public List<ObjectAction> Actions { get; set; } = new List<ObjectAction>();
+        public List<ObjectAction> Actions
+        {
+            get { return this.actions; }
+            set { this.actions = value; }
+        }
 
         /// <summary>
         /// Gets the functions, values keyed to the model's animations.
         /// </summary>
-        public List<FunctionData> Functions { get; set; } = new List<FunctionData>();
+        public List<FunctionData> Functions
+        {
+            get { return this.functions; }
+            set { this.functions = value; }
+        }
 
         /// <summary>
         /// Loads the art the definition names: the model, the portrait or thumbnail, and the

@@ -8,6 +8,10 @@ namespace Tools.ContentObjects.GameObjectsPipeline
     /// </summary>
     public class ItemInteractionProperties
     {
+        private List<ItemUsageProperties> itemUsages = new List<ItemUsageProperties>();
+        private List<string> characterIdsCanInteractWithThisItem = new List<string>();
+        private List<string> characterIdsToBeGivenTo = new List<string>();
+
         /// <summary>
         /// Gets or sets whether the item can be taken in hand.
         /// </summary>
@@ -26,16 +30,28 @@ namespace Tools.ContentObjects.GameObjectsPipeline
         /// <summary>
         /// Gets the usages of the item.
         /// </summary>
-        public List<ItemUsageProperties> ItemUsages { get; set; } = new List<ItemUsageProperties>();
+        public List<ItemUsageProperties> ItemUsages
+        {
+            get { return this.itemUsages; }
+            set { this.itemUsages = value; }
+        }
 
         /// <summary>
         /// Gets the ids of the characters that can interact with the item; none means everyone.
         /// </summary>
-        public List<string> CharacterIdsCanInteractWithThisItem { get; set; } = new List<string>();
+        public List<string> CharacterIdsCanInteractWithThisItem
+        {
+            get { return this.characterIdsCanInteractWithThisItem; }
+            set { this.characterIdsCanInteractWithThisItem = value; }
+        }
 
         /// <summary>
         /// Gets the ids of the characters the item can be given to.
         /// </summary>
-        public List<string> CharacterIdsToBeGivenTo { get; set; } = new List<string>();
+        public List<string> CharacterIdsToBeGivenTo
+        {
+            get { return this.characterIdsToBeGivenTo; }
+            set { this.characterIdsToBeGivenTo = value; }
+        }
     }
 }

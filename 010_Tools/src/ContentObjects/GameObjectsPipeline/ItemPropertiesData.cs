@@ -8,6 +8,8 @@ namespace Tools.ContentObjects.GameObjectsPipeline
     /// </summary>
     public class ItemPropertiesData
     {
+        private ItemInteractionProperties interactionProperties = new ItemInteractionProperties();
+
         /// <summary>
         /// Gets or sets the id of the item.
         /// </summary>
@@ -32,6 +34,10 @@ namespace Tools.ContentObjects.GameObjectsPipeline
         /// <summary>
         /// Gets or sets what the player can do with the item.
         /// </summary>
-        public ItemInteractionProperties InteractionProperties { get; set; } = new ItemInteractionProperties();
+        public ItemInteractionProperties InteractionProperties
+        {
+            get { return this.interactionProperties; }
+            set { this.interactionProperties = value; }
+        }
     }
 }

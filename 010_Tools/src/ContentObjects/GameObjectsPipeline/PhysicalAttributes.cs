@@ -7,6 +7,9 @@ namespace Tools.ContentObjects.GameObjectsPipeline
     /// </summary>
     public class PhysicalAttributes
     {
+        private float mass = 1f;
+        private float friction = 0.5f;
+
         /// <summary>
         /// Gets or sets how the object takes part in the simulation.
         /// </summary>
@@ -15,12 +18,20 @@ namespace Tools.ContentObjects.GameObjectsPipeline
         /// <summary>
         /// Gets or sets the mass.
         /// </summary>
-        public float Mass { get; set; } = 1f;
+        public float Mass
+        {
+            get { return this.mass; }
+            set { this.mass = value; }
+        }
 
         /// <summary>
         /// Gets or sets the friction coefficient.
         /// </summary>
-        public float Friction { get; set; } = 0.5f;
+        public float Friction
+        {
+            get { return this.friction; }
+            set { this.friction = value; }
+        }
 
         /// <summary>
         /// Gets or sets the restitution (bounciness).

@@ -11,42 +11,78 @@ namespace Tools.ContentObjects.GameScenesPipeline
     /// </summary>
     public class GameSceneData
     {
+        private List<BaseNode> nodes = new List<BaseNode>();
+        private List<SceneEntryNode> sceneEntries = new List<SceneEntryNode>();
+        private List<ConstraintNode> constraints = new List<ConstraintNode>();
+        private List<CameraBookmarkNode> cameraBookmarks = new List<CameraBookmarkNode>();
+        private List<CharacterBehaviorNode> characterBehaviors = new List<CharacterBehaviorNode>();
+        private SceneGraphicalProperties graphicalProperties = new SceneGraphicalProperties();
+        private SceneMusicalProperties musicalProperties = new SceneMusicalProperties();
+
         /// <summary>
         /// Gets the locators and game objects of the scene.
         /// </summary>
         [XmlArrayItem(typeof(LocatorNode)), XmlArrayItem(typeof(GameObjectNodeData))]
-        public List<BaseNode> Nodes { get; set; } = new List<BaseNode>();
+        public List<BaseNode> Nodes
+        {
+            get { return this.nodes; }
+            set { this.nodes = value; }
+        }
 
         /// <summary>
         /// Gets the entries of the scene.
         /// </summary>
-        public List<SceneEntryNode> SceneEntries { get; set; } = new List<SceneEntryNode>();
+        public List<SceneEntryNode> SceneEntries
+        {
+            get { return this.sceneEntries; }
+            set { this.sceneEntries = value; }
+        }
 
         /// <summary>
         /// Gets the links between objects of the scene.
         /// </summary>
         [XmlArrayItem(typeof(SimpleConstraintNode)), XmlArrayItem(typeof(RopeConstraintNodeData))]
-        public List<ConstraintNode> Constraints { get; set; } = new List<ConstraintNode>();
+        public List<ConstraintNode> Constraints
+        {
+            get { return this.constraints; }
+            set { this.constraints = value; }
+        }
 
         /// <summary>
         /// Gets the camera views of the scene.
         /// </summary>
-        public List<CameraBookmarkNode> CameraBookmarks { get; set; } = new List<CameraBookmarkNode>();
+        public List<CameraBookmarkNode> CameraBookmarks
+        {
+            get { return this.cameraBookmarks; }
+            set { this.cameraBookmarks = value; }
+        }
 
         /// <summary>
         /// Gets the paths characters of the scene can walk.
         /// </summary>
-        public List<CharacterBehaviorNode> CharacterBehaviors { get; set; } = new List<CharacterBehaviorNode>();
+        public List<CharacterBehaviorNode> CharacterBehaviors
+        {
+            get { return this.characterBehaviors; }
+            set { this.characterBehaviors = value; }
+        }
 
         /// <summary>
         /// Gets or sets the fog and ambient light.
         /// </summary>
-        public SceneGraphicalProperties GraphicalProperties { get; set; } = new SceneGraphicalProperties();
+        public SceneGraphicalProperties GraphicalProperties
+        {
+            get { return this.graphicalProperties; }
+            set { this.graphicalProperties = value; }
+        }
 
         /// <summary>
         /// Gets or sets the music.
         /// </summary>
-        public SceneMusicalProperties MusicalProperties { get; set; } = new SceneMusicalProperties();
+        public SceneMusicalProperties MusicalProperties
+        {
+            get { return this.musicalProperties; }
+            set { this.musicalProperties = value; }
+        }
 
         /// <summary>
         /// Loads the art of the game objects of the scene.

@@ -11,6 +11,8 @@ namespace Tools.ContentObjects.ParticleObjectsPipeline
     /// </summary>
     public class ParticleObjectData
     {
+        private List<ParticleEmitterNodeData> emitterNodes = new List<ParticleEmitterNodeData>();
+
         /// <summary>
         /// Gets or sets the asset name of the particle texture.
         /// </summary>
@@ -30,7 +32,11 @@ namespace Tools.ContentObjects.ParticleObjectsPipeline
         /// <summary>
         /// Gets the emitters.
         /// </summary>
-        public List<ParticleEmitterNodeData> EmitterNodes { get; set; } = new List<ParticleEmitterNodeData>();
+        public List<ParticleEmitterNodeData> EmitterNodes
+        {
+            get { return this.emitterNodes; }
+            set { this.emitterNodes = value; }
+        }
 
         /// <summary>
         /// Loads the texture the definition names.

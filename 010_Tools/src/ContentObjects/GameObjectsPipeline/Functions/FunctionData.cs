@@ -8,6 +8,8 @@ namespace Tools.ContentObjects.GameObjectsPipeline.Functions
     /// </summary>
     public class FunctionData
     {
+        private List<Vector2> keys = new List<Vector2>();
+
         /// <summary>
         /// Gets or sets the id of the function within its object.
         /// </summary>
@@ -26,6 +28,10 @@ namespace Tools.ContentObjects.GameObjectsPipeline.Functions
         /// <summary>
         /// Gets the keys of the curve in time order: X is the time in seconds, Y the value.
         /// </summary>
-        public List<Vector2> Keys { get; set; } = new List<Vector2>();
+        public List<Vector2> Keys
+        {
+            get { return this.keys; }
+            set { this.keys = value; }
+        }
     }
 }

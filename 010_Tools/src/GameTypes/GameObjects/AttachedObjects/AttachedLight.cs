@@ -9,11 +9,19 @@ namespace Tools.GameTypes.GameObjects.AttachedObjects
     /// </summary>
     public class AttachedLight : AttachedObject
     {
+        private Color color = Color.White;
+        private float range = 10f;
+        private float intensity = 1f;
+
         /// <summary>
         /// Gets or sets the light color.
         /// </summary>
         [XmlIgnore]
-        public Color Color { get; set; } = Color.White;
+        public Color Color
+        {
+            get { return this.color; }
+            set { this.color = value; }
+        }
 
         /// <summary>
         /// Gets or sets the light color as red, green and blue from 0 to 1, as a file gives it.
@@ -28,12 +36,20 @@ namespace Tools.GameTypes.GameObjects.AttachedObjects
         /// <summary>
         /// Gets or sets the light range in world units.
         /// </summary>
-        public float Range { get; set; } = 10f;
+        public float Range
+        {
+            get { return this.range; }
+            set { this.range = value; }
+        }
 
         /// <summary>
         /// Gets or sets the full intensity of the light.
         /// </summary>
-        public float Intensity { get; set; } = 1f;
+        public float Intensity
+        {
+            get { return this.intensity; }
+            set { this.intensity = value; }
+        }
 
         /// <summary>
         /// Gets or sets whether the light casts shadows.

@@ -8,6 +8,8 @@ namespace Tools.GameTypes.GameObjects.AttachedObjects
     /// </summary>
     public class AttachedObject
     {
+        private Matrix offset = Matrix.Identity;
+
         /// <summary>
         /// Gets or sets the id, unique among the attachments of one object.
         /// </summary>
@@ -26,6 +28,10 @@ namespace Tools.GameTypes.GameObjects.AttachedObjects
         /// <summary>
         /// Gets or sets the placement relative to the bone.
         /// </summary>
-        public Matrix Offset { get; set; } = Matrix.Identity;
+        public Matrix Offset
+        {
+            get { return this.offset; }
+            set { this.offset = value; }
+        }
     }
 }

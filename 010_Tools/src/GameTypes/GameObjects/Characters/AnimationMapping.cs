@@ -7,10 +7,16 @@ namespace Tools.GameTypes.GameObjects.Characters
     /// </summary>
     public class AnimationMapping
     {
+        private List<AnimationMappingEntry> entries = new List<AnimationMappingEntry>();
+
         /// <summary>
         /// Gets the mapped roles.
         /// </summary>
-        public List<AnimationMappingEntry> Entries { get; set; } = new List<AnimationMappingEntry>();
+        public List<AnimationMappingEntry> Entries
+        {
+            get { return this.entries; }
+            set { this.entries = value; }
+        }
 
         /// <summary>
         /// Gets the clip names of a role; a role with no entry has none.

@@ -7,6 +7,8 @@ namespace Tools.GameTypes.GameObjects.Characters
     /// </summary>
     public class AnimationMappingEntry
     {
+        private List<string> animationNames = new List<string>();
+
         /// <summary>
         /// Gets or sets the animation role.
         /// </summary>
@@ -15,6 +17,10 @@ namespace Tools.GameTypes.GameObjects.Characters
         /// <summary>
         /// Gets the names of the model's clips for the role.
         /// </summary>
-        public List<string> AnimationNames { get; set; } = new List<string>();
+        public List<string> AnimationNames
+        {
+            get { return this.animationNames; }
+            set { this.animationNames = value; }
+        }
     }
 }

@@ -7,10 +7,17 @@ namespace Tools.GameTypes.GameObjects.Characters
     /// </summary>
     public class CharacterGameplayProperties
     {
+        private int healthPoints = 100;
+        private List<string> itemsInInventory = new List<string>();
+
         /// <summary>
         /// Gets or sets the full health of the character.
         /// </summary>
-        public int HealthPoints { get; set; } = 100;
+        public int HealthPoints
+        {
+            get { return this.healthPoints; }
+            set { this.healthPoints = value; }
+        }
 
         /// <summary>
         /// Gets or sets whether the player can control the character.
@@ -20,7 +27,11 @@ namespace Tools.GameTypes.GameObjects.Characters
         /// <summary>
         /// Gets the ids of the items the character carries from the start.
         /// </summary>
-        public List<string> ItemsInInventory { get; set; } = new List<string>();
+        public List<string> ItemsInInventory
+        {
+            get { return this.itemsInInventory; }
+            set { this.itemsInInventory = value; }
+        }
 
         /// <summary>
         /// Gets or sets how far the character hears.

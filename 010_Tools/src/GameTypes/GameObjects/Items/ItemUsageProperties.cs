@@ -7,6 +7,8 @@ namespace Tools.GameTypes.GameObjects.Items
     /// </summary>
     public class ItemUsageProperties
     {
+        private List<string> createdItems = new List<string>();
+
         /// <summary>
         /// Gets or sets the id of the object the item is used on; empty for using the item alone.
         /// </summary>
@@ -20,7 +22,11 @@ namespace Tools.GameTypes.GameObjects.Items
         /// <summary>
         /// Gets the ids of the items created by the usage.
         /// </summary>
-        public List<string> CreatedItems { get; set; } = new List<string>();
+        public List<string> CreatedItems
+        {
+            get { return this.createdItems; }
+            set { this.createdItems = value; }
+        }
 
         /// <summary>
         /// Gets or sets whether the used item disappears.

@@ -7,6 +7,8 @@ namespace Tools.GameTypes.GameScenes.AI
     /// </summary>
     public class CharacterBehaviorNode
     {
+        private List<PathWayPoint> pathWayPoints = new List<PathWayPoint>();
+
         /// <summary>
         /// Gets or sets the name the scene code looks the behavior up by.
         /// </summary>
@@ -20,6 +22,10 @@ namespace Tools.GameTypes.GameScenes.AI
         /// <summary>
         /// Gets the way points, in walking order.
         /// </summary>
-        public List<PathWayPoint> PathWayPoints { get; set; } = new List<PathWayPoint>();
+        public List<PathWayPoint> PathWayPoints
+        {
+            get { return this.pathWayPoints; }
+            set { this.pathWayPoints = value; }
+        }
     }
 }

@@ -7,10 +7,16 @@ namespace Tools.GameTypes.GameScenes.AI
     /// </summary>
     public class PathWayPoint
     {
+        private Matrix transformation = Matrix.Identity;
+
         /// <summary>
         /// Gets or sets the placement of the way point; the character faces its forward vector.
         /// </summary>
-        public Matrix Transformation { get; set; } = Matrix.Identity;
+        public Matrix Transformation
+        {
+            get { return this.transformation; }
+            set { this.transformation = value; }
+        }
 
         /// <summary>
         /// Gets or sets the seconds the character waits at the way point.

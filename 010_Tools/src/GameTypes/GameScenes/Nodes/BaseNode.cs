@@ -7,9 +7,15 @@ namespace Tools.GameTypes.GameScenes.Nodes
     /// </summary>
     public abstract class BaseNode
     {
+        private Matrix transformation = Matrix.Identity;
+
         /// <summary>
         /// Gets or sets the world placement of the node.
         /// </summary>
-        public Matrix Transformation { get; set; } = Matrix.Identity;
+        public Matrix Transformation
+        {
+            get { return this.transformation; }
+            set { this.transformation = value; }
+        }
     }
 }

@@ -7,6 +7,9 @@ namespace Tools.GameTypes.GameScenes.Nodes
     /// </summary>
     public class CameraBookmarkNode
     {
+        private Vector3 upVector = Vector3.Up;
+        private float fieldOfView = MathHelper.PiOver4;
+
         /// <summary>
         /// Gets or sets the entity id of the bookmark.
         /// </summary>
@@ -30,11 +33,19 @@ namespace Tools.GameTypes.GameScenes.Nodes
         /// <summary>
         /// Gets or sets the camera up vector.
         /// </summary>
-        public Vector3 UpVector { get; set; } = Vector3.Up;
+        public Vector3 UpVector
+        {
+            get { return this.upVector; }
+            set { this.upVector = value; }
+        }
 
         /// <summary>
         /// Gets or sets the field of view, in radians.
         /// </summary>
-        public float FieldOfView { get; set; } = MathHelper.PiOver4;
+        public float FieldOfView
+        {
+            get { return this.fieldOfView; }
+            set { this.fieldOfView = value; }
+        }
     }
 }

@@ -7,6 +7,8 @@ namespace Tools.GameTypes.GameScenes.Nodes
     /// </summary>
     public class SceneEntryNode
     {
+        private int exitSceneEnteranceId = -1;
+
         /// <summary>
         /// Gets or sets the id of the entry within its scene.
         /// </summary>
@@ -20,7 +22,11 @@ namespace Tools.GameTypes.GameScenes.Nodes
         /// <summary>
         /// Gets or sets the id of the entry of the other scene to arrive at; -1 for none.
         /// </summary>
-        public int ExitSceneEnteranceId { get; set; } = -1;
+        public int ExitSceneEnteranceId
+        {
+            get { return this.exitSceneEnteranceId; }
+            set { this.exitSceneEnteranceId = value; }
+        }
 
         /// <summary>
         /// Gets or sets the center of the bottom of the box.

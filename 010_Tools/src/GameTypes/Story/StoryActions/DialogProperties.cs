@@ -8,6 +8,10 @@ namespace Tools.GameTypes.Story.StoryActions
     /// </summary>
     public class DialogProperties : StoryActionProperties
     {
+        private int numberOfUsageTimes = -1;
+        private List<string> availableSceneIds = new List<string>();
+        private List<DialogToggle> dialogToggles = new List<DialogToggle>();
+
         /// <summary>
         /// Gets or sets the string table id of the full text.
         /// </summary>
@@ -36,17 +40,29 @@ namespace Tools.GameTypes.Story.StoryActions
         /// <summary>
         /// Gets or sets how often the dialog can still be played; -1 is unlimited, 0 is used up.
         /// </summary>
-        public int NumberOfUsageTimes { get; set; } = -1;
+        public int NumberOfUsageTimes
+        {
+            get { return this.numberOfUsageTimes; }
+            set { this.numberOfUsageTimes = value; }
+        }
 
         /// <summary>
         /// Gets the upper-case ids of the scenes the dialog can play in; none means every scene.
         /// </summary>
-        public List<string> AvailableSceneIds { get; set; } = new List<string>();
+        public List<string> AvailableSceneIds
+        {
+            get { return this.availableSceneIds; }
+            set { this.availableSceneIds = value; }
+        }
 
         /// <summary>
         /// Gets the changes to other dialogs made when this one plays.
         /// </summary>
-        public List<DialogToggle> DialogToggles { get; set; } = new List<DialogToggle>();
+        public List<DialogToggle> DialogToggles
+        {
+            get { return this.dialogToggles; }
+            set { this.dialogToggles = value; }
+        }
 
         /// <summary>
         /// Gets or sets the face the speaking character makes.

@@ -7,9 +7,15 @@ namespace Tools.GameTypes.Story.StoryEvents
     /// </summary>
     public abstract class StoryEventProperties
     {
+        private List<string> mappedActionIds = new List<string>();
+
         /// <summary>
         /// Gets the ids of the story actions the event can start.
         /// </summary>
-        public List<string> MappedActionIds { get; set; } = new List<string>();
+        public List<string> MappedActionIds
+        {
+            get { return this.mappedActionIds; }
+            set { this.mappedActionIds = value; }
+        }
     }
 }
