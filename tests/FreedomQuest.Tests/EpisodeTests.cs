@@ -1,6 +1,8 @@
+using System.Linq;
 using FreedomQuest.Common.Services;
 using FreedomQuest.Episode101;
 using FreedomQuest.Episode101.MiniGames;
+using FreedomQuest.Episode101.Scenes;
 using FreedomQuest.Episode101.UI;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -102,6 +104,97 @@ namespace FreedomQuest.Tests
 
             Assert.True(junctionBox.IsClosed);
             Assert.Equal(PortalJunctionBoxForm.ExitReasons.PortalDoor, junctionBox.ExitReason);
+        }
+
+        [Fact]
+        public void TheHallJunctionBoxTurnsTheFanOnlyThroughItsSwitches()
+        {
+            GameServices services = TestGame.Start();
+            HallJunctionBoxForm junctionBox = Show(services, new HallJunctionBoxForm(services));
+
+            // The clockwise fan button, below the middle of the box, has no power at the start.
+            for (int i = 0; i < 3; i++)
+                TestGame.Press(services, Buttons.DPadRight);
+            TestGame.Press(services, Buttons.DPadDown);
+            TestGame.Press(services, Buttons.A);
+            Run(services, 0.1f);
+            Assert.False(junctionBox.IsClosed);
+
+            // Three quarter turns of the left switch above and left of it bring the left power
+            // down to its row...
+            TestGame.Press(services, Buttons.DPadUp);
+            TestGame.Press(services, Buttons.DPadLeft);
+            for (int i = 0; i < 3; i++)
+            {
+                TestGame.Press(services, Buttons.A);
+                Run(services, 0.6f);
+            }
+
+            // ...and one turn of the right switch above and right of it, then three of the one
+            // below, bring the right power.
+            TestGame.Press(services, Buttons.DPadRight);
+            TestGame.Press(services, Buttons.DPadRight);
+            TestGame.Press(services, Buttons.A);
+            Run(services, 0.6f);
+            TestGame.Press(services, Buttons.DPadDown);
+            for (int i = 0; i < 3; i++)
+            {
+                TestGame.Press(services, Buttons.A);
+                Run(services, 0.6f);
+            }
+
+            TestGame.Press(services, Buttons.DPadLeft);
+            TestGame.Press(services, Buttons.A);
+            Run(services, 0.1f);
+
+            Assert.True(junctionBox.IsClosed);
+            Assert.Equal(HallJunctionBoxForm.ExitReasons.FanCW, junctionBox.ExitReason);
+        }
+
+        [Fact]
+        public void TheHallJunctionBoxTimesOutAMinuteAfterTheFirstTurn()
+        {
+            GameServices services = TestGame.Start();
+            HallJunctionBoxForm junctionBox = Show(services, new HallJunctionBoxForm(services));
+
+            // Turning the switch right of the start switch starts the clock.
+            TestGame.Press(services, Buttons.DPadRight);
+            TestGame.Press(services, Buttons.A);
+            Run(services, 55);
+            Assert.False(junctionBox.IsClosed);
+
+            Run(services, 10);
+
+            Assert.True(junctionBox.IsClosed);
+            Assert.Equal(HallJunctionBoxForm.ExitReasons.TimeOut, junctionBox.ExitReason);
+        }
+
+        [Fact]
+        public void ThePortalMapClosesOnBack()
+        {
+            GameServices services = TestGame.Start();
+            PortalMapForm portalMap = Show(services, new PortalMapForm(services));
+            Assert.False(portalMap.IsClosed);
+
+            TestGame.Press(services, Buttons.B);
+
+            Assert.True(portalMap.IsClosed);
+        }
+
+        // The lab cut scene plays the panel's code with the hint form over it.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void TheLabHintShowsTheHearingRingOnlyWithHearingImpairedHints(bool showHints)
+        {
+            GameServices services = TestGame.Start();
+            services.ConfigurationServices.GameOptions.ShowHearingImpairedHints = showHints;
+
+            new NumberPanelCode(new[] { NumberPanelButtons.Button1 }).Play(services, null);
+            Run(services, 0.1f);
+
+            LabCutSceneHintForm hint = services.UIServices.Screen.Forms.OfType<LabCutSceneHintForm>().Single();
+            Assert.Equal(showHints, hint.Controls.OfType<HearingRing>().Single().IsVisible);
         }
 
         [Fact]

@@ -24,11 +24,6 @@ namespace FreedomQuest.Tests
     // The program's front end, from its start.
     public class FrontEndTests : ProgramTest
     {
-        private static bool ShowsText(Form form, string text)
-        {
-            return form.Controls.OfType<GraphicalTextBox>().Any(box => box.Text != null && box.Text.Value == text);
-        }
-
         [Fact]
         public void TheProgramShowsTheTeamLogoAndIntroThenTheMainMenu()
         {

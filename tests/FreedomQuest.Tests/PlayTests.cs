@@ -24,31 +24,6 @@ namespace FreedomQuest.Tests
     // Scene0011 holds a floor, the player (Tag) and a box; its entry 1 leads to the scene Hall.
     public class PlayTests : ProgramTest
     {
-        // During play the game runs on real time (no fixed step) and a scene loads in real time
-        // (two seconds at least): frames are played at about 60 a second.
-        private void Frame()
-        {
-            Thread.Sleep(15);
-            game.Tick();
-        }
-
-        private void Play(float seconds)
-        {
-            PlayUntil(() => false, seconds);
-        }
-
-        private void PlayUntil(Func<bool> condition, float seconds = 10)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
-                Frame();
-        }
-
-        private void PressInPlay(Buttons button)
-        {
-            TestGame.Press(button, Frame);
-        }
-
         // The cue of the scene's music player.
         private static Cue SceneMusic(Scene scene)
         {
@@ -56,26 +31,10 @@ namespace FreedomQuest.Tests
             return (Cue)player.GetType().GetField("sceneMusicCue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(player);
         }
 
-        // Continue on the main menu with a LatestSave.sav naming Scene0011, until the scene plays.
-        private void ContinueIntoTheTestScene()
-        {
-            new SaveFile { CurrentSceneId = "Scene0011", GameWorldState = gameStateManager.GameWorldState.GetSaveData() }.SaveToFile(SaveFile("LatestSave.sav"));
-            Continue();
-        }
-
-        private void Continue()
-        {
-            ReachMenu();
-            Press(Buttons.A);
-            Run(0.5f);
-            Assert.NotNull(Shown<LoadingForm>());
-            PlayUntil(() => gameStateManager.CurrentGameState == GameStates.Playing);
-        }
-
         [Fact]
         public void ContinueEntersTheSavedSceneAutosavesAndStartPausesIt()
         {
-            ContinueIntoTheTestScene();
+            ContinueInto("Scene0011");
             Assert.Equal(GameStates.Playing, gameStateManager.CurrentGameState);
             Scene scene = gameStateManager.CurrentScene;
             Assert.Equal("Scene0011", scene.Id);
@@ -109,7 +68,7 @@ namespace FreedomQuest.Tests
         [Fact]
         public void SticksMoveThePlayerAndTurnTheCameraTheLeftTriggerCrouchesAndJumpLifts()
         {
-            ContinueIntoTheTestScene();
+            ContinueInto("Scene0011");
             Character player = gameStateManager.CurrentScene.Characters.PlayerCharacter;
             Play(0.5f);
             Vector3 start = player.WorldTransformation.Translation;
@@ -146,7 +105,7 @@ namespace FreedomQuest.Tests
         [Fact]
         public void InteractionPicksUpTheBoxTheInventoryPutsItInHandAndTheRightTriggerThrowsIt()
         {
-            ContinueIntoTheTestScene();
+            ContinueInto("Scene0011");
             Character player = gameStateManager.CurrentScene.Characters.PlayerCharacter;
             GameObject carried = player.GameplayProperties.ObjectsInInventory.Single();
             GameObject box = gameStateManager.CurrentScene.Items["Box"];
@@ -194,7 +153,7 @@ namespace FreedomQuest.Tests
         [Fact]
         public void WalkingIntoTheEntryEntersTheHallAndContinueRestoresThePickedUpBox()
         {
-            ContinueIntoTheTestScene();
+            ContinueInto("Scene0011");
             Item box = gameStateManager.CurrentScene.Items["Box"];
             Play(0.5f);
             PressInPlay(Buttons.A);

@@ -1,13 +1,20 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using FreedomQuest.Common.Logic;
+using FreedomQuest.Common.SaveLoad;
 using FreedomQuest.Common.Services;
+using FreedomQuest.Common.UI;
 using FreedomQuest.Common.UI.MainMenu;
 using FreedomQuest.Episode101;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using SyroZo.GraphicalUI;
 using SyroZo.UI.Forms;
+using Xunit;
 
 namespace FreedomQuest.Tests
 {
@@ -73,6 +80,62 @@ namespace FreedomQuest.Tests
             SignIn();
             Run(1);
             return Shown<MainMenuForm>();
+        }
+
+        // During play the game runs on real time (no fixed step) and a scene loads in real time
+        // (two seconds at least): frames are played at about 60 a second.
+        protected void Frame()
+        {
+            Thread.Sleep(15);
+            game.Tick();
+        }
+
+        protected void Play(float seconds)
+        {
+            PlayUntil(() => false, seconds);
+        }
+
+        protected void PlayUntil(Func<bool> condition, float seconds = 10)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed.TotalSeconds < seconds)
+                Frame();
+        }
+
+        protected void PressInPlay(Buttons button)
+        {
+            TestGame.Press(button, Frame);
+        }
+
+        // Continue on the main menu with a LatestSave.sav naming the scene (an empty world), until
+        // the scene plays.
+        protected void ContinueInto(string sceneId)
+        {
+            new SaveFile { CurrentSceneId = sceneId, GameWorldState = gameStateManager.GameWorldState.GetSaveData() }.SaveToFile(SaveFile("LatestSave.sav"));
+            Continue();
+        }
+
+        protected void Continue()
+        {
+            ReachMenu();
+            Press(Buttons.A);
+            Run(0.5f);
+            Assert.NotNull(Shown<LoadingForm>());
+            PlayUntil(() => gameStateManager.CurrentGameState == GameStates.Playing);
+        }
+
+        // Whether a text box of the form, or of its controls, shows the text.
+        protected static bool ShowsText(Form form, string text)
+        {
+            return form.Controls.Any(control => ShowsText(control, text));
+        }
+
+        private static bool ShowsText(Control control, string text)
+        {
+            GraphicalTextBox box = control as GraphicalTextBox;
+            CollectionControl collection = control as CollectionControl;
+            return box != null && box.Text != null && box.Text.Value == text
+                || collection != null && collection.Children.Any(child => ShowsText(child, text));
         }
 
         protected string SaveFile(string name)

@@ -1106,6 +1106,12 @@ namespace FreedomQuest.Common.Characters
             {
                 if (this.Object == null)
                     throw new ApplicationException("There is no item in the hand of this character to be given to another character.");
+
+                // The object leaves this hand and is held by the other character from now on.
+                GameObject objectToBeGiven = this.Object;
+                this.Object = null;
+                anotherCharacter.ObjectInHandManager.Object = objectToBeGiven;
+                anotherCharacter.ObjectInHandManager.currentState = ObjectInHandStates.Standby;
             }
 
             internal void OnCharacterEnabledChaged()

@@ -150,6 +150,21 @@ namespace FreedomQuest.Common.Story
         }
 
         /// <summary>
+        /// Runs the talk event of the character in the world, as for a character in the hand, but
+        /// without marking the player as talking to the character in hand.
+        /// </summary>
+        private void RunStoryActionForTalkToCharacterInWorld(InteractionProperties interaction)
+        {
+            TalkEvent talkEvent = null;
+            storyEvents.TalkEvents.TryGetValue((interaction.ObjectInWorld as Character).CharacterProperties.Id, out talkEvent);
+
+            if (talkEvent != null)
+            {
+                ExecuteActionList(talkEvent.StoryActions);
+            }
+        }
+
+        /// <summary>
         /// Picks what to play for one triggering event. Duplicates by Id are dropped first, keeping
         /// the first occurrence. Any cut-scene wins: the first one found is played and later
         /// actions are ignored, even dialogs collected before it. With no cut-scene, one dialog
@@ -353,8 +368,7 @@ namespace FreedomQuest.Common.Story
         internal void RunStoryActionForInteraction(InteractionProperties interaction)
         {
             // Makes the player and the other character face each other before the story action
-            // runs. This happens even for TalkToCharacterInWorld, which runs no story action
-            // below.
+            // runs.
             if (interaction.Interaction == Interactions.TalkToObjectInHand)
             {
                 Character playerCharacter = GameStateManager.CurrentScene.Characters.PlayerCharacter;
@@ -397,9 +411,14 @@ namespace FreedomQuest.Common.Story
 
                     break;
 
+                case Interactions.TalkToCharacterInWorld:
+
+                    RunStoryActionForTalkToCharacterInWorld(interaction);
+
+                    break;
+
                 // These interactions are accepted but trigger no story action from here.
                 case Interactions.PickupObjectInWorld:
-                case Interactions.TalkToCharacterInWorld:
                 case Interactions.ThrowObjectInHand:
                 case Interactions.GiveObjectInHandToCharacter:
                     break;

@@ -236,8 +236,9 @@ namespace FreedomQuest.Common.UI.InGame
                 return;
             }
 
-            // change selection in the multi-chioce popup
-            if (multiChoiceControl.Enabled)
+            // change selection in the multi-chioce popup; as for the obstructive dialog, keys are
+            // ignored until it is at least half opaque, so the press that opened it picks nothing.
+            if (multiChoiceControl.Enabled && multiChoiceControl.Opacity >= 0.5f)
             {
                 if (gameServices.InputServices.IsKeyPressed(GameActionKey.UnitDown))
                 {

@@ -1,0 +1,162 @@
+using System.IO;
+using System.Linq;
+using FreedomQuest.Common.Characters;
+using FreedomQuest.Common.Items;
+using FreedomQuest.Common.Logic;
+using FreedomQuest.Common.SaveLoad;
+using FreedomQuest.Common.Scenes;
+using FreedomQuest.Common.Story;
+using FreedomQuest.Common.UI.Extras;
+using FreedomQuest.Common.UI.InGame;
+using FreedomQuest.Episode101.MiniGames;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace FreedomQuest.Tests
+{
+    // The story and events in play, on the tests' own level content: Scene0006 holds the player
+    // (Tag, with a box in his inventory) facing the mechanic, and the locator of artwork 1 behind
+    // him; the story file (Content/Story.xml) has the mechanic's talk event.
+    public class StoryTests : ProgramTest
+    {
+        private Scene scene;
+        private Character player;
+
+        private void Start()
+        {
+            ContinueInto("Scene0006");
+            scene = gameStateManager.CurrentScene;
+            player = scene.Characters.PlayerCharacter;
+            Play(0.5f);
+        }
+
+        private string Text(string key)
+        {
+            return services.UIServices.ContentProvider.GetText(key).Value;
+        }
+
+        private DialogForm Dialogs
+        {
+            get { return services.UIServices.Screen.Forms.OfType<DialogForm>().Single(); }
+        }
+
+        // Talks to the mechanic and dismisses his obstructive first line.
+        private void TalkAndDismissTheFirstLine()
+        {
+            PressInPlay(Buttons.A);
+            Play(0.5f);
+            Assert.True(Dialogs.ObstructiveDialogVisible);
+            Assert.True(ShowsText(Dialogs, Text("UI_Save_Title")));
+            PressInPlay(Buttons.A);
+            Play(0.5f);
+            Assert.False(Dialogs.ObstructiveDialogVisible);
+        }
+
+        [Fact]
+        public void TalkingToTheMechanicPlaysHisLineThenOffersThePlayersAnswers()
+        {
+            Start();
+            TalkAndDismissTheFirstLine();
+            PlayUntil(() => gameStateManager.StoryManager.CurrentState == StoryStates.Standby, 5);
+            Play(1);
+
+            // His line opened the two answers of the player: a multi-choice (and "never mind").
+            PressInPlay(Buttons.A);
+            Play(0.5f);
+            Assert.True(Dialogs.MultiChoiceVisible);
+            PressInPlay(Buttons.DPadDown);
+            PressInPlay(Buttons.A);
+            Play(0.3f);
+            Assert.False(Dialogs.MultiChoiceVisible);
+            Assert.True(ShowsText(Dialogs, Text("UI_DialogBox_No")));
+        }
+
+        [Fact]
+        public void TheFirstLineShowsTheCrouchHintAndLeadsToACutSceneThatInteractionSkips()
+        {
+            Start();
+            TalkAndDismissTheFirstLine();
+
+            Assert.NotNull(Shown<HintForm>());
+            PlayUntil(() => gameStateManager.StoryManager.CutSceneForm.Enabled, 2);
+            Assert.Equal(StoryStates.CutScene, gameStateManager.StoryManager.CurrentState);
+
+            // The skip hint takes input after half a second; the cut scene is two seconds long.
+            Play(0.7f);
+            PressInPlay(Buttons.A);
+            PlayUntil(() => gameStateManager.StoryManager.CurrentState != StoryStates.CutScene, 1);
+            Assert.Equal(StoryStates.Standby, gameStateManager.StoryManager.CurrentState);
+            Assert.Equal(GameStates.Playing, gameStateManager.CurrentGameState);
+        }
+
+        [Fact]
+        public void PrimaryItemActionGivesTheBoxInHandToTheMechanic()
+        {
+            Start();
+            Character mechanic = scene.Characters["Mechanic"];
+            PressInPlay(Buttons.Y);
+            Play(0.3f);
+            PressInPlay(Buttons.A);
+            Play(0.5f);
+            Item box = (Item)player.GameplayProperties.ObjectInHand;
+            Assert.Equal("Box", box.ItemProperties.Id);
+
+            PressInPlay(Buttons.X);
+            Play(0.5f);
+            Assert.Null(player.GameplayProperties.ObjectInHand);
+            Assert.Same(box, mechanic.ObjectInHandManager.Object);
+        }
+
+        [Fact]
+        public void ThePlayersDeathShowsTheDeathFormAndInteractionReloadsTheLatestSave()
+        {
+            Start();
+            player.GameplayProperties.Health = 0;
+            PlayUntil(() => Shown<DeathForm>() != null && Shown<DeathForm>().Opacity == 1, 5);
+            Assert.NotNull(Shown<DeathForm>());
+
+            PressInPlay(Buttons.A);
+            PlayUntil(() => gameStateManager.CurrentGameState == GameStates.Playing && gameStateManager.CurrentScene != scene);
+            Assert.Equal("Scene0006", gameStateManager.CurrentScene.Id);
+            Assert.False(gameStateManager.CurrentScene.Characters.PlayerCharacter.GameplayProperties.IsDead);
+        }
+
+        [Fact]
+        public void WalkingIntoTheArtworkPickupUnlocksItAndWritesUnlockablesDat()
+        {
+            Start();
+            TestGame.Hold(0, leftStick: new Vector2(0, -1));
+            PlayUntil(() => services.UnlockablesManager.GetArtworkById("Artwork0001").IsUnlocked, 5);
+            TestGame.Hold(0);
+            Assert.True(services.UnlockablesManager.GetArtworkById("Artwork0001").IsUnlocked);
+            Play(0.5f);
+            Assert.NotNull(Shown<ArtworkUnlockedForm>());
+
+            SaveDataNode unlockables;
+            using (FileStream file = File.OpenRead(SaveFile("Unlockables.dat")))
+                unlockables = SaveDataNode.Load(file);
+            Assert.Equal("True", unlockables.ChildNodes["Artworks"].ChildNodes["Artwork0001"].Attributes["IsUnlocked"]);
+        }
+
+        [Fact]
+        public void AMiniGameOfTheSceneIsShownOverItUntilBackClosesIt()
+        {
+            Start();
+            HallJunctionBoxForm junctionBox = new HallJunctionBoxForm(services);
+            scene.MiniGameForm = junctionBox;
+            Play(0.5f);
+            Assert.Contains(junctionBox, services.UIServices.Screen.Forms);
+            Assert.True(junctionBox.IsVisible);
+            float time = scene.Variables.TotalTime;
+            Play(0.2f);
+            Assert.Equal(time, scene.Variables.TotalTime);
+
+            PressInPlay(Buttons.B);
+            Play(1.5f);
+            Assert.Null(scene.MiniGameForm);
+            Assert.DoesNotContain(junctionBox, services.UIServices.Screen.Forms);
+            Assert.True(scene.Variables.TotalTime > time);
+        }
+    }
+}
