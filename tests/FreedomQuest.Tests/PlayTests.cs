@@ -160,13 +160,9 @@ namespace FreedomQuest.Tests
             Play(1);
             Assert.Same(box, gameStateManager.CurrentScene.Characters.PlayerCharacter.GameplayProperties.ObjectInHand);
 
-            // The stick's X turns the player towards the entry (+X), its Y walks him into it.
+            // The player walks into the entry (+X).
             Character player = gameStateManager.CurrentScene.Characters.PlayerCharacter;
-            TestGame.Hold(0, leftStick: new Vector2(1, 0));
-            PlayUntil(() => Vector3.Transform(new Vector3(0, 0, 1), player.PhysicalCharacter.RigidBody.Orientation).X > 0.95f, 5);
-            TestGame.Hold(0, leftStick: new Vector2(0, 1));
-            PlayUntil(() => gameStateManager.CurrentGameState != GameStates.Playing, 6);
-            TestGame.Hold(0);
+            WalkEastUntil(player, () => gameStateManager.CurrentGameState != GameStates.Playing);
             PlayUntil(() => gameStateManager.CurrentGameState == GameStates.Playing);
 
             // The hall is entered at its entrance 1 (x = -6), and the autosave names it.

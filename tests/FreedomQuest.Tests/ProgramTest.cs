@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.SaveLoad;
 using FreedomQuest.Common.Services;
@@ -105,6 +106,17 @@ namespace FreedomQuest.Tests
         protected void PressInPlay(Buttons button)
         {
             TestGame.Press(button, Frame);
+        }
+
+        // The stick's X turns the player towards +X, then its Y walks him on until the condition
+        // holds.
+        protected void WalkEastUntil(Character player, Func<bool> condition)
+        {
+            TestGame.Hold(0, leftStick: new Vector2(1, 0));
+            PlayUntil(() => Vector3.Transform(new Vector3(0, 0, 1), player.PhysicalCharacter.RigidBody.Orientation).X > 0.95f, 5);
+            TestGame.Hold(0, leftStick: new Vector2(0, 1));
+            PlayUntil(condition, 6);
+            TestGame.Hold(0);
         }
 
         // Continue on the main menu with a LatestSave.sav naming the scene (an empty world), until

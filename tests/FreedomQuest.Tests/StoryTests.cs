@@ -8,8 +8,11 @@ using FreedomQuest.Common.Scenes;
 using FreedomQuest.Common.Story;
 using FreedomQuest.Common.UI.Extras;
 using FreedomQuest.Common.UI.InGame;
+using FreedomQuest.Common.UI.MainMenu;
 using FreedomQuest.Episode101.MiniGames;
+using FreedomQuest.Episode101.UI;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -157,6 +160,28 @@ namespace FreedomQuest.Tests
             Assert.Null(scene.MiniGameForm);
             Assert.DoesNotContain(junctionBox, services.UIServices.Screen.Forms);
             Assert.True(scene.Variables.TotalTime > time);
+        }
+
+        [Fact]
+        public void ATrialEndsAtTheLabsExitWithoutTheEndAwardsDeletesTheLatestSaveAndReturnsToTheMenu()
+        {
+            Guide.SimulateTrialMode = true;
+            ContinueInto("Scene0003");
+            Play(0.5f);
+            Assert.True(File.Exists(SaveFile("LatestSave.sav")));
+
+            // The exit to Scene0004 stops a trial at the road block; Back (after 3 s) ends the game.
+            WalkEastUntil(gameStateManager.CurrentScene.Characters.PlayerCharacter, () => gameStateManager.CurrentScene.MiniGameForm != null);
+            Assert.IsType<TrialRoadBlockForm>(gameStateManager.CurrentScene.MiniGameForm);
+            Play(3.5f);
+            PressInPlay(Buttons.B);
+            PlayUntil(() => gameStateManager.GameEnded, 3);
+
+            Assert.Equal(GameStates.None, gameStateManager.CurrentGameState);
+            Assert.False(File.Exists(SaveFile("LatestSave.sav")));
+            Play(1.5f);
+            Assert.NotNull(Shown<MainMenuForm>());
+            Assert.False(services.UnlockablesManager.GetAwardById("MithraE1C1_ChapterComplete").IsUnlocked);
         }
     }
 }
