@@ -51,7 +51,7 @@ namespace FreedomQuest.Tests
             Cue music = SceneMusic(scene);
             Assert.True(music.IsPlaying);
             PressInPlay(Buttons.Start);
-            Play(1.2f);
+            PlayUntil(() => Shown<MainMenuForm>() != null && Shown<MainMenuForm>().Opacity == 1 && music.IsPaused, 3);
             Assert.NotNull(Shown<MainMenuForm>());
             float time = scene.Variables.TotalTime;
             Play(0.3f);
@@ -59,9 +59,9 @@ namespace FreedomQuest.Tests
             Assert.True(music.IsPaused);
 
             PressInPlay(Buttons.B);
-            PlayUntil(() => scene.Variables.TotalTime > time, 2);
+            PlayUntil(() => scene.Variables.TotalTime > time, 3);
             Assert.True(music.IsPlaying);
-            Play(1);
+            PlayUntil(() => Shown<MainMenuForm>() == null, 3);
             Assert.Null(Shown<MainMenuForm>());
         }
 
@@ -89,10 +89,10 @@ namespace FreedomQuest.Tests
             Assert.True(Vector3.Dot(view, turned) < 0.9f);
 
             TestGame.Hold(0, leftTrigger: 1);
-            Play(0.5f);
+            PlayUntil(() => player.IsCrouching, 2);
             Assert.True(player.IsCrouching);
             TestGame.Hold(0);
-            Play(1.5f);
+            PlayUntil(() => !player.IsCrouching, 3);
             Assert.False(player.IsCrouching);
 
             TestGame.Hold(Buttons.RightShoulder);
@@ -112,12 +112,13 @@ namespace FreedomQuest.Tests
             Play(0.5f);
 
             PressInPlay(Buttons.A);
-            Play(1);
+            PlayUntil(() => player.GameplayProperties.ObjectInHand == box, 2);
             Assert.Same(box, player.GameplayProperties.ObjectInHand);
 
             // The inventory: Interaction swaps the selected item with the one in hand.
+            Play(1);
             PressInPlay(Buttons.Y);
-            Play(0.5f);
+            PlayUntil(() => Shown<InventoryForm>() != null, 2);
             Assert.NotNull(Shown<InventoryForm>());
             PressInPlay(Buttons.A);
             Play(0.5f);
@@ -131,21 +132,21 @@ namespace FreedomQuest.Tests
             PressInPlay(Buttons.Y);
             Play(0.5f);
             PressInPlay(Buttons.X);
-            Play(0.5f);
+            PlayUntil(() => Shown<ObjectExamineForm>() != null, 2);
             Assert.NotNull(Shown<ObjectExamineForm>());
             PressInPlay(Buttons.B);
-            Play(0.5f);
+            PlayUntil(() => Shown<InventoryForm>() != null, 2);
             Assert.Null(Shown<ObjectExamineForm>());
             Assert.NotNull(Shown<InventoryForm>());
             PressInPlay(Buttons.B);
-            Play(0.5f);
+            PlayUntil(() => Shown<InventoryForm>() == null, 2);
             Assert.Null(Shown<InventoryForm>());
 
             // The right trigger throws the item in hand into the scene.
             TestGame.Hold(0, rightTrigger: 1);
             Play(0.5f);
             TestGame.Hold(0);
-            Play(1);
+            PlayUntil(() => player.GameplayProperties.ObjectInHand == null, 3);
             Assert.Null(player.GameplayProperties.ObjectInHand);
             Assert.Contains(carried, gameStateManager.CurrentScene.Items);
         }
@@ -157,8 +158,9 @@ namespace FreedomQuest.Tests
             Item box = gameStateManager.CurrentScene.Items["Box"];
             Play(0.5f);
             PressInPlay(Buttons.A);
-            Play(1);
+            PlayUntil(() => gameStateManager.CurrentScene.Characters.PlayerCharacter.GameplayProperties.ObjectInHand == box, 2);
             Assert.Same(box, gameStateManager.CurrentScene.Characters.PlayerCharacter.GameplayProperties.ObjectInHand);
+            Play(0.5f);
 
             // The player walks into the entry (+X).
             Character player = gameStateManager.CurrentScene.Characters.PlayerCharacter;

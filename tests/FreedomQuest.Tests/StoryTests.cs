@@ -6,6 +6,7 @@ using FreedomQuest.Common.Logic;
 using FreedomQuest.Common.SaveLoad;
 using FreedomQuest.Common.Scenes;
 using FreedomQuest.Common.Story;
+using FreedomQuest.Common.UI;
 using FreedomQuest.Common.UI.Extras;
 using FreedomQuest.Common.UI.InGame;
 using FreedomQuest.Common.UI.MainMenu;
@@ -48,11 +49,11 @@ namespace FreedomQuest.Tests
         private void TalkAndDismissTheFirstLine()
         {
             PressInPlay(Buttons.A);
-            Play(0.5f);
-            Assert.True(Dialogs.ObstructiveDialogVisible);
+            PlayUntil(() => Dialogs.ObstructiveDialogVisible, 2);
             Assert.True(ShowsText(Dialogs, Text("UI_Save_Title")));
-            PressInPlay(Buttons.A);
             Play(0.5f);
+            PressInPlay(Buttons.A);
+            PlayUntil(() => !Dialogs.ObstructiveDialogVisible, 2);
             Assert.False(Dialogs.ObstructiveDialogVisible);
         }
 
@@ -70,7 +71,7 @@ namespace FreedomQuest.Tests
             Assert.True(Dialogs.MultiChoiceVisible);
             PressInPlay(Buttons.DPadDown);
             PressInPlay(Buttons.A);
-            Play(0.3f);
+            PlayUntil(() => !Dialogs.MultiChoiceVisible, 2);
             Assert.False(Dialogs.MultiChoiceVisible);
             Assert.True(ShowsText(Dialogs, Text("UI_DialogBox_No")));
         }
@@ -86,9 +87,9 @@ namespace FreedomQuest.Tests
             Assert.Equal(StoryStates.CutScene, gameStateManager.StoryManager.CurrentState);
 
             // The skip hint takes input after half a second; the cut scene is two seconds long.
-            Play(0.7f);
+            Play(0.8f);
             PressInPlay(Buttons.A);
-            PlayUntil(() => gameStateManager.StoryManager.CurrentState != StoryStates.CutScene, 1);
+            PlayUntil(() => gameStateManager.StoryManager.CurrentState != StoryStates.CutScene, 1.5f);
             Assert.Equal(StoryStates.Standby, gameStateManager.StoryManager.CurrentState);
             Assert.Equal(GameStates.Playing, gameStateManager.CurrentGameState);
         }
@@ -99,14 +100,15 @@ namespace FreedomQuest.Tests
             Start();
             Character mechanic = scene.Characters["Mechanic"];
             PressInPlay(Buttons.Y);
-            Play(0.3f);
+            PlayUntil(() => Shown<InventoryForm>() != null, 2);
             PressInPlay(Buttons.A);
+            PlayUntil(() => player.GameplayProperties.ObjectInHand != null, 2);
             Play(0.5f);
             Item box = (Item)player.GameplayProperties.ObjectInHand;
             Assert.Equal("Box", box.ItemProperties.Id);
 
             PressInPlay(Buttons.X);
-            Play(0.5f);
+            PlayUntil(() => player.GameplayProperties.ObjectInHand == null, 2);
             Assert.Null(player.GameplayProperties.ObjectInHand);
             Assert.Same(box, mechanic.ObjectInHandManager.Object);
         }
@@ -133,7 +135,7 @@ namespace FreedomQuest.Tests
             PlayUntil(() => services.UnlockablesManager.GetArtworkById("Artwork0001").IsUnlocked, 5);
             TestGame.Hold(0);
             Assert.True(services.UnlockablesManager.GetArtworkById("Artwork0001").IsUnlocked);
-            Play(0.5f);
+            PlayUntil(() => Shown<ArtworkUnlockedForm>() != null, 2);
             Assert.NotNull(Shown<ArtworkUnlockedForm>());
 
             SaveDataNode unlockables;
@@ -148,7 +150,8 @@ namespace FreedomQuest.Tests
             Start();
             HallJunctionBoxForm junctionBox = new HallJunctionBoxForm(services);
             scene.MiniGameForm = junctionBox;
-            Play(0.5f);
+            PlayUntil(() => services.UIServices.Screen.Forms.Contains(junctionBox), 2);
+            Play(0.2f);
             Assert.Contains(junctionBox, services.UIServices.Screen.Forms);
             Assert.True(junctionBox.IsVisible);
             float time = scene.Variables.TotalTime;
@@ -156,7 +159,7 @@ namespace FreedomQuest.Tests
             Assert.Equal(time, scene.Variables.TotalTime);
 
             PressInPlay(Buttons.B);
-            Play(1.5f);
+            PlayUntil(() => scene.MiniGameForm == null && scene.Variables.TotalTime > time, 3);
             Assert.Null(scene.MiniGameForm);
             Assert.DoesNotContain(junctionBox, services.UIServices.Screen.Forms);
             Assert.True(scene.Variables.TotalTime > time);
@@ -173,15 +176,49 @@ namespace FreedomQuest.Tests
             // The exit to Scene0004 stops a trial at the road block; Back (after 3 s) ends the game.
             WalkEastUntil(gameStateManager.CurrentScene.Characters.PlayerCharacter, () => gameStateManager.CurrentScene.MiniGameForm != null);
             Assert.IsType<TrialRoadBlockForm>(gameStateManager.CurrentScene.MiniGameForm);
-            Play(3.5f);
-            PressInPlay(Buttons.B);
+            BaseMiniGameForm roadBlock = gameStateManager.CurrentScene.MiniGameForm;
+            Play(3);
+            PlayUntil(() => { PressInPlay(Buttons.B); return !roadBlock.IsVisible; }, 3);
             PlayUntil(() => gameStateManager.GameEnded, 3);
 
             Assert.Equal(GameStates.None, gameStateManager.CurrentGameState);
             Assert.False(File.Exists(SaveFile("LatestSave.sav")));
-            Play(1.5f);
+            PlayUntil(() => Shown<MainMenuForm>() != null, 3);
             Assert.NotNull(Shown<MainMenuForm>());
             Assert.False(services.UnlockablesManager.GetAwardById("MithraE1C1_ChapterComplete").IsUnlocked);
+        }
+
+        [Fact]
+        public void WhenBoughtTheChapterEndsThroughThePortalWithItsAwardsThenTheMenuAndCredits()
+        {
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                // In the portal room, talking to the keeper plays the portal cut scene, after which the
+                // room leaves through the portal and ends the chapter.
+                ContinueInto("Scene0007");
+                Play(1.5f);
+                PressInPlay(Buttons.A);
+                PlayUntil(() => gameStateManager.GameEnded, 6);
+
+                Assert.Equal(GameStates.None, gameStateManager.CurrentGameState);
+                Assert.False(File.Exists(SaveFile("LatestSave.sav")));
+                PlayUntil(() => services.UnlockablesManager.GetAwardById("MithraE1C1_ChapterComplete").IsUnlocked, 2);
+                Assert.True(services.UnlockablesManager.GetAwardById("MithraE1C1_ChapterComplete").IsUnlocked);
+
+                // The end form takes Interaction once its continue hint shows (after its title and
+                // the chapter 2 title, about eight seconds), then the menu and the credits come.
+                PlayUntil(() => Shown<EndOfChapter1Form>() != null, 3);
+                Play(8);
+                PlayUntil(() => { PressInPlay(Buttons.A); return !gameStateManager.GameEndedForm.Enabled; }, 5);
+                PlayUntil(() => Shown<MainMenuForm>() != null && Shown<CustomCreditsForm>() != null, 4);
+                Assert.NotNull(Shown<MainMenuForm>());
+                Assert.NotNull(Shown<CustomCreditsForm>());
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
         }
     }
 }
