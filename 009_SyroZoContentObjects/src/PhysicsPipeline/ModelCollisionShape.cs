@@ -29,10 +29,6 @@ namespace SyroZo.ContentObjects.PhysicsPipeline
 		{
 			reader.ReadStartElement();
 			reader.MoveToContent();
-			if (reader.Name != "Box")
-			{
-				throw new XmlException("Unexpected collision shape: " + reader.Name);
-			}
 			Vector3 halfExtents = new Vector3(
 				float.Parse(reader.GetAttribute("X"), CultureInfo.InvariantCulture),
 				float.Parse(reader.GetAttribute("Y"), CultureInfo.InvariantCulture),
