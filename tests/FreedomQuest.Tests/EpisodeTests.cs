@@ -26,6 +26,16 @@ namespace FreedomQuest.Tests
                 TestGame.Frame(services, 0.1f);
         }
 
+        // Turns the switch under the cursor a quarter at a time, letting each turn end.
+        private static void Turn(GameServices services, int times, float seconds)
+        {
+            for (int i = 0; i < times; i++)
+            {
+                TestGame.Press(services, Buttons.A);
+                Run(services, seconds);
+            }
+        }
+
         // On the number panel: enters the 1 key, where the cursor starts, then goes to Accept and
         // presses it.
         private static void EnterOneAndAccept(GameServices services)
@@ -81,24 +91,16 @@ namespace FreedomQuest.Tests
 
             // The cursor starts on the left start switch; the one above it carries the power.
             TestGame.Press(services, Buttons.DPadUp);
-            TestGame.Press(services, Buttons.A);
-            Run(services, 1);
-            for (int i = 0; i < 3; i++)
-                TestGame.Press(services, Buttons.DPadRight);
+            Turn(services, 1, 1);
+            TestGame.Press(services, Buttons.DPadRight, 3);
             TestGame.Press(services, Buttons.A);
             Run(services, 0.1f);
             Assert.False(junctionBox.IsClosed);
 
             // Three more quarter turns bring the switch back and the portal door button lights.
-            for (int i = 0; i < 3; i++)
-                TestGame.Press(services, Buttons.DPadLeft);
-            for (int i = 0; i < 3; i++)
-            {
-                TestGame.Press(services, Buttons.A);
-                Run(services, 1);
-            }
-            for (int i = 0; i < 3; i++)
-                TestGame.Press(services, Buttons.DPadRight);
+            TestGame.Press(services, Buttons.DPadLeft, 3);
+            Turn(services, 3, 1);
+            TestGame.Press(services, Buttons.DPadRight, 3);
             TestGame.Press(services, Buttons.A);
             Run(services, 0.1f);
 
@@ -113,8 +115,7 @@ namespace FreedomQuest.Tests
             HallJunctionBoxForm junctionBox = Show(services, new HallJunctionBoxForm(services));
 
             // The clockwise fan button, below the middle of the box, has no power at the start.
-            for (int i = 0; i < 3; i++)
-                TestGame.Press(services, Buttons.DPadRight);
+            TestGame.Press(services, Buttons.DPadRight, 3);
             TestGame.Press(services, Buttons.DPadDown);
             TestGame.Press(services, Buttons.A);
             Run(services, 0.1f);
@@ -124,24 +125,14 @@ namespace FreedomQuest.Tests
             // down to its row...
             TestGame.Press(services, Buttons.DPadUp);
             TestGame.Press(services, Buttons.DPadLeft);
-            for (int i = 0; i < 3; i++)
-            {
-                TestGame.Press(services, Buttons.A);
-                Run(services, 0.6f);
-            }
+            Turn(services, 3, 0.6f);
 
             // ...and one turn of the right switch above and right of it, then three of the one
             // below, bring the right power.
-            TestGame.Press(services, Buttons.DPadRight);
-            TestGame.Press(services, Buttons.DPadRight);
-            TestGame.Press(services, Buttons.A);
-            Run(services, 0.6f);
+            TestGame.Press(services, Buttons.DPadRight, 2);
+            Turn(services, 1, 0.6f);
             TestGame.Press(services, Buttons.DPadDown);
-            for (int i = 0; i < 3; i++)
-            {
-                TestGame.Press(services, Buttons.A);
-                Run(services, 0.6f);
-            }
+            Turn(services, 3, 0.6f);
 
             TestGame.Press(services, Buttons.DPadLeft);
             TestGame.Press(services, Buttons.A);

@@ -71,10 +71,11 @@ namespace FreedomQuest.Tests
             frame();
         }
 
-        // One press where a frame is the input read and the screen updated.
-        public static void Press(GameServices services, Buttons button)
+        // Presses where a frame is the input read and the screen updated.
+        public static void Press(GameServices services, Buttons button, int times = 1)
         {
-            Press(button, () => Frame(services, 0.01f));
+            for (int i = 0; i < times; i++)
+                Press(button, () => Frame(services, 0.01f));
         }
 
         public static void Frame(GameServices services, float seconds)
