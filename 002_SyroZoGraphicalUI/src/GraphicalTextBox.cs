@@ -187,11 +187,11 @@ namespace SyroZo.GraphicalUI
             // reads it back.
             uiTextSceneNode.Scale = Scale * GlobalScale;
             Size size;
-            // With no text area, the box is sized to the measured text. That uses both font.Value
-            // and text.Value.
+            // With no text area, the box is sized to the measured text, or to the base size while
+            // font or text is unset. Measuring uses both font.Value and text.Value.
             if (textAreaSize==null)
             {
-                size = font.Value.MeasureText(text.Value);
+                size = (font != null && text != null) ? font.Value.MeasureText(text.Value) : base.Size;
             }
             else
             {
