@@ -57,11 +57,11 @@ namespace FreedomQuest.Episode101
             }
             else if (saveFile == this.GameServices.SaveAndLoadServices.ChapterSaves[1].SaveFile)
             {
-                // Do nothing
+                this.currentChapter = Chapters.Chapter2;
             }
             else if (saveFile == this.GameServices.SaveAndLoadServices.ChapterSaves[2].SaveFile)
             {
-                // Do nothing
+                this.currentChapter = Chapters.Chapter3;
             }
         }
 
