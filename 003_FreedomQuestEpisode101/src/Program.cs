@@ -53,10 +53,11 @@ namespace FreedomQuest.Episode101
                     null);
 
             // Polls until the player closes the box, so Main does not return while it is open.
-            while(Guide.EndShowMessageBox(result) == null)
+            while(!result.IsCompleted)
             {
                 Thread.Sleep(10);
             }
+            Guide.EndShowMessageBox(result);
         }
     }
 }
