@@ -100,8 +100,8 @@ namespace FreedomQuest.Episode101.Scenes
             fan1Camera = CameraBookmarks["Fan1Camera"];
             fan2Camera = CameraBookmarks["Fan2Camera"];
 
-            // Subscribes every time the scene is entered, so the handler runs once for each
-            // subscription.
+            // Each entry makes a new scene; the handler of a scene that is no longer the current
+            // one lets go on its next event.
             GameStateManager.NavigationManager.AnInteractionOccured += new EventHandler<FreedomQuest.Common.Navigation.InteractionEventArgs>(OnAnInteractionOccured);
         }
 
@@ -277,6 +277,12 @@ namespace FreedomQuest.Episode101.Scenes
         /// </summary>
         private void OnAnInteractionOccured(object sender, FreedomQuest.Common.Navigation.InteractionEventArgs triggeredAction)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             Item item = triggeredAction.InteractableObject as Item;
             if (item == null)
                 return;
