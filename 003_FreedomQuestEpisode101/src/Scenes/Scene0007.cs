@@ -106,7 +106,8 @@ namespace FreedomQuest.Episode101.Scenes
                 this.GameStateManager.CameraDirector.CustomCamera = introCamera;
             }
 
-            // These handlers are attached on every entry and are never detached in this class.
+            // Each entry makes a new scene; a handler of a scene that is no longer the current one
+            // lets go on its next event.
             this.GameStateManager.NavigationManager.AnInteractionOccured += OnAnInteractionOccured;
             this.GameStateManager.StoryManager.CutSceneEnded += OnCutSceneEnded;
             this.GameStateManager.StoryManager.DialogStarted += OnDialogStarted;
@@ -347,6 +348,12 @@ namespace FreedomQuest.Episode101.Scenes
         /// <param name="e">The event data.</param>
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             switch (e.Interaction)
             {
                 case Interactions.UseObjectInHandOnAnother:
@@ -404,6 +411,12 @@ namespace FreedomQuest.Episode101.Scenes
         /// <param name="e">The event data.</param>
         private void OnCutSceneStarted(object sender, CutSceneEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.StoryManager.CutSceneStarted -= OnCutSceneStarted;
+                return;
+            }
+
             if (e.CutSceneId == "CutScene0014")
             {
                 cutScene0014 = true;
@@ -417,6 +430,12 @@ namespace FreedomQuest.Episode101.Scenes
         /// <param name="e">The event data.</param>
         private void OnCutSceneEnded(object sender, CutSceneEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.StoryManager.CutSceneEnded -= OnCutSceneEnded;
+                return;
+            }
+
             if (e.CutSceneId == "CutScene0014")
             {
                 isExitingThroughPortal = true;
@@ -428,6 +447,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnDialogStarted(object sender, DialogEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.StoryManager.DialogStarted -= OnDialogStarted;
+                return;
+            }
+
             // Dialog0079 plays after the correct code; its start hands the view to the portal
             // camera, and Dialog0084 hands it back.
             switch (e.DialogId.ToUpper())
@@ -441,6 +466,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnDialogEnded(object sender, DialogEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.StoryManager.DialogEnded -= OnDialogEnded;
+                return;
+            }
+
             switch (e.DialogId.ToUpper())
             {
                 case "DIALOG0069" :
