@@ -95,10 +95,9 @@ namespace FreedomQuest.Common.CameraDirecting
             positionOffset = Vector3.TransformNormal(positionOffset, rotationMatrixHor);
 
             float verticalMovement = panValue.Y * verticalMovementSpeed * elapsedTime;
-            Matrix orientation = Matrix.CreateFromQuaternion(character.PhysicalCharacter.RigidBody.Orientation);
-            // Vertical pan tilts about the character's local X axis rather than the camera's,
-            // which keeps the tilt tied to the body's facing.
-            Vector3 rotationAxis = Vector3.TransformNormal(Vector3.UnitX, orientation);
+            // Vertical pan tilts about the camera's horizontal axis, perpendicular to the current
+            // offset, so the tilt follows the camera wherever it has orbited.
+            Vector3 rotationAxis = Vector3.Normalize(Vector3.Cross(Vector3.Up, positionOffset));
             Matrix rotationMatrixVer = Matrix.CreateFromAxisAngle(rotationAxis, verticalMovement);
             positionOffset = Vector3.TransformNormal(positionOffset, rotationMatrixVer);
 
