@@ -103,6 +103,7 @@ namespace FreedomQuest.Common.Characters.AnimationManagement
         internal void Reset()
         {
             this.bodyAnimation = BodyAnimations.Stand;
+            this.deathAnimationEnded = false;
             IAnimationController controller = this.bodyAnimations[this.bodyAnimation].GetRandom(0);
             this.blendController.BlendTo(controller, 0, 0); ;
         }
