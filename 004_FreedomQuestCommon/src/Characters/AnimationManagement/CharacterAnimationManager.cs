@@ -126,11 +126,10 @@ namespace FreedomQuest.Common.Characters.AnimationManagement
         /// </summary>
         public void Reset()
         {
-            // Only the field is cleared here; the bones keep whatever controller they had, so this
-            // does not restore the saved controllers the way setting CutSceneAnimation to null
-            // does.
-            this.cutSceneAnimation = null;
+            // Clearing through the property restores each bone's saved controller.
+            this.CutSceneAnimation = null;
 
+            this.loopBodyAnimationToBePlayedNext = null;
             this.bodyAnimation = BodyAnimations.Stand;
             this.bodyController.Reset();
 
