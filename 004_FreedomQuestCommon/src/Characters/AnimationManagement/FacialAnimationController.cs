@@ -86,16 +86,22 @@ namespace FreedomQuest.Common.Characters.AnimationManagement
             }
 
             IAnimationController customController = null;
+            AnimationCollection activeCollection = null;
             if (this.isTalking)
             {
-                // Throws KeyNotFoundException if the current expression has no animation in the
+                // Keeps the current blend if the current expression has no animation in the
                 // active set.
-                customController = this.talkFacialExpressions[this.expression].GetRandom(this.blendDuration);
+                this.talkFacialExpressions.TryGetValue(this.expression, out activeCollection);
             }
             else
             {
-                customController = this.idleFacialExpressions[this.expression].GetRandom(this.blendDuration);
+                this.idleFacialExpressions.TryGetValue(this.expression, out activeCollection);
             }
+            if (activeCollection == null)
+            {
+                return;
+            }
+            customController = activeCollection.GetRandom(this.blendDuration);
             this.blendController.BlendTo(customController, this.blendDuration, elapsedTime);
         }
 
