@@ -1284,7 +1284,7 @@ namespace FreedomQuest.Common.Characters
                         break;
                 }
 
-                if (Object != null)
+                if (Object != null && !(Object is Character))
                     Object.Update(elapsedTime);
             }
 
