@@ -27,12 +27,12 @@ namespace FreedomQuest.Common.Entities
         protected GameEntity() {}
 
         /// <summary>
-        /// Updates run only on the entity's own flag, so an entity whose owner is disabled is still
-        /// updated.
+        /// Updates run only while the entity is enabled, which requires both its own flag and its
+        /// owner's.
         /// </summary>
         public void Update(float elapsedTime)
         {
-            if (!ThisEnabled)
+            if (!Enabled)
                 return;
             OnUpdate(elapsedTime);
         }
@@ -125,9 +125,7 @@ namespace FreedomQuest.Common.Entities
         /// </summary>
         protected void OnEnabledChanged()
         {
-            // Disabling the entity itself drops its id, so it is saved with -1 from then on.
-            if (!thisEnabled)
-                entityId = null;
+            // The entity keeps its id whether it is enabled or not.
             RaiseEnabledChanged();
         }
 
