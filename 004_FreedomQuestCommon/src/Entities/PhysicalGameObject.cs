@@ -185,11 +185,18 @@ namespace FreedomQuest.Common.Entities
 			// Set the object's position and rotation according to its physical state.
 			switch (Data.PhysicalAttributes.CollisionType)
 			{
-				// Physics drives the model for Dynamic and Static objects; this path assumes a
-				// graphical object exists.
+				// Physics drives the model, or the dummy when there is no model, for Dynamic and
+				// Static objects.
 				case CollisionType.Dynamic:
 				case CollisionType.Static:
-					(GraphicalObject.ModelSceneNode as Object3DSceneNode).WorldTransformation = collisionShapeOffset * rigidBody.WorldTransformation;
+					if (GraphicalObject != null)
+					{
+						(GraphicalObject.ModelSceneNode as Object3DSceneNode).WorldTransformation = collisionShapeOffset * rigidBody.WorldTransformation;
+					}
+					else
+					{
+						DummyObject.WorldTransformation = collisionShapeOffset * rigidBody.WorldTransformation;
+					}
 					break;
 					
 				// For User objects the direction is reversed: the scene node drives the body, so
