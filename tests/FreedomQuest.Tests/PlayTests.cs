@@ -152,7 +152,7 @@ namespace FreedomQuest.Tests
         }
 
         [Fact]
-        public void WalkingIntoTheEntryEntersTheHallAndContinueRestoresThePickedUpBox()
+        public void WalkingIntoTheEntryEntersTheHallAndContinueRestoresThePickedUpBoxAndPlayTime()
         {
             ContinueInto("Scene0011");
             Item box = gameStateManager.CurrentScene.Items["Box"];
@@ -171,12 +171,16 @@ namespace FreedomQuest.Tests
             Assert.Equal("Hall", gameStateManager.CurrentScene.Id);
             Assert.Same(player, gameStateManager.CurrentScene.Characters.PlayerCharacter);
             Assert.InRange(player.WorldTransformation.Translation.X, -6f, -1f);
-            Assert.Equal("Hall", FreedomQuest.Common.SaveLoad.SaveFile.LoadFromFile(SaveFile("LatestSave.sav")).CurrentSceneId);
+            SaveFile hallSave = FreedomQuest.Common.SaveLoad.SaveFile.LoadFromFile(SaveFile("LatestSave.sav"));
+            Assert.Equal("Hall", hallSave.CurrentSceneId);
+            Assert.True(hallSave.GameplayDuration > 0.5f);
 
-            // A new start continues in the hall with the box in hand, and Scene0011 without it.
+            // A new start continues in the hall with the box in hand, and Scene0011 without it,
+            // its play time going on from the saved one.
             StartProgram();
             Continue();
             Assert.Equal("Hall", gameStateManager.CurrentScene.Id);
+            Assert.True(gameStateManager.GetSaveFile().GameplayDuration >= hallSave.GameplayDuration);
             Item inHand = (Item)gameStateManager.CurrentScene.Characters.PlayerCharacter.GameplayProperties.ObjectInHand;
             Assert.Equal("Box", inHand.ItemProperties.Id);
             Assert.Equal(new[] { "Floor" }, gameStateManager.GameWorldState.ScenesState["Scene0011"].ItemsState.Select(node => node.Name));

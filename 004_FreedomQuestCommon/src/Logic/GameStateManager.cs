@@ -161,6 +161,7 @@ namespace FreedomQuest.Common.Logic
 
             // Resets the game world state.
             gameWorldState.Reset();
+            this.gameplayDuration = saveFile.GameplayDuration;
             // The world state is reset first, so a new game with no world data starts from
             // defaults instead of from the last session.
             gameServices.UnlockablesManager.OnGameLoad(saveFile);
@@ -226,7 +227,7 @@ namespace FreedomQuest.Common.Logic
                 throw new InvalidOperationException("The game is loading or there is no scene to get save data from.");
             }
 
-            // The saved play time comes from gameplayDuration. No line shown here ever changes it.
+            // The saved play time comes from gameplayDuration, accumulated in Update and restored in LoadGame.
             var ret = new SaveFile();
             ret.CurrentSceneId = this.currentScene.Id;
             ret.GameplayDuration = this.gameplayDuration;
@@ -393,6 +394,7 @@ namespace FreedomQuest.Common.Logic
                         this.currentScene.Update(elapsedTime);
                         // The managers update after the scene so they react to this frame's scene
                         // state.
+                        this.gameplayDuration += elapsedTime;
                         this.navigationManager.Update(elapsedTime);
                         this.storyManager.Update(elapsedTime);
                         this.cameraDirector.Update(elapsedTime);
