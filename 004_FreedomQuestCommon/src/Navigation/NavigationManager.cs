@@ -25,6 +25,7 @@ namespace FreedomQuest.Common.Navigation
         InteractionProperties worldInteraction;
         InteractionProperties primaryItemInteraction;
         InteractionProperties secondaryItemInteraction;
+        InteractionProperties executingInteraction;
         PlayerCharacterController playerController;
         /// <summary>
         /// Cooldown in seconds before another key press is accepted. It is reset to
@@ -439,6 +440,7 @@ namespace FreedomQuest.Common.Navigation
             gameStateManager.StoryManager.RunStoryActionForInteraction(interaction);
 
             var player = gameStateManager.CurrentScene.Characters.PlayerCharacter;
+            executingInteraction = interaction;
             switch (interaction.Interaction)
             {
                 case Interactions.None:
@@ -486,9 +488,9 @@ namespace FreedomQuest.Common.Navigation
 
         private void UseObjectInWorld()
         {
-            // This reads the current worldInteraction field, not the interaction argument. That
-            // matters when ImitateInteraction passes a different object.
-            var item = worldInteraction.ObjectInWorld as Item;
+            // This reads the interaction that is being executed, including one passed to
+            // ImitateInteraction.
+            var item = executingInteraction.ObjectInWorld as Item;
             if (item == null)
             {
                 throw new ApplicationException("The object is not an item to be used.");
@@ -572,8 +574,8 @@ namespace FreedomQuest.Common.Navigation
         private void UseObjectInHandOnAnother()
         {
             var objectInHand = gameStateManager.CurrentScene.Characters.PlayerCharacter.GameplayProperties.ObjectInHand;
-            // The target is taken from worldInteraction, not from the interaction that is running.
-            var pointedItem = worldInteraction.ObjectInWorld as Item;
+            // The target is taken from the interaction that is running.
+            var pointedItem = executingInteraction.ObjectInWorld as Item;
 
             if (pointedItem == null)
             {
