@@ -187,10 +187,9 @@ namespace FreedomQuest.Common.Navigation
                             if (targetWayPointIndex > currentPath.PathWayPoints.Count - 1)
                             {
                                 // Reflects off the end. For 5 way-points, index 5 becomes 3 with
-                                // direction -1. A one-point path gives -1 here, which is an
-                                // invalid index.
-                                targetWayPointIndex = currentPath.PathWayPoints.Count - 2;
-                                movementDirection = -1;
+                                // direction -1. A one-point path stays on way-point 0.
+                                targetWayPointIndex = Math.Max(currentPath.PathWayPoints.Count - 2, 0);
+                                movementDirection = currentPath.PathWayPoints.Count > 1 ? -1 : 0;
                             }
                             else if (targetWayPointIndex < 0)
                             {
@@ -303,8 +302,8 @@ namespace FreedomQuest.Common.Navigation
             float targetDistance = float.MaxValue;
             int temp;
             // A running minimum: closest2 becomes the new nearest index and closest1 the previous
-            // one. So closest1 is the earlier best, not always the second-nearest way-point
-            // overall.
+            // one. After the loop closest1 is replaced by the neighbour of closest2 whose segment
+            // lies nearer to the character.
             for (int i = 0; i < path.PathWayPoints.Count; i++)
             {
                 float anotherDistance = Vector3.Distance(path.PathWayPoints[i].Transformation.Translation, currentCharacterPosition);
@@ -315,6 +314,22 @@ namespace FreedomQuest.Common.Navigation
                     closest1 = temp;
                     targetDistance = anotherDistance;
                 }
+            }
+            int previous = closest2 - 1;
+            int next = closest2 + 1;
+            if (path.PathType == PathTypes.Loop)
+            {
+                if (previous < 0) { previous = path.PathWayPoints.Count - 1; }
+                if (next > path.PathWayPoints.Count - 1) { next = 0; }
+            }
+            if (previous < 0) { closest1 = next; }
+            else if (next > path.PathWayPoints.Count - 1) { closest1 = previous; }
+            else
+            {
+                Vector3 nearestTranslation = path.PathWayPoints[closest2].Transformation.Translation;
+                float previousDistance = Vector3.Distance(new LimitedRay(nearestTranslation, path.PathWayPoints[previous].Transformation.Translation).GetClosestPoint(currentCharacterPosition), currentCharacterPosition);
+                float nextDistance = Vector3.Distance(new LimitedRay(nearestTranslation, path.PathWayPoints[next].Transformation.Translation).GetClosestPoint(currentCharacterPosition), currentCharacterPosition);
+                closest1 = previousDistance <= nextDistance ? previous : next;
             }
             #endregion
             Matrix closest1Matrix; Matrix closest2Matrix;
@@ -391,9 +406,8 @@ namespace FreedomQuest.Common.Navigation
                 case PathTypes.BackAndForth:
                     if (targetWayPointIndex == -1)
                     {
-                        // Aims at the nearer way-point and walks away from closest1. Because
-                        // closest1 is the earlier best found, not a neighbour, the two may not
-                        // share a segment.
+                        // Aims at the nearer way-point and walks away from closest1, its
+                        // neighbour on the same segment.
                         targetWayPointIndex = closest2;
                         if (closest2 < closest1) { movementDirection = -1; }
                         else { movementDirection = 1; }
