@@ -35,9 +35,9 @@ namespace FreedomQuest.Common.Physics
             if (this.collisionShape.Intersects(localRay, out intersectionPosition, out intersectionNormal))
             {
                 intersectionPosition = Vector3.Transform(intersectionPosition.Value, owner.WorldTransformation);
-                // The normal gets the full world transform, translation included, so it is not a
-                // plain direction when the owner is moved.
-                intersectionNormal = Vector3.Transform(intersectionNormal.Value, owner.WorldTransformation);
+                // The normal is transformed as a direction by the inverse transpose of the world
+                // transform, without translation, and then normalised.
+                intersectionNormal = Vector3.Normalize(Vector3.TransformNormal(intersectionNormal.Value, Matrix.Transpose(Matrix.Invert(owner.WorldTransformation))));
                 return true;
             }
             intersectionPosition = null;

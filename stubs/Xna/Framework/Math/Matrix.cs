@@ -52,6 +52,7 @@ namespace Microsoft.Xna.Framework
             N.Matrix4x4.Invert(matrix.ToNumerics(), out result);
             return From(result);
         }
+        public static Matrix Transpose(Matrix matrix) { return From(N.Matrix4x4.Transpose(matrix.ToNumerics())); }
         public static Matrix Lerp(Matrix matrix1, Matrix matrix2, float amount) { return From(N.Matrix4x4.Lerp(matrix1.ToNumerics(), matrix2.ToNumerics(), amount)); }
         public static void Multiply(ref Matrix matrix1, ref Matrix matrix2, out Matrix result) { result = matrix1 * matrix2; }
 
