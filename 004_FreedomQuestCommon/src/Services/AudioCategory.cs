@@ -23,7 +23,7 @@ namespace FreedomQuest.Common.Services
         /// volume is the target ceiling; currentVolume is the faded level actually applied.
         /// </summary>
         private float volume = 1;
-        private float fadeDirection;
+        private float fadeDirection = 1;
         private float currentVolume = 1;
 
         public AudioCategory(AudioServices audioServices, AudioCategories category)
