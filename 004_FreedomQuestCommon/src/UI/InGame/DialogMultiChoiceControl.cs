@@ -292,9 +292,9 @@ namespace FreedomQuest.Common.UI.InGame
         {
             // At most MaxNumberOfChoices choices are shown. Further entries in the list get no
             // text box.
-            for (int i = 0; i < this.dialogChoices.Count && i < DialogMultiChoiceControl.MaxNumberOfChoices; i++)
+            for (int i = 0; i < DialogMultiChoiceControl.MaxNumberOfChoices; i++)
             {
-                this.choiceTextBoxes[i].Text = this.dialogChoices[i].Text;
+                this.choiceTextBoxes[i].Text = i < this.dialogChoices.Count ? this.dialogChoices[i].Text : null;
             }
         }
 
