@@ -127,6 +127,7 @@ namespace FreedomQuest.Common.UI.InGame
                 this.Opacity += elapsedTime / blendDuration;
             }
 
+            this.UpdateLamp(elapsedTime);
             base.OnUpdate(elapsedTime);
         }
 
