@@ -100,7 +100,7 @@ namespace FreedomQuest.Common.UI.MainMenu
 
             // Input is accepted only once the fade-in is past halfway, and no longer once it has
             // faded back below it, so a fading-out form cannot be driven.
-            if (Opacity > 0.5f)
+            if (enabled && Opacity > 0.5f)
                 CheckForInput();
             UpdateSelectionMark(elapsedTime);
             UpdateSelectedButtonGuideTextBox();
