@@ -305,8 +305,8 @@ namespace FreedomQuest.Common.UI
 				}
 				else
 				{
-					// All four pads are polled every frame; the loop does not stop at the first
-					// Start press, so several presses in one frame leave the last pad's outcome.
+					// All four pads are polled every frame; the loop stops at the first
+					// Start press, so several presses in one frame keep the first pad's outcome.
 					for (int i = 0; i <= (int)PlayerIndex.Four; ++i)
 					{
 						PlayerIndex playerIndex = (PlayerIndex)i;
@@ -343,6 +343,8 @@ namespace FreedomQuest.Common.UI
 									// Show start hint 
 									showStartHint = true;
 								}
+
+								break;
 							}
 						}
 					}
