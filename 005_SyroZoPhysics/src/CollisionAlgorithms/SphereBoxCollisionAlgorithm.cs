@@ -60,8 +60,12 @@ namespace SyroZo.Physics.CollisionAlgorithms
             // Calculate the penetration depth
             float penetration = sphere.Radius - (float)Math.Sqrt(distanceSquared);
 
-            // The contact normal is left at zero
-            Vector3 contactNormal = new Vector3();
+            // The contact normal points from the contact point on the box towards the sphere center
+            Vector3 contactNormal = participant1.WorldTransformation.Translation - worldContactPoint;
+            if (contactNormal.LengthSquared() > 0f)
+            {
+                contactNormal.Normalize();
+            }
 
             // Get the friction between the two rigid bodies
             float friction = CollisionHelper.GetFrictionBetweenTwoRigidBodies(
@@ -76,8 +80,8 @@ namespace SyroZo.Physics.CollisionAlgorithms
                 participant2.RigidBody, worldContactPoint, contactNormal, penetration,
                 friction, restitution);
 
-            // The normal passed to this contact is the zero vector, so the character filter and
-            // the resolver get no direction from this algorithm.
+            // The normal passed to this contact gives the character filter and the resolver the
+            // direction from the box towards the sphere.
             collisionInfo.Contacts.Add(contact);
         }
     }
