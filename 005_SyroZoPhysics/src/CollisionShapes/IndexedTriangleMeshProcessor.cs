@@ -159,9 +159,9 @@ namespace SyroZo.Physics.CollisionShapes
                 }
             }
 
-            // The average can sit up to the tolerance away from any member, so a larger shift
-            // means an index now points at the wrong vertex.
-            float sqrTolerance = tolerance * tolerance;
+            // The average can sit up to twice the tolerance away from any member, so a larger
+            // shift means an index now points at the wrong vertex.
+            float sqrTolerance = 4f * tolerance * tolerance;
             for (int i = 0; i < indices.Length; i++)
             {
                 if (Vector3.DistanceSquared(vertices[indices[i]], tmpVerts[i]) > sqrTolerance)
@@ -251,7 +251,7 @@ namespace SyroZo.Physics.CollisionShapes
                     }
 
                     // Skip the next edge, which is identical to this one.
-                    while (edges[i] == edges[i + 1])
+                    while (i + 1 < edges.Count && edges[i] == edges[i + 1])
                         i++;
                 }
                 else
@@ -296,13 +296,13 @@ namespace SyroZo.Physics.CollisionShapes
 
         /// <summary>
         /// Moves each edge's duplicate directly after it and marks both as shared. The search
-        /// starts at i + 2 because i + 1 is where the match is placed.
+        /// starts at i + 1, which is also where the match is placed.
         /// </summary>
         static void SortEdges(List<IndexedTriangleEdge> edges)
         {
             for (int i = 0; i < edges.Count; i++)
             {
-                for (int j = i + 2; j < edges.Count; j++)
+                for (int j = i + 1; j < edges.Count; j++)
                 {
                     if (edges[i] == edges[j])
                     {
