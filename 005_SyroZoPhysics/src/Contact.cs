@@ -238,7 +238,7 @@ namespace SyroZo.Physics
                 velocityFromAcc -= Vector3.Dot(rigidBodies[1].LastFrameAcceleration * duration, contactNormal);
             }
             float thisRestitution = restitution;
-            float thresHoldVelocityFroRestitution = velocityFromAcc * 1.5f;            
+            float thresHoldVelocityFroRestitution = System.Math.Abs(velocityFromAcc) * 1.5f;            
             // Slow contacts get no bounce. For example, if acceleration adds 0.2 along the normal,
             // any closing speed below 0.3 is resolved with restitution 0.
             if (System.Math.Abs(contactVelocity.X) < thresHoldVelocityFroRestitution)
@@ -345,7 +345,7 @@ namespace SyroZo.Physics
             // then moves it into contact space as B * M * B^T.
             Matrix inverseIntertiaCross = rigidBodies[0].InverseInertiaTensorWorld.Cross(relativeContactPosition[0]);
             inverseIntertiaCross = MatrixExtension.CrossNegate(relativeContactPosition[0], inverseIntertiaCross);
-            if (rigidBodies[1] != null)
+            if (rigidBodies[1] != null && !rigidBodies[1].IsUserControlled)
             {
                 Matrix i2 = rigidBodies[1].InverseInertiaTensorWorld.Cross(relativeContactPosition[1]);
                 i2 = MatrixExtension.CrossNegate(relativeContactPosition[1], i2);
