@@ -121,6 +121,10 @@ namespace SyroZo.Physics.ContactGeneration
                 }
                 else if (contact.rigidBodies[1].CanBePushed && contactBatchInvolvedRigidBodies[i].Contains(contact.rigidBodies[1]))
                 {
+                    if (contact.rigidBodies[0].CanBePushed && !contactBatchInvolvedRigidBodies[i].Contains(contact.rigidBodies[0]))
+                    {
+                        contactBatchInvolvedRigidBodies[i].Add(contact.rigidBodies[0]);
+                    }
                     contactBatches[i].Add(contact);
                     return;
                 }
@@ -224,6 +228,11 @@ namespace SyroZo.Physics.ContactGeneration
                     {
                         if (contact.penetration > bestPenetrations[k])
                         {
+                            for (int m = contactsPerPair - 1; m > k; m--)
+                            {
+                                bestPenetrations[m] = bestPenetrations[m - 1];
+                                bestContacts[m] = bestContacts[m - 1];
+                            }
                             bestPenetrations[k] = contact.penetration;
                             bestContacts[k] = contact;
                             break;
