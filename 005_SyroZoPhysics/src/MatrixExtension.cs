@@ -279,9 +279,9 @@ namespace SyroZo.Physics
         /// </summary>
         public static bool HasNegativeScale(this Matrix transformation)
         {
-            // Only the diagonal product is tested. Example: diag(-1,1,1) gives -1, so true. For
-            // rotated matrices the diagonal can be negative even without a reflection.
-            return transformation.M11 * transformation.M22 * transformation.M33 < 0;
+            // The sign of the upper 3x3 determinant is tested. Example: diag(-1,1,1) gives -1, so
+            // true. A pure rotation always has determinant +1.
+            return Vector3.Dot(Vector3.Cross(transformation.Right, transformation.Up), transformation.Backward) < 0;
         }
     }
 }
