@@ -241,7 +241,13 @@ namespace SyroZo.Physics.PhysicalCharacters
             // This is advanced before any checks, so it counts time spent in the air as well.
             timeFromJump += elapsedTime;
 
-            CheckForFrontObstruction();
+            if (checkForFrontObstructionEnabled)
+                CheckForFrontObstruction();
+            else
+            {
+                isObstructed = false;
+                obstructionRigidBody = null;
+            }
 
             Vector3 velocity = rigidBody.LinearVelocity;
             // This local hides the field of the same name. It stays zero unless the ground has
