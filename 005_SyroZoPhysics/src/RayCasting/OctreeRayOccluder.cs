@@ -78,9 +78,9 @@ namespace SyroZo.Physics.RayCasting
                     if (triangle.IsCompletelyOutsideFast(ref rayBoundingBox))
                         continue;
 
-                    // cullFactor flips the facing test under a mirroring transform. In this
-                    // overload, triangles whose normal points along the ray direction are skipped.
-                    if (Vector3.Dot(triangle.Normal, rayNormal) * cullFactor > 0 ||
+                    // cullFactor flips the facing test under a mirroring transform. As in the
+                    // nearest-hit overload, triangles whose normal points against the ray are skipped.
+                    if (Vector3.Dot(triangle.Normal, rayNormal) * cullFactor < 0 ||
                             !triangle.Intersects(rayStart, rayVector, out position))
                         continue;
 
@@ -131,8 +131,8 @@ namespace SyroZo.Physics.RayCasting
 
                     normal = triangle.Normal;
 
-                    // This overload uses the opposite sign (< 0) from the early-out overload, so
-                    // the two reject opposite-facing triangles.
+                    // This overload uses the same sign (< 0) as the early-out overload, so
+                    // the two reject the same-facing triangles.
                     if (Vector3.Dot(normal, rayNormal) * cullFactor < 0 ||
                             !triangle.Intersects(rayStart, rayVector, out localPosition))
                         continue;
