@@ -138,9 +138,9 @@ namespace SyroZo.Physics.RayCasting
                 {
                     continue;
                 }
-                // Skips triangles whose normal points along the ray, so only faces turned toward
-                // the ray can block it.
-                if (Vector3.Dot(t.Normal, normal) * faceModifier > 0)
+                // Skips triangles whose normal points against the ray, as the nearest-hit
+                // overload does.
+                if (Vector3.Dot(t.Normal, normal) * faceModifier < 0)
                 {
                     continue;
                 }
@@ -175,6 +175,7 @@ namespace SyroZo.Physics.RayCasting
             Vector3 normal = ray2.Normal;
             Vector3 origin = ray2.Start;
             Vector3 direction = ray2.Vector;
+            int faceModifier = owner.WorldTransformation.HasNegativeScale() ? -1 : 1;
             Nullable<Vector3> localIntersectionPosition;
             float minDistance = float.MaxValue;
             Vector3 localIntersectionNormal;
@@ -185,10 +186,9 @@ namespace SyroZo.Physics.RayCasting
                     continue;
                 }
                 localIntersectionNormal = t.Normal;
-                // This overload keeps triangles whose normal has a non-negative dot with the ray.
-                // The first overload keeps those with a non-positive dot, and this one ignores
-                // mirroring transforms.
-                if (Vector3.Dot(localIntersectionNormal, normal) < 0)
+                // This keeps triangles whose normal has a non-negative dot with the ray, as the
+                // first overload does, inverting the test for mirroring transforms.
+                if (Vector3.Dot(localIntersectionNormal, normal) * faceModifier < 0)
                 {
                     continue;
                 }
