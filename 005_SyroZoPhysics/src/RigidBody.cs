@@ -835,9 +835,9 @@ namespace SyroZo.Physics
         /// <param name="torque">The torque value.</param>
         public void AddTorque(Vector3 torque)
         {
-            // This neither wakes the body nor sets isAwake, so a torque on a sleeping body does
-            // nothing until something else wakes it.
+            // As in AddForce, the field is set directly, so waking here leaves motion as it is.
             torqueAccum += torque;
+            isAwake = true;
         }
 
         /// <summary>
