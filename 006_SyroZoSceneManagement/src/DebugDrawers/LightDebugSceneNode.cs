@@ -50,7 +50,12 @@ namespace SyroZo.SceneManagement.DebugDrawers
        public int Render(IRenderWorkingSet renderingSet)
        {
            // Lines are drawn without depth testing, so the outline stays visible through geometry.
-           // Render does not check for a null light; Update leaves the list empty in that case.
+           // Nothing is drawn without a light; Update leaves the list empty in that case.
+           if (this.light == null)
+           {
+               return 0;
+           }
+
            renderingSet.RenderServices.LineRenderer.DrawLine(this.linePoints, linePoints.Count, this.light.Color, false);
 
            return 0;
