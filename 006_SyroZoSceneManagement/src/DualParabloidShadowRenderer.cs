@@ -277,14 +277,15 @@ namespace SyroZo.SceneManagement
 
                 GenerateForewardShadowMap();
                 GenerateBackwardShadowMap();
-
+            }
+            finally
+            {
                 graphicsDevice.SetRenderTarget(0, null);
-                graphicsDevice.DepthStencilBuffer = previousDepthBuffer;
+                if (previousDepthBuffer != null)
+                    graphicsDevice.DepthStencilBuffer = previousDepthBuffer;
+                previousDepthBuffer = null;
                 // Culling is changed per hemisphere, so the default is restored for later passes.
                 graphicsDevice.RenderState.CullMode = CullMode.CullCounterClockwiseFace; // Turn it back to counterclockwise
-            }
-            catch
-            {
             }
         }
 
