@@ -101,17 +101,17 @@ namespace SyroZo.SceneManagement.EffectManagement
             switch (blendingMode)
             {
                 case ParticleBlendingType.Normal:
-                    renderState.AlphaBlendOperation = BlendFunction.Add;
+                    renderState.BlendFunction = BlendFunction.Add;
                     renderState.DestinationBlend = Blend.InverseSourceAlpha;
                     break;
                 case ParticleBlendingType.Additive:
-                    renderState.AlphaBlendOperation = BlendFunction.Add;
+                    renderState.BlendFunction = BlendFunction.Add;
                     renderState.DestinationBlend = Blend.One;
                     break;
                 case ParticleBlendingType.Subtractive:
                     // Reverse subtract computes destination minus source, which darkens the
                     // target.
-                    renderState.AlphaBlendOperation = BlendFunction.ReverseSubtract;
+                    renderState.BlendFunction = BlendFunction.ReverseSubtract;
                     renderState.DestinationBlend = Blend.One;
                     break;
                 default:
@@ -185,7 +185,7 @@ namespace SyroZo.SceneManagement.EffectManagement
             renderState.PointSpriteEnable = false;
             renderState.DepthBufferWriteEnable = true;
 
-            renderState.AlphaBlendOperation = BlendFunction.Add;
+            renderState.BlendFunction = BlendFunction.Add;
             renderState.SourceBlend = Blend.SourceAlpha;
             renderState.DestinationBlend = Blend.InverseSourceAlpha;
         }

@@ -12,7 +12,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public int ReferenceAlpha { get; set; }
         public Blend SourceBlend { get; set; }
         public Blend DestinationBlend { get; set; }
-        public BlendFunction AlphaBlendOperation { get; set; }
+        public BlendFunction BlendFunction { get; set; }
         public CullMode CullMode { get; set; }
         public bool DepthBufferEnable { get; set; }
         public bool DepthBufferWriteEnable { get; set; }
