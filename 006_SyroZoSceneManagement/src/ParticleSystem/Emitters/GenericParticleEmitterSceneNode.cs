@@ -187,9 +187,9 @@ namespace SyroZo.SceneManagement.ParticleSystem.Emitters
         {
             if (this.emitterShape == null)
                 return;
-            // Random.Next excludes its upper bound, so the max is never picked unless min equals
-            // max. A rate of 0 gives an infinite interval, so no particles come out.
-            int particlesPerSecond = randomGenerator.Next(particlesPerSecondMin, particlesPerSecondMax);
+            // Random.Next excludes its upper bound, so one is added to let the max be picked.
+            // A rate of 0 gives an infinite interval, so no particles come out.
+            int particlesPerSecond = randomGenerator.Next(particlesPerSecondMin, particlesPerSecondMax + 1);
             float emitInterval = 1.0f / particlesPerSecond;
             if (time > emitInterval)
             {
