@@ -230,6 +230,7 @@ namespace SyroZo.SceneManagement.PostEffects
 
         void OnGraphicsDeviceReset(object sender, EventArgs e)
         {
+            DestroyRenderTargets();
             CreateRenderTargets();
         }
 
