@@ -216,7 +216,7 @@ namespace SyroZo.SceneManagement
         }
 
         /// <summary>
-        /// Groups by effect name first, then orders by ascending squared distance, so the nearest
+        /// Groups by effect name first, then orders by descending squared distance, so the farthest
         /// objects come first within an effect.
         /// </summary>
         public class TransparentObjectComparer : IComparer<RenderInstance>
@@ -244,7 +244,7 @@ namespace SyroZo.SceneManagement
                 }
 
                 // Finally order them based on distance to camera
-                return x.DistanceSquareToCamera.CompareTo(y.DistanceSquareToCamera);
+                return y.DistanceSquareToCamera.CompareTo(x.DistanceSquareToCamera);
             }
         }
 
