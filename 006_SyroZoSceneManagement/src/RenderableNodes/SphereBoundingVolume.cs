@@ -135,16 +135,18 @@ namespace SyroZo.SceneManagement.RenderableNodes
             // it but not to the radius.
             Vector3.Transform(ref center, ref transformation, out center);
             float radius = boundingSphere.Radius;
-            // The radius is scaled by the largest diagonal entry only, so a uniform scale of 3
-            // turns radius 1 into 3. Off-diagonal terms from rotation are not considered.
-            float max = transformation.M11;
-            if (max < transformation.M22)
+            // The radius is scaled by the length of the longest basis row, so a uniform scale of 3
+            // turns radius 1 into 3. Rotation and mirroring do not change the scale.
+            float max = new Vector3(transformation.M11, transformation.M12, transformation.M13).Length();
+            float row2 = new Vector3(transformation.M21, transformation.M22, transformation.M23).Length();
+            float row3 = new Vector3(transformation.M31, transformation.M32, transformation.M33).Length();
+            if (max < row2)
             {
-                max = transformation.M22;
+                max = row2;
             }
-            if (max < transformation.M33)
+            if (max < row3)
             {
-                max = transformation.M33;
+                max = row3;
             }
 
             radius *= max;
