@@ -66,8 +66,7 @@ namespace SyroZo.SceneManagement.RenderableNodes
                 // The base flag is always updated, even when the local value does not change.
                 base.Enabled = value;
 
-                // The local flag defaults to false while the node starts attached. Setting false
-                // first therefore returns early and leaves the node attached.
+                // The local flag defaults to true because the node starts attached.
                 if (enabled == value)
                     return;
 
@@ -75,9 +74,9 @@ namespace SyroZo.SceneManagement.RenderableNodes
                 // Disabling detaches the node from the tree, and re-enabling reattaches it under
                 // the shared UI parent.
                 if (enabled == true)
-                    this.Parent = GetAllUINodesParent(this.SceneManager);
+                    GetAllUINodesParent(this.SceneManager).Children.Add(this);
                 else
-                    this.Parent = null;
+                    this.RemoveFromParent();
             }
         }
 
@@ -149,9 +148,9 @@ namespace SyroZo.SceneManagement.RenderableNodes
         /// </returns>
         private static SceneNode GetAllUINodesParent(SceneManager sceneManager)
         {
-            // The parent is static, so it is shared by every scene manager and created under
-            // whichever manager asks first.
-            if (allUINodesParent == null)
+            // The parent is static, so it is recreated under the scene manager that asks for it
+            // whenever it belongs to a different manager.
+            if (allUINodesParent == null || allUINodesParent.SceneManager != sceneManager)
             {
                 allUINodesParent = new SceneNode(sceneManager);
                 sceneManager.RootSceneNode.Children.Add(allUINodesParent);
@@ -170,7 +169,7 @@ namespace SyroZo.SceneManagement.RenderableNodes
         /// <summary>
         /// Wether this UI node will be updated and rendered.
         /// </summary>
-        private bool enabled;
+        private bool enabled = true;
 
         /// <summary>
         /// Wether this UI will be rendered in background or foreground.
