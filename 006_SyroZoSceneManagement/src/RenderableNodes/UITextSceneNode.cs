@@ -167,8 +167,8 @@ namespace SyroZo.SceneManagement.RenderableNodes
             foreach (string line in text.Split('\n'))
             {
                 font.Draw(line, layout, scale, color, this.format, renderingSet.RenderServices.UIRenderer.SpriteBatch);
-                // The scale is not applied to this line step.
-                layout.Y += (int)(this.font.MeasureText(line).Height * 1.2f);
+                // The vertical scale is applied to this line step.
+                layout.Y += (int)(this.font.MeasureText(line).Height * scale.Y * 1.2f);
             }
 
             return 0;
