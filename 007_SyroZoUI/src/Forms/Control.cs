@@ -157,14 +157,14 @@ namespace SyroZo.UI.Forms
 					case AnchorStyles.Center:
 						// Center ignores Location entirely and centres the scaled Size in the
 						// bounds.
-						result.X = (container.Bounds.Width - GlobalScale * Size.Width) / 2;
+						result.X = container.Bounds.Left + (container.Bounds.Width - GlobalScale * Size.Width) / 2;
 						result.Y = (container.Bounds.Height - GlobalScale * Size.Height) / 2;
 						break;
 					default:
 						throw new ApplicationException("Invalid anchor style: " + anchor);
 				}
 
-				// Center X is left without the Left offset, while Y still gets the Top offset.
+				// Center X already includes the Left offset, while Y still gets the Top offset.
 				if (anchor != AnchorStyles.Center)
 					result.X += container.Bounds.Left;
 				result.Y += container.Bounds.Top;
