@@ -82,7 +82,7 @@ namespace SyroZo.Utilities.Configuration
 			StringBuilder builder = new StringBuilder();
 			for (int i = 0; i < values.Length; i++)
 			{
-				builder.Append(values[i]);
+				builder.Append(values[i].ToString(CultureInfo.InvariantCulture));
 				if (i < values.Length - 1)
 					builder.Append(",");
 			}
