@@ -131,9 +131,9 @@ namespace SyroZo.Utilities.Core
 		public Vector3 Start
 		{
 			get { return start; }
-			// Setting Start or End does not call UpdateInternals, so Vector, Normal, Length,
-			// Middle and BoundingBox keep their old values until Transform is called.
-			set { start = value; }
+			// Setting Start or End calls UpdateInternals, so Vector, Normal, Length,
+			// Middle and BoundingBox follow the new values.
+			set { start = value; UpdateInternals(); }
 		}
 
 		/// <summary>
@@ -142,7 +142,7 @@ namespace SyroZo.Utilities.Core
 		public Vector3 End
 		{
 			get { return end; }
-			set { end = value; }
+			set { end = value; UpdateInternals(); }
 		}
 
 		public Vector3 Vector { get { return vector; } }
@@ -220,10 +220,10 @@ namespace SyroZo.Utilities.Core
 		public bool Intersects(BoundingSphere sphere)
 		{
 			var ld = Normal;
-			var ce = sphere.Center;
+			var ce = sphere.Center - start;
 
-			// Quadratic terms for a line from the world origin along Normal; with a unit normal a2
-			// is 1. The ray's start is not used here.
+			// Quadratic terms for a line from the ray's start along Normal; with a unit normal a2
+			// is 1. The sphere center is taken relative to the start.
 			var a = (ld.X * ce.X) + (ld.Y * ce.Y) + (ld.Z * ce.Z);
 			var a2 = (ld.X * ld.X) + (ld.Y * ld.Y) + (ld.Z * ld.Z);
 			var b = ((ce.X * ce.X) + (ce.Y * ce.Y) + (ce.Z * ce.Z)) - (sphere.Radius * sphere.Radius);
@@ -236,8 +236,8 @@ namespace SyroZo.Utilities.Core
 			var t1 = (a + sqrtVal) / a2;
 			var t2 = (a - sqrtVal) / a2;
 
-			// Either root within length counts, including negative roots behind the origin.
-			return t1 <= length || t2 <= length;
+			// The root interval must overlap 0..length along the ray.
+			return t2 <= length && t1 >= 0;
 		}
 
 		/// <summary>
