@@ -126,9 +126,8 @@ namespace SyroZo.Utilities
 		/// <returns>The closest point on <c>plane</c> to <c>point</c>.</returns>
 		public static Vector3 ClosestPointOnPlane(ref Plane plane, ref Vector3 point)
 		{
-            // Subtracts D, while PlaneFromPointNormal and PlaneDotCoord use Dot + D, so the two
-            // conventions give opposite signs for D.
-            var dot = Vector3.Dot(Vector3.Normalize(plane.Normal), point) - plane.D;
+            // Adds D, matching the Dot + D convention of PlaneFromPointNormal and PlaneDotCoord.
+            var dot = Vector3.Dot(Vector3.Normalize(plane.Normal), point) + plane.D;
 
 			return point - plane.Normal * dot;
 		}
@@ -144,7 +143,7 @@ namespace SyroZo.Utilities
 		/// </returns>
 		public static float PlanePointDistance(ref Plane plane, ref Vector3 point)
 		{
-			return Vector3.Dot(Vector3.Normalize(plane.Normal), point) - plane.D;
+			return Vector3.Dot(Vector3.Normalize(plane.Normal), point) + plane.D;
 		}
 		
 		/// <summary>
@@ -198,9 +197,9 @@ namespace SyroZo.Utilities
 			if (0 > factor || factor > 1)
 				throw new ArgumentException("The factor value is not between 0 and 1.", "value");
 			
-			// The difference is computed as int and may be negative; the inner byte cast wraps it,
-			// and the outer sum wraps again, so 200 to 100 at 0.5 gives 150.
-			return (byte)(lower + (byte)((higher - lower) * factor));
+			// The difference is computed as int and may be negative; the sum stays between lower
+			// and higher, so 200 to 100 at 0.5 gives 150.
+			return (byte)(lower + (higher - lower) * factor);
 		}
 		
 		/// <summary>
@@ -250,13 +249,18 @@ namespace SyroZo.Utilities
         /// <exception cref="ArgumentException">If the matrix transformation is not uniform (non-proportional).</exception>
         public static BoundingSphere TransformBoundingSphere(BoundingSphere sphere, Matrix transformation)
         {
-            // Only the diagonal is compared, so it checks uniform scale for unrotated matrices;
-            // the radius is scaled by M11.
-            if (transformation.M11 != transformation.M22 || transformation.M11 != transformation.M33)
+            // The diagonal is compared for unrotated matrices; the radius is scaled by the
+            // largest axis length.
+            bool axisAligned = transformation.M12 == 0 && transformation.M13 == 0 && transformation.M21 == 0
+                && transformation.M23 == 0 && transformation.M31 == 0 && transformation.M32 == 0;
+            if (axisAligned && (transformation.M11 != transformation.M22 || transformation.M11 != transformation.M33))
                 throw new ArgumentException("The transformation scaling is not proportional.");
 
+            var scale = Math.Max(new Vector3(transformation.M11, transformation.M12, transformation.M13).Length(),
+                Math.Max(new Vector3(transformation.M21, transformation.M22, transformation.M23).Length(),
+                    new Vector3(transformation.M31, transformation.M32, transformation.M33).Length()));
             var center = Vector3.Transform(sphere.Center, transformation);
-            var radius = sphere.Radius * (transformation.M11);
+            var radius = sphere.Radius * scale;
             return new BoundingSphere(center, radius);
         }
 
@@ -276,6 +280,8 @@ namespace SyroZo.Utilities
         {
             // Make a vector perpendicular to both vectors.
             Vector3 axis = Vector3.Cross( new Vector3(0, 0, 1), Vector3.Normalize(direction));
+            if (axis != Vector3.Zero)
+                axis.Normalize();
 
             // Find the angle.
             var angle = (float)Math.Acos(Vector3.Normalize(direction).Z);
