@@ -400,6 +400,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnCutSceneStarted(object sender, CutSceneEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.StoryManager.CutSceneStarted -= OnCutSceneStarted;
+                return;
+            }
+
             // Ids are compared in upper case, so the case used in story data does not matter.
             switch (e.CutSceneId.ToUpper())
             {
@@ -419,6 +425,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnDialogEnded(object sender, DialogEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.StoryManager.DialogEnded -= OnDialogEnded;
+                return;
+            }
+
             switch (e.DialogId.ToUpper())
             {
                 case "DIALOG0058":
@@ -443,6 +455,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnCutSceneEnded(object sender, CutSceneEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.StoryManager.CutSceneEnded -= OnCutSceneEnded;
+                return;
+            }
+
             switch (e.CutSceneId.ToUpper())
             {
                 case "CUTSCENE0011":
@@ -479,6 +497,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             if (e.Interaction == Interactions.UseObjectInWorld)
             {
                 Item item = e.InteractableObject as Item;

@@ -402,6 +402,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnCutSceneStarted(object sender, CutSceneEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.StoryManager.CutSceneStarted -= OnCutSceneStarted;
+                return;
+            }
+
             switch (e.CutSceneId.ToUpper())
             {
                 case "CUTSCENE0005":
@@ -417,6 +423,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnCutSceneEnded(object sender, CutSceneEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.StoryManager.CutSceneEnded -= OnCutSceneEnded;
+                return;
+            }
+
             switch (e.CutSceneId.ToUpper())
             {
                 case "CUTSCENE0005":
@@ -438,6 +450,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnDialogEnded(object sender, DialogEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.StoryManager.DialogEnded -= OnDialogEnded;
+                return;
+            }
+
             switch (e.DialogId.ToUpper())
             {
                 case "DIALOG0015":
@@ -454,6 +472,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             if (e.Interaction == Interactions.PickupObjectInWorld && !Variables.IsVariableSet(inventoryHintShownVariableName))
             {
                 Variables.SetVariable(inventoryHintShownVariableName);

@@ -56,7 +56,8 @@ namespace FreedomQuest.Episode101.Scenes
         {
             base.PrepareForEntering(sceneExitingData);
 
-            // Subscribed on every entry and never unsubscribed in this file.
+            // Subscribed on every entry, which makes a new scene; the handler lets go once this
+            // scene is no longer the current one.
             GameStateManager.NavigationManager.AnInteractionOccured += OnAnInteractionOccured;
             
             if (Vee != null)
@@ -169,6 +170,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             if (e.Interaction == Interactions.UseObjectInWorld)
             {
                 Item interactedItem = e.InteractableObject as Item;

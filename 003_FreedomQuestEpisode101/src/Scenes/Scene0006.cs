@@ -180,6 +180,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             Item item = e.InteractableObject as Item;
 
             //A key card got used on the portal
@@ -210,6 +216,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnDialogEnded(object sender, DialogEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.StoryManager.DialogEnded -= OnDialogEnded;
+                return;
+            }
+
             if (e.DialogId == "Dialog0061" && !PlayerHasPortalKeyCard)
             {
                 GameStateManager.StoryManager.PlayDialog(GameStateManager.GameWorldState.StoryState.StoryActions["Dialog0062"] as Tools.GameTypes.Story.StoryActions.DialogProperties);
@@ -263,6 +275,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnDialogStarted(object sender, DialogEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.StoryManager.DialogStarted -= OnDialogStarted;
+                return;
+            }
+
             if (e.DialogId == "Dialog0061" && !PlayerHasPortalKeyCard)
             {
                 EnableDialogOption("Dialog0135");

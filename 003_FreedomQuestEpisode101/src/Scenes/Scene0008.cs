@@ -114,7 +114,8 @@ namespace FreedomQuest.Episode101.Scenes
             this.alarmSound = new FreedomQuest.Common.Services.SoundCue("Effects - Lab Alarm", null, this.GameServices.AudioServices);
             this.alarmSound.Volume = 1f;
 
-            // Event handlers are added on every entry and are not removed in the code shown.
+            // Event handlers are added on every entry, which makes a new scene; each lets go once
+            // this scene is no longer the current one.
             this.GameStateManager.NavigationManager.AnInteractionOccured += new EventHandler<InteractionEventArgs>(OnAnInteractionOccured);
             this.GameStateManager.StoryManager.DialogStarted += new EventHandler<DialogEventArgs>(OnDialogStarted);
             this.GameStateManager.StoryManager.DialogEnded += new EventHandler<DialogEventArgs>(OnDialogEnded);
@@ -385,6 +386,12 @@ namespace FreedomQuest.Episode101.Scenes
         bool keyPadWarningPlayed = false;
         void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             if (e.Interaction == Interactions.UseObjectInWorld && e.InteractableObject is Item &&
                 (e.InteractableObject as Item).ItemProperties.Id == "LabKeyPad")
             {
@@ -420,6 +427,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         void OnDialogStarted(object sender, DialogEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.StoryManager.DialogStarted -= OnDialogStarted;
+                return;
+            }
+
             // These dialogs take control and show the keypad camera; starting one of them also
             // arms the gas.
             if (e.DialogId == "Dialog0114" || e.DialogId == "Dialog0122")
@@ -438,6 +451,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         void OnDialogEnded(object sender, DialogEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.StoryManager.DialogEnded -= OnDialogEnded;
+                return;
+            }
+
             if (e.DialogId == "Dialog0114" || e.DialogId == "Dialog0122")
             {
                 this.GameStateManager.NavigationManager.InteractionsEnabled = true;

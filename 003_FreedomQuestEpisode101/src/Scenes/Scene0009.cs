@@ -47,6 +47,12 @@ namespace FreedomQuest.Episode101.Scenes
         }
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             // Matching is done by item id, so any item with the id "SecretRoomKeyPad" triggers the
             // exit.
             if (e.InteractableObject is Item && (e.InteractableObject as Item).ItemProperties.Id == "SecretRoomKeyPad")

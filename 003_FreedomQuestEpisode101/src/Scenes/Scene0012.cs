@@ -70,8 +70,8 @@ namespace FreedomQuest.Episode101.Scenes
         {
             base.PrepareForEntering(sceneExitingData);
 
-            // Subscribed on every entry, so each entry adds another handler unless it is removed
-            // elsewhere.
+            // Subscribed on every entry, which makes a new scene; the handler lets go once this
+            // scene is no longer the current one.
             GameStateManager.NavigationManager.AnInteractionOccured += OnAnInteractionOccured;
 
             Character guardRobot = Characters["GuardRobot"];
@@ -244,6 +244,12 @@ namespace FreedomQuest.Episode101.Scenes
         
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             if (e.Interaction == Interactions.UseObjectInWorld && e.InteractableObject is Item)
             {
                 // Item ids are compared upper-cased, so the match ignores case.

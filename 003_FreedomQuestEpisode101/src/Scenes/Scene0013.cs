@@ -39,6 +39,12 @@ namespace FreedomQuest.Episode101.Scenes
 
         private void OnAnInteractionOccured(object sender, InteractionEventArgs e)
         {
+            if (this.GameStateManager.CurrentScene != this)
+            {
+                this.GameStateManager.NavigationManager.AnInteractionOccured -= OnAnInteractionOccured;
+                return;
+            }
+
             PhysicalGameObject interactableObject = e.InteractableObject as PhysicalGameObject;
             // Stays empty when the target is not a PhysicalGameObject, so no case in the switch
             // matches.
