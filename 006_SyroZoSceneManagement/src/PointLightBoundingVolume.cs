@@ -119,13 +119,16 @@ namespace SyroZo.SceneManagement
 
             float radius = this.boundingSphere.Radius;
 
-            // Radius grows by the largest diagonal entry as an approximation of the largest scale.
-            float max = transformation.M11;
-            if (max < transformation.M22) {
-                max = transformation.M22;
+            // Radius grows by the length of the longest basis row, the largest scale; rotation and
+            // mirroring do not change it.
+            float max = new Vector3(transformation.M11, transformation.M12, transformation.M13).Length();
+            float row2 = new Vector3(transformation.M21, transformation.M22, transformation.M23).Length();
+            float row3 = new Vector3(transformation.M31, transformation.M32, transformation.M33).Length();
+            if (max < row2) {
+                max = row2;
             }
-            if (max < transformation.M33) {
-                max = transformation.M33;
+            if (max < row3) {
+                max = row3;
             }
 
 
