@@ -297,6 +297,7 @@ namespace SyroZo.SceneManagement
 
         void OnDeviceReset(object sender, EventArgs e)
         {
+            DestroyRenderTargets();
             CreateRenderTargets();
         }
 
