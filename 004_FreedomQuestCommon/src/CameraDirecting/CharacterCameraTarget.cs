@@ -67,7 +67,7 @@ namespace FreedomQuest.Common.CameraDirecting
         }
 
         /// <summary>Update logic of this frame.</summary>
-        /// <param name="elapsedTime">Milliseconds elapsed in game time since last frame.</param>
+        /// <param name="elapsedTime">Seconds elapsed in game time since last frame.</param>
         public void Update(float elapsedTime)
         {
             // Update parameters if we have not yet done so

@@ -73,7 +73,7 @@ namespace FreedomQuest.Common.CameraDirecting
 
         #region Methods
         /// <summary>Update logic of this frame.</summary>
-        /// <param name="elapsedTime">Milliseconds elapsed in game time since last frame.</param>
+        /// <param name="elapsedTime">Seconds elapsed in game time since last frame.</param>
         public void Update(float elapsedTime)
         {
             // Check what objects the camera is to concentrate towards
@@ -246,7 +246,7 @@ namespace FreedomQuest.Common.CameraDirecting
         }
 
         /// <summary>Update the position of the camera based on the dialog characters.</summary>
-        /// <param name="elapsedTime">Milliseconds elapsed in game time since last frame.</param>
+        /// <param name="elapsedTime">Seconds elapsed in game time since last frame.</param>
         /// <remarks>Assumes speaking object is the player, if no other dialog characters are set.</remarks>
         private void UpdateCamera(float elapsedTime)
         {

@@ -95,14 +95,14 @@ namespace FreedomQuest.Common.UI
         #region Methods
 
         /// <summary>Update the form. Use this method to change the data being presented.</summary>
-        /// <param name="elapsedTime">Milliseconds elapsed in game time since last frame.</param>
+        /// <param name="elapsedTime">Seconds elapsed in game time since last frame.</param>
         protected override void OnUpdate(float elapsedTime)
         {
             // Update visibility, either fade in or out
             if (this.Enabled)
             {
-                // The opacity step is elapsed time divided by the duration, both documented in
-                // different units here; with 16 elapsed and 0.5 seconds one frame adds 32.
+                // The opacity step is elapsed time divided by the duration, both in seconds; with
+                // 0.016 elapsed and 0.5 seconds one frame adds 0.032.
                 this.Opacity += elapsedTime / this.fadeDuration;
             }
             else
@@ -141,7 +141,7 @@ namespace FreedomQuest.Common.UI
         }
 
         /// <summary>Update the form. Use this method to change the data being presented.</summary>
-        /// <param name="elapsedTime">Milliseconds elapsed in game time since last frame.</param>
+        /// <param name="elapsedTime">Seconds elapsed in game time since last frame.</param>
         protected abstract void OnUpdateForm(float elapsedTime);
         #endregion
 

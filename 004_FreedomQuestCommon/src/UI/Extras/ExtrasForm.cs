@@ -49,7 +49,7 @@ namespace FreedomQuest.Common.UI.Extras
         }
 
         /// <summary>Update the form. Use this method to change the data being presented.</summary>
-        /// <param name="elapsedTime">Milliseconds elapsed in game time since last frame.</param>
+        /// <param name="elapsedTime">Seconds elapsed in game time since last frame.</param>
         protected override void OnUpdateForm(float elapsedTime)
         {
         }
