@@ -114,30 +114,9 @@ namespace SyroZo.SceneManagement
 
         public IBoundingVolume GetTransformed(Matrix transformation)
         {
-            Vector3 center = this.boundingSphere.Center;
-            Vector3.Transform(ref center, ref transformation, out center);
-
-            float radius = this.boundingSphere.Radius;
-
-            // Radius grows by the length of the longest basis row, the largest scale; rotation and
-            // mirroring do not change it.
-            float max = new Vector3(transformation.M11, transformation.M12, transformation.M13).Length();
-            float row2 = new Vector3(transformation.M21, transformation.M22, transformation.M23).Length();
-            float row3 = new Vector3(transformation.M31, transformation.M32, transformation.M33).Length();
-            if (max < row2) {
-                max = row2;
-            }
-            if (max < row3) {
-                max = row3;
-            }
-
-
-            radius *= max;
-
-            // The result is a plain sphere volume, not a point-light volume.
-            SphereBoundingVolume boundingSphere = new SphereBoundingVolume(new BoundingSphere(center, radius));
-
-            return boundingSphere;
+            // The result is a plain sphere volume, not a point-light volume, transformed as any
+            // sphere volume is.
+            return new SphereBoundingVolume(this.boundingSphere).GetTransformed(transformation);
         }
 
         public bool Intersects(Vector3 point)
