@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using FreedomQuest.Common.AI;
 using FreedomQuest.Common.Characters;
 using FreedomQuest.Common.Items;
 using FreedomQuest.Common.Logic;
@@ -15,6 +16,9 @@ using FreedomQuest.Episode101.UI;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Tools.ContentObjects.GameObjectsPipeline;
+using Tools.GameTypes.GameObjects.Items;
+using Tools.GameTypes.GameObjects.Physics;
 using Xunit;
 
 namespace FreedomQuest.Tests
@@ -125,6 +129,31 @@ namespace FreedomQuest.Tests
             PlayUntil(() => gameStateManager.CurrentGameState == GameStates.Playing && gameStateManager.CurrentScene != scene);
             Assert.Equal("Scene0006", gameStateManager.CurrentScene.Id);
             Assert.False(gameStateManager.CurrentScene.Characters.PlayerCharacter.GameplayProperties.IsDead);
+        }
+
+        [Fact]
+        public void TheMechanicSeesTheStandingPlayerOverLowCoverButNotTheCrouchingOne()
+        {
+            Start();
+            Character mechanic = scene.Characters["Mechanic"];
+            mechanic.CharacterProperties.GameplayProperties.MaxViewingRange = 10;
+            mechanic.CharacterProperties.GameplayProperties.FieldOfView = MathHelper.TwoPi;
+            // A wall a metre high between the mechanic and the player, who stands 3.5 m away.
+            GameObjectData coverData = new GameObjectData { ItemProperties = new ItemPropertiesData { Id = "Cover" } };
+            coverData.DummyMeshProperties.Extents = new Vector3(0.4f, 1, 4);
+            coverData.PhysicalAttributes.CollisionType = CollisionType.User;
+            Item cover = services.GameEntityFactory.CreateItem(coverData);
+            cover.WorldTransformation = Matrix.CreateTranslation(-2.8f, 0.5f, 0.7f);
+            scene.Items.Add(cover);
+            player.WorldTransformation = Matrix.CreateTranslation(-3.5f, 0, 0.7f);
+            Play(0.5f);
+            WorldModel worldModel = new WorldModel(scene, services);
+            Assert.True(worldModel.CharacterCanSee(mechanic, player));
+
+            TestGame.Hold(0, leftTrigger: 1);
+            PlayUntil(() => player.IsCrouching, 2);
+            Assert.False(worldModel.CharacterCanSee(mechanic, player));
+            TestGame.Hold(0);
         }
 
         [Fact]

@@ -56,12 +56,12 @@ namespace FreedomQuest.Common.AI
             position = faceTransform.Translation;
             direction = Vector3.TransformNormal(Vector3.Right,character.SpecialLocators.FaceLocator.WorldTransformation);
 
-            // A crouching target is aimed at 0.75 of its height and a standing one at 0.3,
+            // A crouching target is aimed at 0.3 of its height and a standing one at 0.75,
             // measured from the rigid body position.
             if (anotherCharacter.IsCrouching)
-                targetPosition = anotherCharacter.PhysicalCharacter.RigidBody.Position + new Vector3(0f, anotherCharacter.CharacterProperties.PhysicalProperties.Height * 0.75f, 0f);
-            else
                 targetPosition = anotherCharacter.PhysicalCharacter.RigidBody.Position + new Vector3(0f, anotherCharacter.CharacterProperties.PhysicalProperties.Height * 0.3f, 0f);
+            else
+                targetPosition = anotherCharacter.PhysicalCharacter.RigidBody.Position + new Vector3(0f, anotherCharacter.CharacterProperties.PhysicalProperties.Height * 0.75f, 0f);
 
             characterPosition = character.WorldTransformation.Translation;
 
