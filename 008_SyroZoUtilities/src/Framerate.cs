@@ -35,9 +35,6 @@ namespace SyroZo.Utilities
 		public override void Update(GameTime gameTime)
 		{
 			base.Update(gameTime);
-			// Frames are counted even while disabled, so the first reading after re-enabling
-			// includes them.
-			framecount++;
 		    if (!this.Enabled) {
 				return;
 			}
@@ -58,6 +55,9 @@ namespace SyroZo.Utilities
 		public override void Draw(GameTime gameTime)
 		{
 			base.Draw(gameTime);
+			// Drawn frames are counted even while disabled, so the first reading after
+			// re-enabling includes them.
+			framecount++;
 			if (!this.Visible || !this.Enabled) {
 				return;
 			}

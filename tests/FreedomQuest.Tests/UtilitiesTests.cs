@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -410,6 +411,26 @@ namespace FreedomQuest.Tests
             worker.Run();
             Assert.True(worker.RunEndedWaitHandle.WaitOne(5000));
             Assert.Equal(2, worker.Runs);
+        }
+
+        [Fact]
+        public void Framerate_CountsDrawnFramesNotUpdates()
+        {
+            // A fixed step with slow drawing: two updates for each drawn frame, for over a second.
+            Framerate framerate = new Framerate(new Game());
+            Stopwatch watch = Stopwatch.StartNew();
+            framerate.Update(null);
+            int drawn = 0;
+            while (framerate.CurrentFramerate == 0 && watch.Elapsed.TotalSeconds < 3)
+            {
+                framerate.Draw(null);
+                drawn++;
+                Thread.Sleep(20);
+                framerate.Update(null);
+                framerate.Update(null);
+            }
+
+            Assert.InRange(framerate.CurrentFramerate, drawn / watch.Elapsed.TotalSeconds * 0.8, drawn / watch.Elapsed.TotalSeconds * 1.2);
         }
     }
 }
