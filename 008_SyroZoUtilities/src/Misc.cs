@@ -29,18 +29,18 @@ namespace SyroZo.Utilities
 		}
 		
 		/// <summary>
-		/// Uses the executing assembly, meaning this library, not the entry assembly.
+		/// Uses the entry assembly, meaning the program, not this library.
 		/// </summary>
 		public static string GetEntryAssemblyTitle ()
 		{
-		 Assembly executingAssembly = Assembly.GetExecutingAssembly();
-		 return GetAssemblyTitle(executingAssembly);
+		 Assembly entryAssembly = Assembly.GetEntryAssembly();
+		 return GetAssemblyTitle(entryAssembly);
 		}
 		
 		public static System.Version GetEntryAssemblyVersion()
 		{
-			Assembly executingAssembly = Assembly.GetExecutingAssembly();
-			var assemName = executingAssembly.GetName();
+			Assembly entryAssembly = Assembly.GetEntryAssembly();
+			var assemName = entryAssembly.GetName();
 			return assemName.Version;
 		}
 				

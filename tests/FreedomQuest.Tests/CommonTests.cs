@@ -42,6 +42,10 @@ namespace FreedomQuest.Tests
             Assert.Equal(saveFile.TimeStamp, loaded.TimeStamp);
             Assert.Equal(new Vector3(1.5f, -2f, 3.25f), SerializationHelper.ParseVector3(loaded.GameWorldState.Attributes["Position"]));
             Assert.Equal("<\"two\"\nlines>", loaded.GameWorldState.ChildNodes["Scene0001"].Attributes["Note"]);
+            // The save names the program that wrote it (here the test host), not a library of it.
+            Assembly program = Assembly.GetEntryAssembly();
+            Assert.Equal(program.GetName().Version, loaded.GameVersion);
+            Assert.Equal(program.GetCustomAttribute<AssemblyTitleAttribute>().Title, loaded.GameTitle);
         }
 
         [Fact]
